@@ -1,0 +1,40 @@
+using UnityEngine;
+
+public class Shadow : MonoBehaviour
+{
+    private SpriteRenderer sr;
+
+    public bool isHorisontalShadow;
+    private float nextTime;
+    private float x_Indent = 0.03f;
+    private void Start()
+    {
+        transform.localPosition = new Vector3(x_Indent, isHorisontalShadow ? 0 : x_Indent, 0f);
+        sr = GetComponent<SpriteRenderer>();
+        sr.color = new Color(0f, 0f, 0f, GameConstants.Weather.isShadowEnabled ? 0.4f : 0f);
+    }
+    private void Update()
+    {
+        bool dir = GameConstants.Weather.isShadowEnabled;
+
+        if ((dir && sr.color.a < 0.39215687f) || (!dir && sr.color.a > 0f))
+        {
+            
+            nextTime -= Time.deltaTime;
+            var deltaAlpha = (dir ? 1 : -1) * (Time.deltaTime / GameConstants.Weather.TimeToChange) / 2.55f;
+            sr.color = new Color(0f, 0f, 0f, sr.color.a + deltaAlpha);
+        }
+
+        var k = 1;
+        var k2 = 1;
+        if (Mathf.Cos(transform.parent.transform.eulerAngles.y * Mathf.Deg2Rad) < 0)
+        {
+            k = -1;
+        }
+        if (Mathf.Sin(transform.parent.transform.eulerAngles.y * Mathf.Deg2Rad) > 0)
+        {
+            k2 = -1;
+        }
+        transform.localPosition = new Vector3(x_Indent * k, isHorisontalShadow ? 0 : -x_Indent * k2, 0f);
+    }
+}
