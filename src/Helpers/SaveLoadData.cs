@@ -106,7 +106,7 @@ public static class SaveLoadData {
         SPlayerPrefs.SetString("Settings.Language", GameConstants.Settings.Language);
 
         SPlayerPrefs.SetInt("GameConstants.lastLevel", GameConstants.lastLevel);
-        SPlayerPrefs.SetInt("GameConstants.DayGiftMoney", GameConstants.DayGiftMoney);
+        SPlayerPrefs.SetInt("DayGiftMoney", GameConstants.DayGiftMoney);
 
         SPlayerPrefs.SetFloat("AchievementSkills.Money_Mult", GameConstants.AchievementSkills.Money_Mult);
         SPlayerPrefs.SetFloat("AchievementSkills.Score_Mult", GameConstants.AchievementSkills.Score_Mult);
@@ -567,7 +567,7 @@ public static class SaveLoadData {
         GameConstants.lastLevel = SPlayerPrefs.GetInt("GameConstants.lastLevel", 1);
         GameConstants.lastExpCount = SPlayerPrefs.GetInt("GameConstants.lastExpCount", 0);
 
-        GameConstants.DayGiftMoney = SPlayerPrefs.GetInt("GameConstants.DayGiftMoney", 0);
+        GameConstants.DayGiftMoney = SPlayerPrefs.GetInt("DayGiftMoney", 1000);
 
         GameConstants.AchievementSkills.Money_Mult = SPlayerPrefs.GetFloat("AchievementSkills.Money_Mult", 1.0f);
         GameConstants.AchievementSkills.Score_Mult = SPlayerPrefs.GetFloat("AchievementSkills.Score_Mult", 1.0f);

@@ -50,7 +50,7 @@ public static class ChallengeUtils
     }
 
 
-    public static void CheckChallenge(JsonClasses.Challenge.ACTION Action, string ID, int increment, bool isIncrement = true, bool isInGame = true)
+    public static void CheckChallenge(JsonClasses.Challenge.ACTION Action, string ID, int increment = 1, bool isIncrement = true, bool isInGame = true)
     {
         if (GameConstants.Benchmark)
         {

@@ -667,7 +667,7 @@ public class Enemy : MonoBehaviour {
 			GameConstants.OneGameStatistics.WFPotCntr++;
 		}
 		yield return null;
-		ChallengeUtils.CheckChallenge (Challenge.ACTION.Cut, enemyParam.ID, mult);
+		ChallengeUtils.CheckChallenge (JsonClasses.Challenge.ACTION.Cut, enemyParam.ID, mult);
 		CalculateAchievements.Calculate (enemyParam.ID, mult);
 		if (mult == 2)
 			TextThrower.Instance.ThrowText (Utils.FromWorldToUI(transform.position), "x2", 60, false);

@@ -2,11 +2,9 @@ using System;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
-using Stores.Localization;
 using Battlehub.Utils;
 using UnityEngine.UI;
 using Spine.Unity;
-using Stores;
 using JsonClasses;
 
 public static class GameStatistics

@@ -280,7 +280,7 @@ public partial class Item : MonoBehaviour
 
 					HideRendererAndCollider();
 
-					ChallengeUtils.CheckChallenge(Challenge.ACTION.Collect, itemParam.ID);
+					ChallengeUtils.CheckChallenge(JsonClasses.Challenge.ACTION.Collect, itemParam.ID);
 				}
 				if (itemParam.ID.Equals("Box"))
 				{
@@ -293,7 +293,7 @@ public partial class Item : MonoBehaviour
 					GenerateBonusBox();
 
 
-					ChallengeUtils.CheckChallenge(Challenge.ACTION.Collect, itemParam.ID);
+					ChallengeUtils.CheckChallenge(JsonClasses.Challenge.ACTION.Collect, itemParam.ID);
 				}
 				if (itemParam.ID.Equals("Katana"))
 				{
@@ -306,7 +306,7 @@ public partial class Item : MonoBehaviour
 						GameUI.Instance.Katana.transform.parent.Pulsate(GameConstants.defaultGameItemPulsationTimeUp, GameConstants.defaultGameItemPulsationSizeUp, GameConstants.defaultGameItemPulsationTimeDown, 0.0f);
 						HideRendererAndCollider();
 
-						ChallengeUtils.CheckChallenge(Challenge.ACTION.Collect, itemParam.ID);
+						ChallengeUtils.CheckChallenge(JsonClasses.Challenge.ACTION.Collect, itemParam.ID);
 
 					}
 				}
@@ -322,7 +322,7 @@ public partial class Item : MonoBehaviour
 						GameUI.Instance.Helmet.transform.parent.Pulsate(GameConstants.defaultGameItemPulsationTimeUp, GameConstants.defaultGameItemPulsationSizeUp, GameConstants.defaultGameItemPulsationTimeDown, 0.0f);
 						HideRendererAndCollider();
 
-						ChallengeUtils.CheckChallenge(Challenge.ACTION.Collect, itemParam.ID);
+						ChallengeUtils.CheckChallenge(JsonClasses.Challenge.ACTION.Collect, itemParam.ID);
 
 					}
 				}

@@ -4,7 +4,6 @@ using System.IO;
 using System;
 using System.Linq;
 using UnityEngine.UI;
-using Stores.Localization;
 
 public static class Log
 {

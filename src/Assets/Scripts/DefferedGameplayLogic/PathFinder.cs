@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UniRx;
-using Insect;
 using System.Diagnostics;
 using Debug = UnityEngine.Debug;
 

@@ -198,7 +198,7 @@ public class Player : MonoBehaviour {
 				}
 			}
 
-            if (GameConstants.Player.PlayerType == Type.Climber)
+            if (GameConstants.Player.PlayerType == PlayerParams.PLAYER_TYPE.Climber)
             {
                 if (ClimberAnimationControl.Instance != null)
                 {
@@ -263,7 +263,7 @@ public class Player : MonoBehaviour {
 		while(CutCount > 0){
 			while (index < GameConstants.Player.CutAnimatorMax)
 			{
-                if (GameConstants.Player.PlayerType == Type.Climber)
+                if (GameConstants.Player.PlayerType == PlayerParams.PLAYER_TYPE.Climber)
                 {
                     if (ClimberAnimationControl.Instance != null)
                     {
@@ -423,7 +423,7 @@ public class Player : MonoBehaviour {
 				
 			if (floor > GameConstants.MaxFloor){
 				ChallengeUtils.CheckChallenge(
-					Challenge.ACTION.Collect,
+					JsonClasses.Challenge.ACTION.Collect,
 					"Floor",
 					floor - GameConstants.MaxFloor,
 					true,
@@ -556,7 +556,7 @@ public class Player : MonoBehaviour {
 
 			SaveAndUpdateData();
 
-			ChallengeUtils.CheckChallenge(Challenge.ACTION.Collect, "Katana", 1, true, true);
+			ChallengeUtils.CheckChallenge(JsonClasses.Challenge.ACTION.Collect, "Katana", 1, true, true);
 		}
 
 		if (collider.gameObject.name.Equals("Scosser") && !GameConstants.isScosserShowed && GameConstants.Tutorial.isComplete)
@@ -579,7 +579,7 @@ public class Player : MonoBehaviour {
 
             SaveAndUpdateData();
 
-			ChallengeUtils.CheckChallenge(Challenge.ACTION.Collect, "Helmet", 1, true, true);
+			ChallengeUtils.CheckChallenge(JsonClasses.Challenge.ACTION.Collect, "Helmet", 1, true, true);
 		}
 	}
 

@@ -144,7 +144,7 @@ public class LoadInterior : MonoBehaviour
         else
             ActivateItem(regenerateWindow, wndowItems.closedWindow.curtainList[Utils.RandomRange(0, wndowItems.closedWindow.curtainList.Length)].Path, true);
 
-        foreach (Item item in wndowItems.roomList)
+        foreach (JsonClasses.Item item in wndowItems.roomList)
         {
             ActivateItem(regenerateWindow, item.Path, false);
         }

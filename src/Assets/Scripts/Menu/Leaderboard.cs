@@ -260,8 +260,8 @@ public class Leaderboard : MonoBehaviour
                                                     leaderboardData.PlayerRecords[i].Floor.ToString(),
                                                     leaderboardData.PlayerRecords[i].Score.ToString(),
                                                     leaderboardData.PlayerRecords[i].Player == 1,
-                                                    GetImageByWearableId(leaderboardData.TopRecords[i].Sword),
-                                                    GetImageByWearableId(leaderboardData.TopRecords[i].Helmet));
+                                                    GetImageByWearableId(leaderboardData.PlayerRecords[i].Sword),
+                                                    GetImageByWearableId(leaderboardData.PlayerRecords[i].Helmet));
                     }
                     if (leaderboardData.PlayerRecords[i].Player == 1)
                         anyActive = true;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using static Constants;
 
 public class MainMenuLoadController : MonoBehaviour
 {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
 using JsonClasses;
-using Bradevia;
 using ToTheTop;
 using UnityEngine;
 using UnityEngine.UI;
@@ -171,7 +170,7 @@ public class ShopElement : MonoBehaviour
 	{
 		if (!(redCircle == null))
 		{
-			redCircle.SetActive(GameConstants.Challenges.ActiveChallenges.Any((Challenge x) => x.ItemID.Equals(itsItem.ID) && !x.Completed && x.Action == Challenge.ACTION.Buy));
+			redCircle.SetActive(GameConstants.Challenges.ActiveChallenges.Any((JsonClasses.Challenge x) => x.ItemID.Equals(itsItem.ID) && !x.Completed && x.Action == JsonClasses.Challenge.ACTION.Buy));
 		}
 	}
 

@@ -32,7 +32,7 @@ public class ChallengeCheatsItem : MonoBehaviour {
         ChallengeUtils.CheckChallenge(GameConstants.Challenges.ActiveChallenges[id].Action,
                                             GameConstants.Challenges.ActiveChallenges[id].ItemID,
                                             GameConstants.Challenges.ActiveChallenges[id].Quantity,
-                                                    isBoss: true, isCheatUsed: true);
+                                                    isIncrement: true, isInGame: true);
 
         GameConstants.Challenges.ActiveChallenges[id].Completed = true;
         Challenge.Instance.UpdateAnimation();

@@ -5,7 +5,6 @@ using UnityEngine.Events;
 using UnityEngine.UI;
 using ToTheTop;
 using Facebook.Unity;
-using GameplayEvents;
 using Nova;
 using System;
 using UniRx;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using ToTheTop;
-using GameplayEvents;
 
 public class ShopElementWearable : ShopElement
 {

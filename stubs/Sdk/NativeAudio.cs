@@ -1,0 +1,13 @@
+// Stand-in for E7.Native (Native Audio): a played sound's controller; nothing is heard.
+namespace E7.Native
+{
+    public class NativeAudioController
+    {
+        public bool isPlaying = true;
+
+        public void Stop()
+        {
+            isPlaying = false;
+        }
+    }
+}

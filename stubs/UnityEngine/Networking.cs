@@ -1,0 +1,96 @@
+// Stand-in for UnityEngine.Networking: UnityWebRequest makes a real HTTP request (with HttpClient)
+// and its AsyncOperation is done when the answer has come.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+
+namespace UnityEngine
+{
+    public class WWWForm
+    {
+        internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+
+        public void AddField(string fieldName, string value)
+        {
+            fields.Add(new KeyValuePair<string, string>(fieldName, value));
+        }
+
+        public void AddField(string fieldName, int i)
+        {
+            AddField(fieldName, i.ToString());
+        }
+    }
+}
+
+namespace UnityEngine.Networking
+{
+    public class DownloadHandler
+    {
+        public string text;
+    }
+
+    public class UnityWebRequestAsyncOperation : AsyncOperation
+    {
+        public UnityWebRequest webRequest;
+    }
+
+    public class UnityWebRequest : IDisposable
+    {
+        static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+        WWWForm form;
+        public string url;
+        public string method;
+        public string error;
+        public long responseCode;
+        public bool isNetworkError;
+        public bool isHttpError;
+        public bool isDone;
+        public DownloadHandler downloadHandler = new DownloadHandler();
+
+        public static UnityWebRequest Post(string uri, WWWForm form)
+        {
+            return new UnityWebRequest { url = uri, method = "POST", form = form };
+        }
+
+        public static UnityWebRequest Get(string uri)
+        {
+            return new UnityWebRequest { url = uri, method = "GET" };
+        }
+
+        public UnityWebRequestAsyncOperation Send()
+        {
+            return SendWebRequest();
+        }
+
+        public UnityWebRequestAsyncOperation SendWebRequest()
+        {
+            UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation { webRequest = this };
+            System.Threading.Tasks.Task.Run(async () =>
+            {
+                try
+                {
+                    HttpResponseMessage response = method == "POST"
+                        ? await client.PostAsync(url, new FormUrlEncodedContent(form?.fields ?? new List<KeyValuePair<string, string>>()))
+                        : await client.GetAsync(url);
+                    responseCode = (long)response.StatusCode;
+                    downloadHandler.text = await response.Content.ReadAsStringAsync();
+                    isHttpError = responseCode >= 400;
+                    if (isHttpError)
+                        error = "HTTP/1.1 " + responseCode;
+                }
+                catch (Exception e)
+                {
+                    isNetworkError = true;
+                    error = e.InnerException?.Message ?? e.Message;
+                }
+                isDone = true;
+                op.Complete();
+            });
+            return op;
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+}

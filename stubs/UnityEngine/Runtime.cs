@@ -1,0 +1,479 @@
+// Stand-in for Unity's runtime services: simulated Time, Input set by the start, a fixed portrait
+// Screen, Application, Debug (kept in a log the start can print), yield instructions, attributes,
+// Random, SystemInfo, Handheld and the Android bridge (answers nothing, as off-device).
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        public static float time;
+        public static float deltaTime;
+        public static float unscaledTime;
+        public static float unscaledDeltaTime;
+        public static float fixedTime;
+        public static float fixedDeltaTime = 0.02f;
+        public static float realtimeSinceStartup;
+        public static float timeScale = 1f;
+        public static int frameCount;
+
+        public static float smoothDeltaTime
+        {
+            get { return deltaTime; }
+        }
+
+        internal static void Reset()
+        {
+            time = deltaTime = unscaledTime = unscaledDeltaTime = fixedTime = realtimeSinceStartup = 0f;
+            timeScale = 1f;
+            frameCount = 0;
+        }
+    }
+
+    public enum KeyCode
+    {
+        None,
+        Escape,
+        Space,
+        Return,
+        A,
+        D,
+        S,
+        W,
+        UpArrow,
+        DownArrow,
+        LeftArrow,
+        RightArrow,
+        Mouse0,
+        Mouse1
+    }
+
+    public enum TouchPhase
+    {
+        Began,
+        Moved,
+        Stationary,
+        Ended,
+        Canceled
+    }
+
+    public struct Touch
+    {
+        public int fingerId;
+        public Vector2 position;
+        public TouchPhase phase;
+    }
+
+    /// <summary>Input as the start sets it: keys held, keys pressed this frame, the mouse and touches.</summary>
+    public static class Input
+    {
+        static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> released = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> pressedNext = new HashSet<KeyCode>();
+        static readonly HashSet<KeyCode> releasedNext = new HashSet<KeyCode>();
+        public static Vector3 mousePosition;
+        public static readonly List<Touch> touches = new List<Touch>();
+
+        /// <summary>Presses (or releases) a key from the next frame on.</summary>
+        public static void SetKey(KeyCode key, bool down)
+        {
+            if (down && !held.Contains(key))
+                pressedNext.Add(key);
+            if (!down && held.Contains(key))
+                releasedNext.Add(key);
+            if (down)
+                held.Add(key);
+            else
+                held.Remove(key);
+        }
+
+        internal static void BeginFrame()
+        {
+            pressed.Clear();
+            released.Clear();
+            pressed.UnionWith(pressedNext);
+            released.UnionWith(releasedNext);
+            pressedNext.Clear();
+            releasedNext.Clear();
+        }
+
+        public static void Clear()
+        {
+            held.Clear();
+            pressed.Clear();
+            released.Clear();
+            pressedNext.Clear();
+            releasedNext.Clear();
+            touches.Clear();
+        }
+
+        public static bool GetKey(KeyCode key)
+        {
+            return held.Contains(key);
+        }
+
+        public static bool GetKeyDown(KeyCode key)
+        {
+            return pressed.Contains(key);
+        }
+
+        public static bool GetKeyUp(KeyCode key)
+        {
+            return released.Contains(key);
+        }
+
+        public static bool GetMouseButton(int button)
+        {
+            return held.Contains(button == 0 ? KeyCode.Mouse0 : KeyCode.Mouse1);
+        }
+
+        public static bool GetMouseButtonDown(int button)
+        {
+            return pressed.Contains(button == 0 ? KeyCode.Mouse0 : KeyCode.Mouse1);
+        }
+
+        public static int touchCount
+        {
+            get { return touches.Count; }
+        }
+
+        public static Touch GetTouch(int index)
+        {
+            return touches[index];
+        }
+    }
+
+    public static class Screen
+    {
+        public static int width = 720;
+        public static int height = 1280;
+        public static int sleepTimeout;
+    }
+
+    public enum RuntimePlatform
+    {
+        WindowsEditor,
+        WindowsPlayer,
+        LinuxPlayer,
+        Android,
+        IPhonePlayer
+    }
+
+    public enum SystemLanguage
+    {
+        English,
+        Russian,
+        Unknown
+    }
+
+    public static class Application
+    {
+        public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
+        public static string version = "1.0";
+        public static string identifier = "com.belvatra.climbordie";
+        public static SystemLanguage systemLanguage = SystemLanguage.English;
+        public static int targetFrameRate = -1;
+        public static readonly List<string> OpenedUrls = new List<string>();
+        public static bool isQuitting;
+
+        public static string persistentDataPath
+        {
+            get { return Environment.GetEnvironmentVariable("GAME_DATA_DIR") ?? System.IO.Directory.GetCurrentDirectory(); }
+        }
+
+        public static void OpenURL(string url)
+        {
+            OpenedUrls.Add(url);
+            Debug.Log("OpenURL " + url);
+        }
+
+        public static void Quit()
+        {
+            isQuitting = true;
+            PlayerPrefs.Save();
+        }
+    }
+
+    public static class Debug
+    {
+        public static readonly List<string> Lines = new List<string>();
+        public static bool Echo;
+
+        static void Write(string kind, object message)
+        {
+            string line = kind + message;
+            Lines.Add(line);
+            if (Lines.Count > 500)
+                Lines.RemoveAt(0);
+            if (Echo)
+                Console.Error.WriteLine(line);
+        }
+
+        public static void Log(object message)
+        {
+            Write("", message);
+        }
+
+        public static void LogWarning(object message)
+        {
+            Write("warning: ", message);
+        }
+
+        public static void LogError(object message)
+        {
+            Write("error: ", message);
+        }
+
+        public static void LogException(Exception e)
+        {
+            Write("exception: ", e);
+        }
+    }
+
+    public static class SystemInfo
+    {
+        public static float batteryLevel = -1f;
+        public static string deviceModel = "stand-in";
+        public static string deviceUniqueIdentifier = "stand-in-device";
+        public static string operatingSystem = Environment.OSVersion.ToString();
+        public static string processorType = "stand-in";
+        public static int processorCount = Environment.ProcessorCount;
+        public static int processorFrequency = 0;
+        public static int systemMemorySize = 0;
+        public static int graphicsMemorySize = 0;
+        public static string graphicsDeviceName = "none";
+    }
+
+    public static class Handheld
+    {
+        public static int VibrateCount;
+
+        public static void Vibrate()
+        {
+            VibrateCount++;
+        }
+    }
+
+    public class YieldInstruction
+    {
+    }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal readonly float seconds;
+
+        public WaitForSeconds(float seconds)
+        {
+            this.seconds = seconds;
+        }
+    }
+
+    public class WaitForSecondsRealtime : CustomYieldInstruction
+    {
+        public float waitTime;
+        readonly float until;
+
+        public WaitForSecondsRealtime(float time)
+        {
+            waitTime = time;
+            until = Time.realtimeSinceStartup + time;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return Time.realtimeSinceStartup < until - 1e-5f; }
+        }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction
+    {
+    }
+
+    public sealed class WaitForFixedUpdate : YieldInstruction
+    {
+    }
+
+    public abstract class CustomYieldInstruction : System.Collections.IEnumerator
+    {
+        public abstract bool keepWaiting { get; }
+
+        public object Current
+        {
+            get { return null; }
+        }
+
+        public bool MoveNext()
+        {
+            return keepWaiting;
+        }
+
+        public void Reset()
+        {
+        }
+    }
+
+    public sealed class WaitUntil : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+
+        public WaitUntil(Func<bool> predicate)
+        {
+            this.predicate = predicate;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return !predicate(); }
+        }
+    }
+
+    public sealed class WaitWhile : CustomYieldInstruction
+    {
+        readonly Func<bool> predicate;
+
+        public WaitWhile(Func<bool> predicate)
+        {
+            this.predicate = predicate;
+        }
+
+        public override bool keepWaiting
+        {
+            get { return predicate(); }
+        }
+    }
+
+    public class AsyncOperation : YieldInstruction
+    {
+        public bool isDone;
+        public float progress;
+        public bool allowSceneActivation = true;
+        public int priority;
+        public event Action<AsyncOperation> completed;
+
+        internal void Complete()
+        {
+            progress = 1f;
+            isDone = true;
+            completed?.Invoke(this);
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SerializeField : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class SpaceAttribute : Attribute
+    {
+        public SpaceAttribute()
+        {
+        }
+
+        public SpaceAttribute(float height)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class TooltipAttribute : Attribute
+    {
+        public TooltipAttribute(string tooltip)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class HeaderAttribute : Attribute
+    {
+        public HeaderAttribute(string header)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Field)]
+    public sealed class RangeAttribute : Attribute
+    {
+        public RangeAttribute(float min, float max)
+        {
+        }
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class ExecuteInEditMode : Attribute
+    {
+    }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class RequireComponent : Attribute
+    {
+        public RequireComponent(Type type)
+        {
+        }
+    }
+
+    public static class Random
+    {
+        static System.Random rng = new System.Random();
+
+        public static void InitState(int seed)
+        {
+            rng = new System.Random(seed);
+        }
+
+        public static float value
+        {
+            get { return (float)rng.NextDouble(); }
+        }
+
+        public static float Range(float min, float max)
+        {
+            return min + (float)rng.NextDouble() * (max - min);
+        }
+
+        public static int Range(int min, int max)
+        {
+            return max <= min ? min : rng.Next(min, max);
+        }
+    }
+
+    /// <summary>Off-device bridge to Android's Java classes: calls answer the type's default.</summary>
+    public class AndroidJavaObject : IDisposable
+    {
+        public AndroidJavaObject(string className, params object[] args)
+        {
+        }
+
+        public T Call<T>(string method, params object[] args)
+        {
+            return default(T);
+        }
+
+        public void Call(string method, params object[] args)
+        {
+        }
+
+        public T GetStatic<T>(string field)
+        {
+            return default(T);
+        }
+
+        public T CallStatic<T>(string method, params object[] args)
+        {
+            return default(T);
+        }
+
+        public void Dispose()
+        {
+        }
+    }
+
+    public class AndroidJavaClass : AndroidJavaObject
+    {
+        public AndroidJavaClass(string className) : base(className)
+        {
+        }
+    }
+}

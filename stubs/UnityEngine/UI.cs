@@ -1,0 +1,407 @@
+// Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems): widgets
+// hold their values and draw nothing; a button's onClick is invoked by whoever presses it (the start).
+using System.Collections.Generic;
+using UnityEngine.Events;
+
+namespace UnityEngine.Events
+{
+    public delegate void UnityAction();
+
+    public delegate void UnityAction<T0>(T0 arg0);
+
+    public abstract class UnityEventBase
+    {
+    }
+
+    public class UnityEvent : UnityEventBase
+    {
+        readonly List<UnityAction> listeners = new List<UnityAction>();
+
+        public void AddListener(UnityAction call)
+        {
+            listeners.Add(call);
+        }
+
+        public void RemoveListener(UnityAction call)
+        {
+            listeners.Remove(call);
+        }
+
+        public void RemoveAllListeners()
+        {
+            listeners.Clear();
+        }
+
+        public void Invoke()
+        {
+            foreach (UnityAction a in listeners.ToArray())
+                a();
+        }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
+
+        public void AddListener(UnityAction<T0> call)
+        {
+            listeners.Add(call);
+        }
+
+        public void RemoveListener(UnityAction<T0> call)
+        {
+            listeners.Remove(call);
+        }
+
+        public void RemoveAllListeners()
+        {
+            listeners.Clear();
+        }
+
+        public void Invoke(T0 arg)
+        {
+            foreach (UnityAction<T0> a in listeners.ToArray())
+                a(arg);
+        }
+    }
+}
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour
+    {
+    }
+
+    public class EventSystem : UIBehaviour
+    {
+    }
+}
+
+namespace UnityEngine
+{
+    public enum RenderMode
+    {
+        ScreenSpaceOverlay,
+        ScreenSpaceCamera,
+        WorldSpace
+    }
+
+    public class Canvas : Behaviour
+    {
+        public RenderMode renderMode;
+        public int sortingOrder;
+        public bool overrideSorting;
+        public Camera worldCamera;
+        public float planeDistance = 100f;
+    }
+
+    public class CanvasGroup : Behaviour
+    {
+        public float alpha = 1f;
+        public bool interactable = true;
+        public bool blocksRaycasts = true;
+    }
+}
+
+namespace UnityEngine.UI
+{
+    public class Graphic : EventSystems.UIBehaviour
+    {
+        public Color color = Color.white;
+        public bool raycastTarget = true;
+        public Material material;
+
+        public RectTransform rectTransform
+        {
+            get { return (RectTransform)transform; }
+        }
+
+        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
+        {
+            color.a = alpha;
+        }
+
+        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
+        {
+            color = targetColor;
+        }
+
+        public virtual void SetNativeSize()
+        {
+        }
+    }
+
+    public class MaskableGraphic : Graphic
+    {
+    }
+
+    public enum TextAnchor
+    {
+        UpperLeft,
+        UpperCenter,
+        UpperRight,
+        MiddleLeft,
+        MiddleCenter,
+        MiddleRight,
+        LowerLeft,
+        LowerCenter,
+        LowerRight
+    }
+
+    public class Font : Object
+    {
+    }
+
+    public class Text : MaskableGraphic
+    {
+        public string text = "";
+        public int fontSize = 14;
+        public Font font;
+        public TextAnchor alignment;
+        public bool resizeTextForBestFit;
+
+        public float preferredHeight
+        {
+            get { return fontSize * (1 + (text ?? "").Split('\n').Length); }
+        }
+
+        public float preferredWidth
+        {
+            get { return fontSize * (text ?? "").Length * 0.5f; }
+        }
+    }
+
+    public class Image : MaskableGraphic
+    {
+        public enum Type
+        {
+            Simple,
+            Sliced,
+            Tiled,
+            Filled
+        }
+
+        public enum FillMethod
+        {
+            Horizontal,
+            Vertical,
+            Radial90,
+            Radial180,
+            Radial360
+        }
+
+        public Sprite sprite;
+        public Sprite overrideSprite;
+        public float fillAmount = 1f;
+        public Type type;
+        public FillMethod fillMethod;
+        public bool preserveAspect;
+    }
+
+    public class RawImage : MaskableGraphic
+    {
+        public Texture texture;
+    }
+
+    public class Selectable : EventSystems.UIBehaviour
+    {
+        public bool interactable = true;
+        public Graphic targetGraphic;
+
+        public Image image
+        {
+            get { return targetGraphic as Image ?? GetComponent<Image>(); }
+            set { targetGraphic = value; }
+        }
+
+        public void Select()
+        {
+        }
+    }
+
+    public class Button : Selectable
+    {
+        public class ButtonClickedEvent : UnityEvent
+        {
+        }
+
+        public ButtonClickedEvent onClick = new ButtonClickedEvent();
+    }
+
+    public class Toggle : Selectable
+    {
+        public class ToggleEvent : UnityEvent<bool>
+        {
+        }
+
+        public ToggleEvent onValueChanged = new ToggleEvent();
+        bool on;
+
+        public bool isOn
+        {
+            get { return on; }
+            set
+            {
+                if (on == value)
+                    return;
+                on = value;
+                onValueChanged.Invoke(value);
+            }
+        }
+    }
+
+    public class Slider : Selectable
+    {
+        public class SliderEvent : UnityEvent<float>
+        {
+        }
+
+        public SliderEvent onValueChanged = new SliderEvent();
+        public RectTransform fillRect;
+        public RectTransform handleRect;
+        public bool wholeNumbers;
+        float min;
+        float max = 1f;
+        float current;
+
+        public float minValue
+        {
+            get { return min; }
+            set { min = value; Set(current); }
+        }
+
+        public float maxValue
+        {
+            get { return max; }
+            set { max = value; Set(current); }
+        }
+
+        public virtual float value
+        {
+            get { return current; }
+            set { Set(value); }
+        }
+
+        public float normalizedValue
+        {
+            get { return max == min ? 0f : (current - min) / (max - min); }
+            set { this.value = Mathf.Lerp(min, max, value); }
+        }
+
+        void Set(float v)
+        {
+            v = Mathf.Clamp(v, min, max);
+            if (wholeNumbers)
+                v = Mathf.Round(v);
+            if (v == current)
+                return;
+            current = v;
+            onValueChanged.Invoke(v);
+        }
+    }
+
+    public class InputField : Selectable
+    {
+        public class OnChangeEvent : UnityEvent<string>
+        {
+        }
+
+        public class SubmitEvent : UnityEvent<string>
+        {
+        }
+
+        public string text = "";
+        public int characterLimit;
+        public Graphic placeholder;
+        public Text textComponent;
+        public bool readOnly;
+        public OnChangeEvent onValueChanged = new OnChangeEvent();
+        public SubmitEvent onEndEdit = new SubmitEvent();
+
+        public void ActivateInputField()
+        {
+        }
+    }
+
+    public class ScrollRect : EventSystems.UIBehaviour
+    {
+        public RectTransform content;
+        public RectTransform viewport;
+        public bool vertical = true;
+        public bool horizontal;
+        public Vector2 normalizedPosition;
+        public Vector2 velocity;
+
+        public float verticalNormalizedPosition
+        {
+            get { return normalizedPosition.y; }
+            set { normalizedPosition.y = value; }
+        }
+
+        public float horizontalNormalizedPosition
+        {
+            get { return normalizedPosition.x; }
+            set { normalizedPosition.x = value; }
+        }
+    }
+
+    public class LayoutGroup : EventSystems.UIBehaviour
+    {
+        public RectOffset padding = new RectOffset();
+        public TextAnchor childAlignment;
+    }
+
+    public class RectOffset
+    {
+        public int left, right, top, bottom;
+    }
+
+    public class HorizontalOrVerticalLayoutGroup : LayoutGroup
+    {
+        public float spacing;
+        public bool childControlHeight;
+        public bool childControlWidth;
+        public bool childForceExpandHeight;
+        public bool childForceExpandWidth;
+    }
+
+    public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class HorizontalLayoutGroup : HorizontalOrVerticalLayoutGroup
+    {
+    }
+
+    public class ContentSizeFitter : EventSystems.UIBehaviour
+    {
+        public enum FitMode
+        {
+            Unconstrained,
+            MinSize,
+            PreferredSize
+        }
+
+        public FitMode horizontalFit;
+        public FitMode verticalFit;
+    }
+
+    public class GraphicRaycaster : EventSystems.UIBehaviour
+    {
+    }
+
+    public static class LayoutUtility
+    {
+        public static float GetPreferredHeight(RectTransform rect)
+        {
+            Text text = rect.GetComponent<Text>();
+            return text != null ? text.preferredHeight : rect.sizeDelta.y;
+        }
+
+        public static float GetPreferredWidth(RectTransform rect)
+        {
+            Text text = rect.GetComponent<Text>();
+            return text != null ? text.preferredWidth : rect.sizeDelta.x;
+        }
+    }
+}
