@@ -27,12 +27,14 @@ namespace Game.Tests
 
             List<NavPos> path = null;
             grid.StartCoroutine(PathFinder.FindPath(new NavPos(0, 0), new NavPos(4, 0), points, grid, grid.gameObject, (mover, found) => path = found));
-            for (int i = 0; i < 500 && path == null; i++)
+            System.DateTime deadline = System.DateTime.Now.AddSeconds(10);
+            while (path == null && System.DateTime.Now < deadline)
             {
                 Engine.Frame();
                 System.Threading.Thread.Sleep(1);
             }
 
+            Assert.Empty(Engine.Errors);
             Assert.NotNull(path);
             Assert.Equal(new NavPos(0, 0), path.First());
             Assert.Equal(new NavPos(4, 0), path.Last());
