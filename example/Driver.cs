@@ -3,6 +3,7 @@
 using System;
 using System.Linq;
 using System.Reflection;
+using System.Reflection.Emit;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -11,12 +12,13 @@ namespace Example
 {
     public static class Driver
     {
-        public const string Help = "commands: frames N | hold left|right | release | swipe | key NAME | press COMPONENT.METHOD [ARG] | state | log [N] | quit";
+        public const string Help = "commands: frames N | hold left|right | release | swipe | key NAME | press COMPONENT.METHOD [ARG] | type TEXT | state | log [N] | quit";
 
         /// <summary>Starts the game as the player would: scenes registered, "MainMenu" loaded, a second of frames run.</summary>
         public static void Boot()
         {
             Engine.Reset();
+            ResetGameStatics();
             Input.Clear();
             PlayerPrefs.Reload();
             string server = Environment.GetEnvironmentVariable("GAME_SERVER_ADDR");
@@ -27,8 +29,29 @@ namespace Example
             Frames(50);
         }
 
+        /// <summary>A new start is a new process: every static field of the game's own classes gets its first value again.</summary>
+        static void ResetGameStatics()
+        {
+            foreach (Type type in typeof(MainMenu).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains("<")))
+            {
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                if (type.TypeInitializer == null)
+                    continue;
+                // ConstructorInfo.Invoke does not run a static constructor twice; a call from IL does
+                DynamicMethod rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, type.Module, true);
+                ILGenerator il = rerun.GetILGenerator();
+                il.Emit(OpCodes.Call, type.TypeInitializer);
+                il.Emit(OpCodes.Ret);
+                ((Action)rerun.CreateDelegate(typeof(Action)))();
+            }
+        }
+
+        /// <summary>Quits as the player does: the objects are destroyed (OnDisable saves) and the prefs are written.</summary>
         public static void Quit()
         {
+            Engine.Reset();
             Application.Quit();
         }
 
@@ -98,6 +121,17 @@ namespace Example
             return "pressed " + component + "." + method;
         }
 
+        /// <summary>Types into the first active InputField.</summary>
+        public static string TypeText(string text)
+        {
+            UnityEngine.UI.InputField field = Engine.LiveObjects().Where(g => g.activeInHierarchy)
+                .Select(g => g.GetComponent<UnityEngine.UI.InputField>()).FirstOrDefault(f => f != null);
+            if (field == null)
+                return "no active InputField";
+            field.text = text;
+            return "typed '" + text + "'";
+        }
+
         public static string State()
         {
             StringBuilder s = new StringBuilder();
@@ -108,6 +142,10 @@ namespace Example
                 + ", level " + GameConstants.Level + " (xp " + GameConstants.Experience + ")");
             s.AppendLine("hero " + GameConstants.Player.ID + ", name '" + GameConstants.Settings.Name + "', tutorial " + (GameConstants.Tutorial.isComplete ? "complete" : "not complete")
                 + (GameConstants.isGameOver ? ", game over" : ""));
+            if (MainMenu.Instance != null && MainMenuLoadController.GetState())
+                s.AppendLine("menu shows: money " + TopPanelFillItself.Instance.moneyTextField.text + ", blood " + TopPanelFillItself.Instance.bloodTextField.text
+                    + ", katana " + TopPanelFillItself.Instance.katanaTextField.text + ", helmet " + TopPanelFillItself.Instance.helmetTextField.text
+                    + ", energy " + TopPanelFillItself.Instance.energyTextField.text + ", best floor " + (MainMenu.Instance.bestFloor.activeSelf ? MainMenu.Instance.bestFloorCountLabel.text : "-"));
             s.Append("open: " + string.Join(", ", Scenes.OpenWindows()));
             return s.ToString();
         }
@@ -142,6 +180,8 @@ namespace Example
                     case "press":
                         string[] cm = w[1].Split('.');
                         return Press(cm[0], cm[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null);
+                    case "type":
+                        return TypeText(line.Trim().Substring(4).Trim());
                     case "state":
                         return State();
                     case "log":

@@ -261,7 +261,7 @@ public class Thrower : MonoBehaviour
         SetRandomPose(newCoin.transform, _maxDeltaX, _maxDeltaY);
         SetRandomSize(newCoin.transform, _bloodSizeFrom, _bloodSizeTo);
         RollAround star = newCoin.GetComponent<RollAround>();
-        star.Init(_targetCoin, "coin", _coinsStartSpeed, oneCoinCost, weSureUpdateCoins: true);
+        star.Init(_targetCoin, "coin", _coinsStartSpeed, oneCoinCost, money: true);
     }
 
     private void OnEnable()

@@ -1,5 +1,5 @@
 // Stand-ins for namespaces that the game's files import and use nothing from
-// (Spine, Nova, Battlehub, Unity IAP).
+// (Spine, Nova, Battlehub).
 namespace Spine.Unity
 {
     internal static class NamespaceMarker
@@ -15,13 +15,6 @@ namespace Nova
 }
 
 namespace Battlehub.Utils
-{
-    internal static class NamespaceMarker
-    {
-    }
-}
-
-namespace UnityEngine.Purchasing
 {
     internal static class NamespaceMarker
     {

@@ -338,11 +338,17 @@ namespace UnityEngine
             c.destroyed = true;
         }
 
-        /// <summary>Destroys every object, also those kept across scenes, and resets time (for a new start).</summary>
-        public static void Reset()
+        internal static void DestroyAll()
         {
             foreach (GameObject go in objects.Where(g => g.transform.parent == null).ToArray())
                 DestroyNow(go);
+        }
+
+        /// <summary>Destroys every object, also those kept across scenes, and resets time (for a new start).</summary>
+        public static void Reset()
+        {
+            DestroyAll();
+            Application.isQuitting = false;
             objects.Clear();
             behaviours.Clear();
             routines.Clear();

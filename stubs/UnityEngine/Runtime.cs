@@ -189,9 +189,11 @@ namespace UnityEngine
             Debug.Log("OpenURL " + url);
         }
 
+        /// <summary>Ends the game as Unity's player does: every object is disabled and destroyed, then the prefs are saved.</summary>
         public static void Quit()
         {
             isQuitting = true;
+            Engine.DestroyAll();
             PlayerPrefs.Save();
         }
     }

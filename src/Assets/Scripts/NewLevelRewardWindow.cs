@@ -146,7 +146,7 @@ public class NewLevelRewardWindow : MonoBehaviour {
             mon += GameConstants.haveToGive.MoneyCount;
             bl += GameConstants.haveToGive.BloodCount;
         }
-        GameConstants.haveToGive = new Reward(bl, mon);
+        GameConstants.haveToGive = new Reward(bl, mon, false);
         return GameConstants.haveToGive;
     }
 

@@ -317,6 +317,9 @@ public static class Utils
             case "TraderCoefficient":
                 GameConstants.Shop.TraderСoefficient = multiplier;
                 break;
+            default:
+                GameConstants.WearbaleItems.Buy(item.ID);
+                break;
         }
 
         ToTheTop.SaveLoadData.SaveOrderCountData(item.ID, newOrderedCount);

@@ -18,7 +18,7 @@ public class CloudControl : MonoBehaviour {
 
         mainImage.SmoothChangeTransparency(this.transform, _target, 0.3f);
 
-        mainImage.transform.Pulsate(20f, mainImage.transform.localScale.x + 0.3f, 20f, 0, factor: 666, maxOffset: mainImage.transform.localScale.x + 0.15f);
+        mainImage.transform.Pulsate(20f, mainImage.transform.localScale.x + 0.3f, 20f, 0, pulseCount: 666, sizeDown: mainImage.transform.localScale.x + 0.15f);
         ChooseNormalOrMirrored();
     }
     private void ChooseNormalOrMirrored()

@@ -431,7 +431,7 @@ public class Player : MonoBehaviour {
 				);
 
 				if (GameConstants.Ads.experimentID == GameConstants.Ads.Experiment.expads1_floor250
-					|| GameConstants.Ads.experimentID == GameConstants.Ads.Experiment.Control
+					|| GameConstants.Ads.experimentID == GameConstants.Ads.Experiment.expads1_floor500
 					|| GameConstants.Ads.experimentID == GameConstants.Ads.Experiment.expads2_floor250
 					|| GameConstants.Ads.experimentID == GameConstants.Ads.Experiment.expads2_floor100
 					|| GameConstants.Ads.experimentID == GameConstants.Ads.Experiment.expads3_floor100

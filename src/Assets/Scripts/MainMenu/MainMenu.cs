@@ -4,7 +4,7 @@ using UnityEngine.UI;
 /// <summary>
 /// main game menu
 /// </summary>
-public class MainMenu : MonoBehaviour
+public partial class MainMenu : MonoBehaviour
 {
     //---text and graphics---//
     public Text Money;

@@ -1520,17 +1520,17 @@ public class Tutorial : MonoBehaviour
                 Telemetry.UploadAdsDataLoaded(Telemetry._appodealName, "Interstitial", "AfterTutorial");
                 Appodeal.show(Appodeal.INTERSTITIAL);
                 InterstitialCallback intCallback = new InterstitialCallback(
-                    didLoadAndShow: () =>
+                    onFinish: () =>
                     {
                         Telemetry.UploadAdsDataFinishedSuccessfully(Telemetry._appodealName, "Interstitial", "AfterTutorial");
                         LoadingWindow.LoadScene("MainMenu");
                     },
-                    didClose: () => { },
-                    willPresent: () =>
+                    onClosed: () => { },
+                    onBegin: () =>
                     {
                         Telemetry.UploadAdsDataStartedWatching(Telemetry._appodealName, "Interstitial", "AfterTutorial");
                     },
-                    willClose: () => { }
+                    onLoad: () => { }
                );
                 Appodeal.setInterstitialCallbacks(intCallback);
             }

@@ -91,7 +91,7 @@ public class Challenge : MonoBehaviour
             if (GameConstants.Challenges.ActiveChallenges[loop].Completed && GameConstants.Challenges.ActiveChallenges[loop].Active) {
                 //Pulsation
 
-                panels[loop].transform.Pulsate(0f, resultAngle, dropTime, loops: 1);
+                panels[loop].transform.Pulsate(0f, resultAngle, dropTime, pulseCount: 1);
                 this.StartDust(loop, dropTime / 1.1f);
                 canvases[loop].sortingOrder = 2;
             }
@@ -276,7 +276,7 @@ public class Challenge : MonoBehaviour
             if (GameConstants.Challenges.ActiveChallenges[k].Completed  && GameConstants.Challenges.ActiveChallenges[k].Active) {
                 checks[k].color = new Color(checks[k].color.r, checks[k].color.g, checks[k].color.b, 1);
                 checks[k].transform.localScale = checkboxMaxSize;
-                checks[k].transform.Pulsate(0f, checkboxMaxSize.x, checkboxPulsationTime, loops: 1);
+                checks[k].transform.Pulsate(0f, checkboxMaxSize.x, checkboxPulsationTime, pulseCount: 1);
             }
         }
         yield return new WaitForSeconds(checkboxPulsationTime);

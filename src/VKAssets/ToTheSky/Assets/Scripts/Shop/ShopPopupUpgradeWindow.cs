@@ -176,7 +176,7 @@ public class SliderItemDescription
 
 	public SliderItemDescription(
 		string key = null, 
-		bool allow = true, 
+		bool isOpened = true, 
 		int haveToDividedBy = -1, 
 		int pric = -1,
 		int requCount = -1,
@@ -185,16 +185,16 @@ public class SliderItemDescription
 		Sprite buyedSpriteL = null,
 		int overrindex = -1,
 		int justCountl = -1,
-		bool fullPrice = true,
+		bool islocked = true,
 		int overrcount = -1,
 		int oneItContaint = 1,
-		bool countMeRealLoc = false,
+		bool showTimerUpgrading = false,
 		Sprite nextActiveLock = null,
 		Sprite nextUnactiveLock = null,
-		bool buyedL = false)
+		bool overrideIfLocked = false)
 	{
 		itemTextKey = key;
-		allowed = allow;
+		allowed = isOpened;
 		haveToBeDividedBy = haveToDividedBy;
 		pricePerItem = pric;
 		requiredCount = requCount;
@@ -203,12 +203,12 @@ public class SliderItemDescription
 		overrideIndex = overrindex;
 		overrideCount = overrcount;
 		justCount = justCountl;
-		isItFullPrice = fullPrice;
+		isItFullPrice = islocked;
 		oneItemContaint = oneItContaint;
-		countMeReal = countMeRealLoc;
+		countMeReal = showTimerUpgrading;
 		lockActive = nextActiveLock;
 		lockInactive = nextUnactiveLock;
-		buyed = buyedL;
+		buyed = overrideIfLocked;
 		buyedSprite = buyedSpriteL;
 	}
 }
