@@ -12,7 +12,7 @@ namespace Example
 {
     public static class Driver
     {
-        public const string Help = "commands: frames N | hold left|right | release | swipe | key NAME | press COMPONENT.METHOD [ARG] | type TEXT | state | log [N] | quit";
+        public const string Help = "commands: frames N | hold left|right | release | swipe | key NAME | press COMPONENT.METHOD [ARG] | type TEXT | field N TEXT | state | log [N] | quit";
 
         /// <summary>Starts the game as the player would: scenes registered, "MainMenu" loaded, a second of frames run.</summary>
         public static void Boot()
@@ -121,11 +121,11 @@ namespace Example
             return "pressed " + component + "." + method;
         }
 
-        /// <summary>Types into the first active InputField.</summary>
-        public static string TypeText(string text)
+        /// <summary>Types into the first (or the <paramref name="index"/>-th, from 1) active InputField.</summary>
+        public static string TypeText(string text, int index = 1)
         {
             UnityEngine.UI.InputField field = Engine.LiveObjects().Where(g => g.activeInHierarchy)
-                .Select(g => g.GetComponent<UnityEngine.UI.InputField>()).FirstOrDefault(f => f != null);
+                .Select(g => g.GetComponent<UnityEngine.UI.InputField>()).Where(f => f != null).Skip(index - 1).FirstOrDefault();
             if (field == null)
                 return "no active InputField";
             field.text = text;
@@ -182,6 +182,8 @@ namespace Example
                         return Press(cm[0], cm[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null);
                     case "type":
                         return TypeText(line.Trim().Substring(4).Trim());
+                    case "field":
+                        return TypeText(string.Join(" ", w.Skip(2)), int.Parse(w[1]));
                     case "state":
                         return State();
                     case "log":

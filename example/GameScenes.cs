@@ -32,17 +32,17 @@ namespace Example
             SceneManager.RegisterScene("Game", () =>
             {
                 // first: GameUI hides the menu in its Awake, before the effect hosts below choose their instance
-                GameUI gameUI = BuildGameUI();
+                BuildGameUI();
                 Building(8, true);
                 GameRoot(false);
-                PlayArea("PlayerManager", typeof(PlayerManager));
-                PlayArea("BuildingController", typeof(ToTheTop.BuildingController));
-                PlayArea("Weather", typeof(WheaherManager));
-                PlayArea("Clouds", typeof(CloudManager));
+                Make("PlayerManager", null, typeof(PlayerManager));
+                Make("BuildingController", null, typeof(ToTheTop.BuildingController));
+                Make("Weather", null, typeof(WheaherManager));
+                Make("Clouds", null, typeof(CloudManager));
                 for (int i = 0; i < 2; i++)
                 {
                     // where the birds start: left of the screen
-                    GameObject birds = PlayArea("HorisontalEnemy" + i, null);
+                    GameObject birds = Make("HorisontalEnemy" + i, null);
                     birds.tag = "HorisontalEnemy";
                     birds.transform.position = new Vector3(-2f, 0f, 2f - 2f * i);
                 }
@@ -70,7 +70,7 @@ namespace Example
                 Tutorial tutorial = Make("Tutorial", null, typeof(Tutorial)).GetComponent<Tutorial>();
                 tutorial.ProgressBar = Make("ProgressBar", tutorial.transform, typeof(SpriteRenderer));
                 tutorial.text = Make("Text", tutorial.transform, typeof(Text)).GetComponent<Text>();
-                tutorial.RedLine = PlayArea("RedLine", typeof(RedLine));
+                tutorial.RedLine = Make("RedLine", null, typeof(RedLine));
                 tutorial.RedLine.transform.position = new Vector3(0f, 0f, 1f);
                 Collide(tutorial.RedLine, WallWideSize);
                 tutorial.RedLine.SetActive(false);
@@ -78,8 +78,8 @@ namespace Example
 
                 Building(7, false);
                 GameRoot(true);
-                PlayArea("PlayerManager", typeof(PlayerManager));
-                PlayArea("Weather", typeof(WheaherManager));
+                Make("PlayerManager", null, typeof(PlayerManager));
+                Make("Weather", null, typeof(WheaherManager));
                 EffectHosts();
 
                 TutorialRightPanelControl right = PlayWindow("RightPanel", null, true, typeof(TutorialRightPanelControl)).GetComponent<TutorialRightPanelControl>();
@@ -166,7 +166,7 @@ namespace Example
         }
 
         /// <summary>The HUD: floor, score, money, katana/helmet/energy counters, the "Pause" button and its window.</summary>
-        static GameUI BuildGameUI()
+        static void BuildGameUI()
         {
             GameUI gameUI = PlayWindow("GameUI", null, true, typeof(GameUI)).GetComponent<GameUI>();
             gameUI.tag = "GameUI";
@@ -175,7 +175,6 @@ namespace Example
             Make("Image", gameUI.transform, typeof(Image));
             Make("MoneyFinishEffect", gameUI.transform, typeof(Image)).tag = "MoneyFinishEffect";
             gameUI.PauseWindow = PauseWindow(gameUI.transform);
-            return gameUI;
         }
 
         static GameObject PauseWindow(Transform parent)
@@ -355,12 +354,6 @@ namespace Example
             box.size = size;
             box.isTrigger = trigger;
             return box;
-        }
-
-        /// <summary>An object of the play area (at the origin).</summary>
-        static GameObject PlayArea(string name, System.Type component)
-        {
-            return component == null ? Make(name, null) : Make(name, null, component);
         }
 
         /// <summary>A window of the UI: an object with a Canvas (so that the state lists it while it shows).</summary>

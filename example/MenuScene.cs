@@ -40,8 +40,10 @@ namespace Example
             top.bloodTextField = Make("Blood", top.transform, typeof(Text)).GetComponent<Text>();
             top.bloodTextField.gameObject.tag = "topPanelBlood";
 
-            Thrower thrower = Make("Effects", t, typeof(Thrower), typeof(TextThrower), typeof(Pulsation), typeof(SmoothMoveEffects),
+            Thrower thrower = Make("Effects", t, typeof(Canvas), typeof(Thrower), typeof(TextThrower), typeof(Pulsation), typeof(SmoothMoveEffects),
                 typeof(SmoothTransparencyChangeEffects), typeof(TextScroller)).GetComponent<Thrower>();
+            // the flying texts read the render mode of this canvas; it is an overlay, not a window
+            thrower.GetComponent<Canvas>().enabled = false;
             // the counters the tags topPanelMoney/topPanelBlood name: coins and blood fly to them
             thrower._targetCoin = top.moneyTextField.transform;
             thrower._targetBlood = top.bloodTextField.transform;

@@ -74,6 +74,8 @@ namespace Example
                 Make("Cheat", reward.transform, typeof(ChallengeCheatsItem));
                 challenge.tasksBar[i] = Child<Slider>(task.transform, "Bar");
                 challenge.tasksProgress[i] = Child<Text>(task.transform, "Progress");
+                // Challenge shows the task panels when the window first opens (and its cheat buttons wake then)
+                task.SetActive(false);
             }
             if (menu.GetComponentInChildren<ActionOnContact>(true) == null)
             {

@@ -80,7 +80,7 @@ namespace GameServer
                     string body = new StreamReader(context.Request.InputStream).ReadToEnd();
                     string encoded = body.Split('&').Select(p => p.Split(new[] { '=' }, 2)).Where(p => p[0] == "encoded").Select(p => WebUtility.UrlDecode(p[1])).FirstOrDefault();
                     string json = SPlayerPrefs.decrypt(encoded);
-                    lock (runs)
+                    lock (Commands)
                         answer = Handle(command, json);
                 }
                 catch (Exception e)

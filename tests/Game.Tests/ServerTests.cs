@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using Example;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Game.Tests
+{
+    /// <summary>Telemetry and the leaderboard against the game's server stand-in, started on a free local port.</summary>
+    public class ServerTests : World
+    {
+        readonly GameServer.Server server = new GameServer.Server();
+
+        public ServerTests()
+        {
+            Environment.SetEnvironmentVariable("GAME_SERVER_ADDR", server.Start(0));
+        }
+
+        public override void Dispose()
+        {
+            server.Stop();
+            Environment.SetEnvironmentVariable("GAME_SERVER_ADDR", null);
+            base.Dispose();
+        }
+
+        static void Until(Func<bool> done)
+        {
+            DateTime deadline = DateTime.Now.AddSeconds(15);
+            while (!done() && DateTime.Now < deadline)
+            {
+                Driver.Frames(5);
+                System.Threading.Thread.Sleep(5);
+            }
+            Assert.True(done());
+        }
+
+        string[] Sent(string command)
+        {
+            lock (server.Commands)
+                return server.Commands.Where(c => c.Key == command).Select(c => c.Value).ToArray();
+        }
+
+        /// <summary>What another player's game sends: its nickname and a finished run.</summary>
+        void OtherPlayer(string uuid, string name, string hero, int floor)
+        {
+            Post("setnickname", "{\"UUID\":\"" + uuid + "\",\"NickName\":\"" + name + "\"}");
+            Post("game-over", "{\"UUID\":\"" + uuid + "\",\"DateTime\":\"" + GameStatistics.GetDateTime() + "\",\"TimeZone\":" + GameStatistics.GetTimeZone()
+                + ",\"PlayerID\":\"" + hero + "\",\"gameAchievements\":[{\"ID\":\"Floor\",\"Count\":\"" + floor + "\"},{\"ID\":\"Score\",\"Count\":\"" + floor * 10
+                + "\"},{\"ID\":\"Sword\",\"Count\":\"Katana\"},{\"ID\":\"Helmet\",\"Count\":\"\"}]}");
+        }
+
+        void Post(string command, string json)
+        {
+            using (HttpClient client = new HttpClient())
+                client.PostAsync(server.Address + command, new FormUrlEncodedContent(new Dictionary<string, string> { ["encoded"] = SPlayerPrefs.encrypt(json) })).Wait();
+        }
+
+        static void BootWithName(string name)
+        {
+            SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
+            SPlayerPrefs.SetString("Settings.Name", name);
+            SPlayerPrefs.Save();
+            Driver.Boot();
+        }
+
+        [Fact]
+        public void J20_TheAppStartComesFirstThenTheNicknameScenesAndGameStatsReachTheServer()
+        {
+            Driver.Boot();
+            Driver.Run("press GameRules.AcceptRules");
+            Driver.Run("type Ann");
+            Driver.Run("press NickName.OnOkClick");
+            GameConstants.MaxFloor = 14;
+            Telemetry.SendGameStats(GameStatistics.GameStatsJson());
+            Telemetry.UploadTutorialData(3, 4, 60, 1);
+            Until(() => Sent("setnickname").Length > 0 && Sent("game-over").Length > 0 && Sent("tutorial").Length > 0 && Sent("openscene").Any(c => c.Contains("\"Name\":\"MainMenu\"")));
+
+            Assert.Equal("start-application", server.Commands[0].Key);
+            Assert.Contains("\"NickName\":\"Ann\"", Sent("setnickname")[0]);
+            Assert.Contains("{\"ID\":\"Floor\",\"Count\":\"13\"}", Sent("game-over")[0]);
+            Assert.Contains("\"BreakStep\":4", Sent("tutorial")[0]);
+        }
+
+        [Fact]
+        public void J15_TheLeaderboardShowsTheRunsSentWithThePlayersOwnPlaceAndAsksAgainForAnotherHero()
+        {
+            OtherPlayer("other-1", "Zed", "Climber", 50);
+            OtherPlayer("other-2", "Ivy", "Climber", 8);
+            OtherPlayer("other-3", "Nin", "Ninja", 30);
+            BootWithName("Bob");
+            GameConstants.MaxFloor = 21;
+            Telemetry.SendGameStats(GameStatistics.GameStatsJson());
+            Until(() => Sent("game-over").Length == 4);
+
+            Driver.Run("press MainMenu.ShowLeaderboard");
+            Leaderboard board = UnityEngine.Object.FindObjectOfType<Leaderboard>();
+            Func<LeaderBoardItem[]> rows = () => board.contentPanel.GetComponentsInChildren<LeaderBoardItem>();
+            Until(() => rows().Length == 3);
+            Assert.Equal(new[] { "Zed", "Bob", "Ivy" }, rows().Select(r => r.Name.text));
+            Assert.Equal(new[] { "50", "20", "8" }, rows().Select(r => r.Floor.text));
+            Assert.Equal(new[] { false, true, false }, rows().Select(r => r.Background.enabled));
+
+            Driver.Run("press Leaderboard.NinjaClick");
+            Until(() => rows().Length == 1 && rows()[0].Name.text == "Nin");
+            Assert.Equal(2, Sent("top").Length);
+            Assert.Contains("\"PlayerID\":2", Sent("top")[1]);
+        }
+
+        [Fact]
+        public void WithTheServerStoppedTheLeaderboardShowsTheErrorAndTheGameGoesOn()
+        {
+            server.Stop();
+            BootWithName("Bob");
+            Driver.Run("press MainMenu.ShowLeaderboard");
+            Until(() => Scenes.OpenWindows().Contains("PopupOk"));
+            Driver.Run("press Leaderboard.CloseWindow");
+            Driver.Frames(50);
+            Assert.Empty(Engine.Errors);
+            Assert.Equal("MainMenu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        }
+    }
+}
