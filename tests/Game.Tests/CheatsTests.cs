@@ -1,0 +1,107 @@
+using System.Linq;
+using Example;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class CheatsTests : World
+    {
+        static void BootWithSave()
+        {
+            SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
+            SPlayerPrefs.SetString("Settings.Name", "Bob");
+            SPlayerPrefs.SetInt("Tutorial.isComplete", 1);
+            SPlayerPrefs.SetInt("GameConstants.HowToPlayBeenShowed", 1);
+            SPlayerPrefs.Save();
+            Driver.Boot();
+            Random.InitState(3);
+        }
+
+        static void TapVersion(int times)
+        {
+            for (int i = 0; i < times; i++)
+                Driver.Run("press ShowCheats.OnVersionClicked");
+        }
+
+        /// <summary>Opens the panel and types into its rows: money, blood, katana, helmet, start floor.</summary>
+        static void OpenCheatsAndType(params string[] values)
+        {
+            TapVersion(10);
+            Driver.Frames(2);
+            string[] rows = Object.FindObjectOfType<Cheats>().content.GetComponentsInChildren<CheatItem>().Select(r => r.description.text).ToArray();
+            Assert.Equal(new[] { "Money", "Blood", "Katana", "Helmet", "Start Floor (-8)" }, rows.Take(5));
+            for (int i = 0; i < values.Length; i++)
+                Driver.Run("field " + (i + 1) + " " + values[i]);
+        }
+
+        public override void Dispose()
+        {
+            GameConstants.Cheats.GodMode = false;
+            base.Dispose();
+        }
+
+        [Fact]
+        public void J18_TenTapsOpenTheCheatsItsValuesAreInTheGameItStartsAndGodModeKeepsTheHeroAlive()
+        {
+            BootWithSave();
+            TapVersion(9);
+            Assert.DoesNotContain("CheatsPanel", Scenes.OpenWindows());
+            OpenCheatsAndType("5000", "40", "3", "2", "30");
+            Assert.Contains("CheatsPanel", Scenes.OpenWindows());
+            Driver.Run("press Toggle.set_isOn True");
+
+            Driver.Run("press Cheats.StartGame");
+            Driver.Frames(60);
+            Assert.Equal("Game", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal(5000, GameConstants.Money);
+            Assert.Equal(40, GameConstants.AlienBlood);
+            Assert.Equal(3, GameConstants.Katana);
+            Assert.Equal(2, GameConstants.Helmet);
+            Assert.Equal(30, GameConstants.MaxFloor);
+
+            GameConstants.Katana = GameConstants.Helmet = 0;
+            JsonClasses.EnemyParam cat = ToTheTop.BuildingController.Instance.windowedEnemys.enemysList.First(e => e.ID == "Cat");
+            GameObject enemy = Object.Instantiate(Resources.Load<GameObject>(cat.PrefabPath), GameObject.Find("GameRoot/EnemyManager/FallingEnemy").transform);
+            enemy.GetComponent<Enemy>().Initialize(cat);
+            enemy.transform.position = Player.Instance.transform.position;
+            Driver.Frames(20);
+            Assert.False(GameConstants.isGameOver);
+            Assert.Empty(Engine.Errors);
+        }
+
+        [Fact]
+        public void AChallengesCheatButtonCompletesIt()
+        {
+            BootWithSave();
+            OpenCheatsAndType();
+            Driver.Run("press MainMenu.ShowChallenge");
+            Driver.Frames(20);
+            Assert.False(GameConstants.Challenges.ActiveChallenges[0].Completed);
+
+            Driver.Run("press ChallengeCheatsItem.CheatButtonPressed");
+            Assert.True(GameConstants.Challenges.ActiveChallenges[0].Completed);
+        }
+
+        [Fact]
+        public void CloudsComeAsCloudPeriodicitySaysAndTheWeatherChangesByItsChances()
+        {
+            BootWithSave();
+            OpenCheatsAndType("0", "0", "0", "0", "30");
+            Driver.Run("press Toggle.set_isOn True");
+            Driver.Run("press Cheats.StartGame");
+            Driver.Frames(50);
+            Assert.True(Object.FindObjectOfType<CloudManager>().transform.childCount > 0);
+
+            int sunny = 0;
+            for (int i = 0; i < 200; i++)
+            {
+                WheaherManager.Instance.SetNewWeather();
+                Driver.Frames(1);
+                sunny += GameConstants.Weather.isShadowEnabled ? 1 : 0;
+            }
+            Assert.InRange(sunny, 90, 150);
+            Assert.Empty(Engine.Errors);
+        }
+    }
+}
