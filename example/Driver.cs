@@ -12,7 +12,7 @@ namespace Example
 {
     public static class Driver
     {
-        public const string Help = "commands: frames N | hold left|right | release | swipe | key NAME | press COMPONENT.METHOD [ARG] | type TEXT | field N TEXT | state | log [N] | quit";
+        public const string Help = "commands: frames N | hold left|right | release | swipe | key NAME | press COMPONENT.METHOD [ARG] | click PATH | type TEXT | field N TEXT | state | log [N] | quit";
 
         /// <summary>Starts the game as the player would: scenes registered, "MainMenu" loaded, a second of frames run.</summary>
         public static void Boot()
@@ -121,6 +121,24 @@ namespace Example
             return "pressed " + component + "." + method;
         }
 
+        /// <summary>Clicks the shown, interactable button whose object path ends with <paramref name="path"/>
+        /// (e.g. "Sword/BuyButton", "ConfirmationWindow/Yes", "PopupOk/Ok"): what a tap on it does.</summary>
+        public static string Click(string path)
+        {
+            UnityEngine.UI.Button button = Engine.LiveObjects().Where(g => g.activeInHierarchy && ExtensionCloseable.AmIActive(g) && PathOf(g.transform).EndsWith("/" + path))
+                .Select(g => g.GetComponent<UnityEngine.UI.Button>()).FirstOrDefault(b => b != null && b.interactable);
+            if (button == null)
+                return "no shown button " + path;
+            button.onClick.Invoke();
+            Frames(2);
+            return "clicked " + path;
+        }
+
+        static string PathOf(Transform t)
+        {
+            return t.parent == null ? "/" + t.name : PathOf(t.parent) + "/" + t.name;
+        }
+
         /// <summary>Types into the first (or the <paramref name="index"/>-th, from 1) active InputField.</summary>
         public static string TypeText(string text, int index = 1)
         {
@@ -180,6 +198,8 @@ namespace Example
                     case "press":
                         string[] cm = w[1].Split('.');
                         return Press(cm[0], cm[1], w.Length > 2 ? string.Join(" ", w.Skip(2)) : null);
+                    case "click":
+                        return Click(string.Join(" ", w.Skip(1)));
                     case "type":
                         return TypeText(line.Trim().Substring(4).Trim());
                     case "field":

@@ -79,6 +79,7 @@ namespace Example
             PopupOkWindow popup = Make("PopupOkWindow", t, typeof(OpenableWindow), typeof(PopupOkWindow)).GetComponent<PopupOkWindow>();
             popup.itsOpenable = popup.GetComponent<OpenableWindow>();
             popup.itsPanel = Window("PopupOk", popup.transform, false);
+            popup.okButton = Make("Ok", popup.itsPanel.transform, typeof(Button)).GetComponent<Button>();
 
             BuildShop(menu.shopAppearable.gameObject);
             BuildLeaderboard(menu.leaderboardAppearable.gameObject);

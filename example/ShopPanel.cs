@@ -1,7 +1,7 @@
 // The shop panel of the menu: the ShopController with its TabsControl and six tabs (Items, Skills,
 // Swords, Helmets, InApp, Gifts), a shop element per shop item of each tab, the upgrade popup with
-// its HandleSlider and the two confirmation windows. ShopHands are the player's fingers on the
-// shop's buttons (the scene's buttons have no public handler to press).
+// its HandleSlider and the two confirmation windows. ShopHands drags the upgrade slider; the shop's
+// buttons (wired in code, with no public handler to press) are tapped with the start's "click".
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -101,29 +101,13 @@ namespace Example
         }
     }
 
-    /// <summary>The player's fingers on the shop: clicks a shown button, drags the upgrade slider.</summary>
+    /// <summary>The player's finger on the shop's upgrade slider.</summary>
     public class ShopHands : MonoBehaviour
     {
-        /// <summary>Clicks the shown, interactable button whose object path ends with <paramref name="path"/>
-        /// (e.g. "Sword/BuyButton", "Machete/WearButton", "ConfirmationWindow/Yes", "UpgradePopupWindow/Buy").</summary>
-        public void Click(string path)
-        {
-            Button button = Engine.LiveObjects().Where(g => g.activeInHierarchy && ExtensionCloseable.AmIActive(g) && PathOf(g.transform).EndsWith("/" + path))
-                .Select(g => g.GetComponent<Button>()).FirstOrDefault(b => b != null && b.interactable);
-            Debug.Log(button == null ? "click: no shown button " + path : "click: " + path);
-            if (button != null)
-                button.onClick.Invoke();
-        }
-
         /// <summary>Drags the handle of the upgrade popup's slider to the item at <paramref name="index"/>.</summary>
         public void Slide(int index)
         {
             ShopPopupUpgradeWindow.Instance.itsSlider.value = index;
-        }
-
-        static string PathOf(Transform t)
-        {
-            return t.parent == null ? "/" + t.name : PathOf(t.parent) + "/" + t.name;
         }
     }
 }

@@ -105,7 +105,7 @@ namespace Game.Tests
             BootWithSave(("Money", 300));
             Driver.Press("MainMenu", "ShowShop");
             Driver.Press("TabsControl", "OpenTab", "0");
-            Driver.Press("ShopHands", "Click", "Sword/BuyButton");
+            Driver.Click("Sword/BuyButton");
             Assert.True(GameConstants.Challenges.ActiveChallenges.Single(c => c.ID == 18).Completed);
 
             Driver.Press("MainMenu", "ShowChallenge");

@@ -25,7 +25,7 @@ namespace Game.Tests
 
         static void Click(string path)
         {
-            Driver.Press("ShopHands", "Click", path);
+            Driver.Click(path);
         }
 
         static void Slide(int index)
