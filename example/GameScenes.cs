@@ -75,6 +75,7 @@ namespace Example
                 Collide(tutorial.RedLine, WallWideSize);
                 tutorial.RedLine.SetActive(false);
                 tutorial.PauseWindow = PauseWindow(tutorial.transform);
+                Make("Hand", tutorial.transform, typeof(TutorialHand));
 
                 Building(7, false);
                 GameRoot(true);
@@ -175,6 +176,14 @@ namespace Example
             Make("Image", gameUI.transform, typeof(Image));
             Make("MoneyFinishEffect", gameUI.transform, typeof(Image)).tag = "MoneyFinishEffect";
             gameUI.PauseWindow = PauseWindow(gameUI.transform);
+            // the timers of the bonus modes: an icon with its slider each
+            BonusEffectDisplaying bonuses = Make("Bonuses", gameUI.transform, typeof(BonusEffectDisplaying)).GetComponent<BonusEffectDisplaying>();
+            GameObject Icon(string name) => Make("Slider", Make(name, bonuses.transform).transform, typeof(Slider)).transform.parent.gameObject;
+            bonuses.WarmIconGO = Icon("Warm");
+            bonuses.EnergyIconGO = Icon("Energy");
+            bonuses.MeatGrinderIconGO = Icon("MeatGrinder");
+            bonuses.MoneyFlowIconGO = Icon("MoneyFlow");
+            bonuses.ShieldIconGO = Icon("Shield");
         }
 
         static GameObject PauseWindow(Transform parent)
@@ -300,6 +309,14 @@ namespace Example
             player.guard = Make("Guard", hero.transform, typeof(SpriteRenderer));
             player.guardSr = player.guard.GetComponent<SpriteRenderer>();
             Collide(player.guard, new Vector3(0.8f, 1f, 1f));
+            if (id == "Climber")
+            {
+                // the worn sword's and helmet's skill effects (each removes itself when its skill is not worn)
+                foreach (System.Type effect in new[] { typeof(UrbanKendoEffect), typeof(WhiteShineOnSword), typeof(YorickLightEffect), typeof(GoldShineOnSword),
+                    typeof(HelmetLight), typeof(LightSwordEffect), typeof(WhiteLiteOnSawEffect), typeof(HorseshoeController), typeof(CatsEffects), typeof(LawyersEffects),
+                    typeof(HellSwordEffect), typeof(FireFromBackEffect), typeof(StarsAroundHelmet), typeof(StarsFromSwordEffect), typeof(Throw3D), typeof(ThrowLight) })
+                    Make(effect.Name, hero.transform, effect);
+            }
             return hero;
         }
 
