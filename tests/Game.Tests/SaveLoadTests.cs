@@ -1,0 +1,59 @@
+using System.IO;
+using Example;
+using UnityEngine;
+using Xunit;
+
+namespace Game.Tests
+{
+    public class SaveLoadTests : World
+    {
+        [Fact]
+        public void J19_WhatARunLeftIsSavedEncryptedAndComesBackFromTheFile()
+        {
+            Driver.Boot();
+            GameConstants.Money = 4321;
+            GameConstants.AlienBlood = 12;
+            GameConstants.Katana = 3;
+            GameConstants.KatanaSlot = 4;
+            GameConstants.HelmetSlot = 5;
+            GameConstants.isEnergyEnabled = true;
+            GameConstants.DayGiftMoney = 3000;
+            GameConstants.Settings.Name = "Zoe";
+            GameConstants.Settings.isSfxOn = false;
+            GameConstants.Tutorial.isStep3Complete = true;
+            GameConstants.Statistics.GamesCntr = 7;
+            GameConstants.BestFloor = 33;
+            ToTheTop.SaveLoadData.SaveData();
+
+            string file = File.ReadAllText(PlayerPrefs.FilePath);
+            Assert.DoesNotContain("4321", file);
+            Assert.DoesNotContain("Zoe", file);
+
+            GameConstants.ResetGameData();
+            PlayerPrefs.Reload();
+            ToTheTop.SaveLoadData.LoadData();
+            Assert.Equal(4321, GameConstants.Money);
+            Assert.Equal(12, GameConstants.AlienBlood);
+            Assert.Equal(3, GameConstants.Katana);
+            Assert.Equal(4, GameConstants.KatanaSlot);
+            Assert.Equal(5, GameConstants.HelmetSlot);
+            Assert.True(GameConstants.isEnergyEnabled);
+            Assert.Equal(3000, GameConstants.DayGiftMoney);
+            Assert.Equal("Zoe", GameConstants.Settings.Name);
+            Assert.False(GameConstants.Settings.isSfxOn);
+            Assert.True(GameConstants.Tutorial.isStep3Complete);
+            Assert.Equal(7, GameConstants.Statistics.GamesCntr);
+            Assert.Equal(33, GameConstants.BestFloor);
+        }
+
+        [Fact]
+        public void TheScoreCountsWithTheAchievementScoreMultiplier()
+        {
+            Driver.Boot();
+            GameConstants.AchievementSkills.Score_Mult = 1.5f;
+            Utils.AddScore(3);
+            Utils.AddScore(3);
+            Assert.Equal(9, GameConstants.LastScore);
+        }
+    }
+}
