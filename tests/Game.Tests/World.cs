@@ -18,6 +18,8 @@ namespace Game.Tests
             Directory.CreateDirectory(Folder);
             Directory.SetCurrentDirectory(Folder);
             Environment.SetEnvironmentVariable("GAME_DATA_DIR", Folder);
+            // the game's server is this machine's: a closed port unless a test starts the server stand-in
+            Environment.SetEnvironmentVariable("GAME_SERVER_ADDR", "http://127.0.0.1:9/api/");
             PlayerPrefs.Reload();
         }
 
