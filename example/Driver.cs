@@ -164,6 +164,9 @@ namespace Example
                 s.AppendLine("menu shows: money " + TopPanelFillItself.Instance.moneyTextField.text + ", blood " + TopPanelFillItself.Instance.bloodTextField.text
                     + ", katana " + TopPanelFillItself.Instance.katanaTextField.text + ", helmet " + TopPanelFillItself.Instance.helmetTextField.text
                     + ", energy " + TopPanelFillItself.Instance.energyTextField.text + ", best floor " + (MainMenu.Instance.bestFloor.activeSelf ? MainMenu.Instance.bestFloorCountLabel.text : "-"));
+            Leaderboard board = UnityEngine.Object.FindObjectOfType<Leaderboard>();
+            if (board != null && MainMenu.Instance != null && MainMenu.Instance.leaderboardAppearable.Opened)
+                s.AppendLine("leaderboard: " + string.Join(", ", board.contentPanel.GetComponentsInChildren<LeaderBoardItem>().Select(r => r.Number.text + ". " + r.Name.text + " " + r.Floor.text)));
             s.Append("open: " + string.Join(", ", Scenes.OpenWindows()));
             return s.ToString();
         }

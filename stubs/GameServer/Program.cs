@@ -8,6 +8,7 @@ namespace GameServer
         public static void Main(string[] args)
         {
             Server server = new Server();
+            server.Received = (command, json) => Console.WriteLine(command + " " + json);
             string address = server.Start(args.Length > 0 ? int.Parse(args[0]) : 5080);
             Console.WriteLine("game server stand-in listening on " + address + " (set GAME_SERVER_ADDR=" + address + ")");
             System.Threading.Thread.Sleep(System.Threading.Timeout.Infinite);

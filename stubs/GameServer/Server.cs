@@ -36,6 +36,9 @@ namespace GameServer
         /// <summary>Every command received, in order, with its decrypted body.</summary>
         public readonly List<KeyValuePair<string, string>> Commands = new List<KeyValuePair<string, string>>();
 
+        /// <summary>Told of each command as it comes (the command and its decrypted body).</summary>
+        public Action<string, string> Received;
+
         public string Address { get; private set; }
 
         /// <summary>Starts listening on 127.0.0.1:<paramref name="port"/> (0 picks a free port); returns the game's SERVER_ADDR.</summary>
@@ -97,6 +100,7 @@ namespace GameServer
         string Handle(string command, string json)
         {
             Commands.Add(new KeyValuePair<string, string>(command, json));
+            Received?.Invoke(command, json);
             JObject o = JObject.Parse(json);
             string uuid = (string)o["UUID"];
             if (o["TimeZone"] != null)
