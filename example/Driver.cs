@@ -51,7 +51,6 @@ namespace Example
         /// <summary>Quits as the player does: the objects are destroyed (OnDisable saves) and the prefs are written.</summary>
         public static void Quit()
         {
-            Engine.Reset();
             Application.Quit();
         }
 

@@ -7,14 +7,9 @@ namespace Game.Tests
 {
     public class CheatsTests : World
     {
-        static void BootWithSave()
+        static void BootAfterTheTutorial()
         {
-            SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
-            SPlayerPrefs.SetString("Settings.Name", "Bob");
-            SPlayerPrefs.SetInt("Tutorial.isComplete", 1);
-            SPlayerPrefs.SetInt("GameConstants.HowToPlayBeenShowed", 1);
-            SPlayerPrefs.Save();
-            Driver.Boot();
+            BootWithSave(("Tutorial.isComplete", 1), ("GameConstants.HowToPlayBeenShowed", 1));
             Random.InitState(3);
         }
 
@@ -44,7 +39,7 @@ namespace Game.Tests
         [Fact]
         public void J18_TenTapsOpenTheCheatsItsValuesAreInTheGameItStartsAndGodModeKeepsTheHeroAlive()
         {
-            BootWithSave();
+            BootAfterTheTutorial();
             TapVersion(9);
             Assert.DoesNotContain("CheatsPanel", Scenes.OpenWindows());
             OpenCheatsAndType("5000", "40", "3", "2", "30");
@@ -73,7 +68,7 @@ namespace Game.Tests
         [Fact]
         public void AChallengesCheatButtonCompletesIt()
         {
-            BootWithSave();
+            BootAfterTheTutorial();
             OpenCheatsAndType();
             Driver.Run("press MainMenu.ShowChallenge");
             Driver.Frames(20);
@@ -86,7 +81,7 @@ namespace Game.Tests
         [Fact]
         public void CloudsComeAsCloudPeriodicitySaysAndTheWeatherChangesByItsChances()
         {
-            BootWithSave();
+            BootAfterTheTutorial();
             OpenCheatsAndType("0", "0", "0", "0", "30");
             Driver.Run("press Toggle.set_isOn True");
             Driver.Run("press Cheats.StartGame");

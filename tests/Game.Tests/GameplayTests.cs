@@ -12,14 +12,7 @@ namespace Game.Tests
         /// <summary>A save as an earlier start left it (rules accepted, a name, no experiment), then a start.</summary>
         static void BootWithSave(bool tutorialComplete, params (string key, int value)[] values)
         {
-            SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
-            SPlayerPrefs.SetString("Settings.Name", "Bob");
-            SPlayerPrefs.SetInt("GameConstants.experiment2ID", (int)GameConstants.Experiment2.none);
-            SPlayerPrefs.SetInt("Tutorial.isComplete", tutorialComplete ? 1 : 0);
-            foreach (var (key, value) in values)
-                SPlayerPrefs.SetInt(key, value);
-            SPlayerPrefs.Save();
-            Driver.Boot();
+            World.BootWithSave(values.Append(("GameConstants.experiment2ID", (int)GameConstants.Experiment2.none)).Append(("Tutorial.isComplete", tutorialComplete ? 1 : 0)).ToArray());
             Random.InitState(1);
             Appodeal.Calls.Clear();
         }
@@ -50,11 +43,6 @@ namespace Game.Tests
         static string Scene()
         {
             return SceneManager.GetActiveScene().name;
-        }
-
-        static string[] Open()
-        {
-            return Scenes.OpenWindows().ToArray();
         }
 
         /// <summary>An enemy of the data thrown at the hero from just above, in the hero's column.</summary>

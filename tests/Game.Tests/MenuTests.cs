@@ -7,22 +7,6 @@ namespace Game.Tests
 {
     public class MenuTests : World
     {
-        /// <summary>A save as an earlier start left it (the rules accepted, a name, the given values), then a start.</summary>
-        static void BootWithSave(params (string key, int value)[] values)
-        {
-            SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
-            SPlayerPrefs.SetString("Settings.Name", "Bob");
-            foreach (var (key, value) in values)
-                SPlayerPrefs.SetInt(key, value);
-            SPlayerPrefs.Save();
-            Driver.Boot();
-        }
-
-        static string[] Open()
-        {
-            return Scenes.OpenWindows().ToArray();
-        }
-
         [Fact]
         public void J1_FirstStartShowsTheRulesThenTheNicknameAndASecondStartGoesStraightToTheMenu()
         {

@@ -12,17 +12,6 @@ namespace Game.Tests
 {
     public class RewardsTests : World
     {
-        /// <summary>A save as an earlier start left it (the rules accepted, a name, the given values), then a start.</summary>
-        static void BootWithSave(params (string key, int value)[] values)
-        {
-            SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
-            SPlayerPrefs.SetString("Settings.Name", "Bob");
-            foreach (var (key, value) in values)
-                SPlayerPrefs.SetInt(key, value);
-            SPlayerPrefs.Save();
-            Driver.Boot();
-        }
-
         /// <summary>A challenges file as an earlier start left it: these challenges active, the first <paramref name="done"/> of them finished.</summary>
         static void SaveChallenges(int done, params int[] active)
         {

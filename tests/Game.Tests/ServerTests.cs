@@ -58,14 +58,6 @@ namespace Game.Tests
                 client.PostAsync(server.Address + command, new FormUrlEncodedContent(new Dictionary<string, string> { ["encoded"] = SPlayerPrefs.encrypt(json) })).Wait();
         }
 
-        static void BootWithName(string name)
-        {
-            SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
-            SPlayerPrefs.SetString("Settings.Name", name);
-            SPlayerPrefs.Save();
-            Driver.Boot();
-        }
-
         [Fact]
         public void J20_TheAppStartComesFirstThenTheNicknameScenesAndGameStatsReachTheServer()
         {
@@ -90,7 +82,7 @@ namespace Game.Tests
             OtherPlayer("other-1", "Zed", "Climber", 50);
             OtherPlayer("other-2", "Ivy", "Climber", 8);
             OtherPlayer("other-3", "Nin", "Ninja", 30);
-            BootWithName("Bob");
+            BootWithSave();
             GameConstants.MaxFloor = 21;
             Telemetry.SendGameStats(GameStatistics.GameStatsJson());
             Until(() => Sent("game-over").Length == 4);
@@ -113,7 +105,7 @@ namespace Game.Tests
         public void WithTheServerStoppedTheLeaderboardShowsTheErrorAndTheGameGoesOn()
         {
             server.Stop();
-            BootWithName("Bob");
+            BootWithSave();
             Driver.Run("press MainMenu.ShowLeaderboard");
             Until(() => Scenes.OpenWindows().Contains("PopupOk"));
             Driver.Run("press Leaderboard.CloseWindow");

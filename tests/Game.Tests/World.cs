@@ -2,6 +2,7 @@
 // the start's own Driver; the game's state is static, so tests run one at a time.
 using System;
 using System.IO;
+using Example;
 using UnityEngine;
 using Xunit;
 
@@ -21,6 +22,23 @@ namespace Game.Tests
             // the game's server is this machine's: a closed port unless a test starts the server stand-in
             Environment.SetEnvironmentVariable("GAME_SERVER_ADDR", "http://127.0.0.1:9/api/");
             PlayerPrefs.Reload();
+        }
+
+        /// <summary>A save as an earlier start left it (the rules accepted, the name Bob, the given values), then a start.</summary>
+        protected static void BootWithSave(params (string key, int value)[] values)
+        {
+            SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
+            SPlayerPrefs.SetString("Settings.Name", "Bob");
+            foreach (var (key, value) in values)
+                SPlayerPrefs.SetInt(key, value);
+            SPlayerPrefs.Save();
+            Driver.Boot();
+        }
+
+        /// <summary>The windows open now.</summary>
+        protected static string[] Open()
+        {
+            return System.Linq.Enumerable.ToArray(Scenes.OpenWindows());
         }
 
         public virtual void Dispose()
