@@ -31,6 +31,20 @@ namespace Game.Tests
             return GameConstants.Challenges.ActiveChallenges.Select(c => c.ID).OrderBy(id => id).ToArray();
         }
 
+        static int[] SavedActiveIds()
+        {
+            try
+            {
+                string json = SPlayerPrefs.decrypt(File.ReadAllText(ChallengeUtils.GetChallengePath()));
+                return JsonUtility.FromJson<JsonClasses.Challenges>(json).challengeList.Where(c => c.Active).Select(c => c.ID).OrderBy(id => id).ToArray();
+            }
+            catch (System.Exception)
+            {
+                // not written yet, or half written
+                return new int[0];
+            }
+        }
+
         static bool IsOpen(string window)
         {
             return Scenes.OpenWindows().Contains(window);
@@ -106,6 +120,13 @@ namespace Game.Tests
 
             Assert.Empty(Engine.Errors);
 
+            // the challenges file is written off the main thread: the restart comes once it is
+            System.DateTime deadline = System.DateTime.Now.AddSeconds(10);
+            while (!SavedActiveIds().SequenceEqual(active) && System.DateTime.Now < deadline)
+            {
+                Driver.Frames(5);
+                System.Threading.Thread.Sleep(5);
+            }
             Driver.Boot();
             Assert.Equal(active, ActiveIds());
             Assert.Equal(300, GameConstants.Experience);
