@@ -49,7 +49,7 @@ namespace Example
                 EffectHosts();
 
                 GameObject gameOver = BuildGameOver();
-                DeadUI deadUI = PlayWindow("DeadUI", null, true, typeof(DeadUI)).GetComponent<DeadUI>();
+                DeadUI deadUI = Window("DeadUI", null, true, typeof(DeadUI)).GetComponent<DeadUI>();
                 deadUI.canvas = deadUI.GetComponent<Canvas>();
                 deadUI.canvas.enabled = false;
                 deadUI.reviveButton = Make("Revive", deadUI.transform, typeof(Button));
@@ -57,7 +57,7 @@ namespace Example
                 deadUI.resultPanel = gameOver;
 
                 NeedPassTutorial needPass = Make("NeedPassTutorial", null, typeof(NeedPassTutorial)).GetComponent<NeedPassTutorial>();
-                needPass.window = PlayWindow("NeedPassTutorialWindow", needPass.transform, false);
+                needPass.window = Window("NeedPassTutorialWindow", needPass.transform, false);
                 HowToPlay();
             });
         }
@@ -83,7 +83,7 @@ namespace Example
                 Make("Weather", null, typeof(WheaherManager));
                 EffectHosts();
 
-                TutorialRightPanelControl right = PlayWindow("RightPanel", null, true, typeof(TutorialRightPanelControl)).GetComponent<TutorialRightPanelControl>();
+                TutorialRightPanelControl right = Window("RightPanel", null, true, typeof(TutorialRightPanelControl)).GetComponent<TutorialRightPanelControl>();
                 right.Money = Make("Money", right.transform, typeof(Text)).GetComponent<Text>();
                 right.Money.gameObject.tag = "topPanelMoney";
                 right.Blood = Make("Blood", right.transform, typeof(Text)).GetComponent<Text>();
@@ -94,10 +94,10 @@ namespace Example
 
                 PopupOkWindow popup = Make("PopupOkWindow", null, typeof(OpenableWindow), typeof(PopupOkWindow)).GetComponent<PopupOkWindow>();
                 popup.itsOpenable = popup.GetComponent<OpenableWindow>();
-                popup.itsPanel = PlayWindow("PopupOk", popup.transform, false);
+                popup.itsPanel = Window("PopupOk", popup.transform, false);
                 popup.okButton = Make("Ok", popup.itsPanel.transform, typeof(Button)).GetComponent<Button>();
 
-                DeadUI deadUI = PlayWindow("DeadUI", null, true, typeof(DeadUI)).GetComponent<DeadUI>();
+                DeadUI deadUI = Window("DeadUI", null, true, typeof(DeadUI)).GetComponent<DeadUI>();
                 deadUI.canvas = deadUI.GetComponent<Canvas>();
                 deadUI.canvas.enabled = false;
                 HowToPlay();
@@ -155,7 +155,7 @@ namespace Example
             Make("Main Camera", null, typeof(Camera)).tag = "MainCamera";
             Make("Effects", null, typeof(Thrower), typeof(TextThrower), typeof(Pulsation), typeof(SmoothMoveEffects),
                 typeof(SmoothTransparencyChangeEffects), typeof(TextScroller), typeof(ActionOnContact), typeof(FlashManager));
-            LoadingWindow loading = PlayWindow("LoadingWindow", null, true, typeof(LoadingWindow)).GetComponent<LoadingWindow>();
+            LoadingWindow loading = Window("LoadingWindow", null, true, typeof(LoadingWindow)).GetComponent<LoadingWindow>();
             loading.myCanvas = loading.GetComponent<Canvas>();
             loading.myCanvas.enabled = false;
         }
@@ -163,13 +163,13 @@ namespace Example
         static void HowToPlay()
         {
             HowToPlayWindow howToPlay = Make("HowToPlayWindow", null, typeof(HowToPlayWindow)).GetComponent<HowToPlayWindow>();
-            howToPlay.window = PlayWindow("HowToPlay", howToPlay.transform, false);
+            howToPlay.window = Window("HowToPlay", howToPlay.transform, false);
         }
 
         /// <summary>The HUD: floor, score, money, katana/helmet/energy counters, the "Pause" button and its window.</summary>
         static void BuildGameUI()
         {
-            GameUI gameUI = PlayWindow("GameUI", null, true, typeof(GameUI)).GetComponent<GameUI>();
+            GameUI gameUI = Window("GameUI", null, true, typeof(GameUI)).GetComponent<GameUI>();
             gameUI.tag = "GameUI";
             Make("Pause", gameUI.transform, typeof(Button));
             // the stars and the blood fly to it (Thrower), the coins to the MoneyFinishEffect
@@ -188,13 +188,13 @@ namespace Example
 
         static GameObject PauseWindow(Transform parent)
         {
-            return PlayWindow("PauseWindow", parent, false, typeof(OpenableWindow));
+            return Window("PauseWindow", parent, false, typeof(OpenableWindow));
         }
 
         /// <summary>The results panel: inactive until the death screen hands on to it (GameOver.Start then runs).</summary>
         static GameObject BuildGameOver()
         {
-            GameObject panel = PlayWindow("GameOver", null, true, typeof(GameOver), typeof(GameOverChallengesControl));
+            GameObject panel = Window("GameOver", null, true, typeof(GameOver), typeof(GameOverChallengesControl));
             GameOver gameOver = panel.GetComponent<GameOver>();
             gameOver.AchievementImages = Enumerable.Range(0, 3).Select(i => Make("Achievement" + i, panel.transform, typeof(Image)).GetComponent<Image>()).ToArray();
             gameOver.StampFloor = Make("StampFloor", panel.transform, typeof(Image));
@@ -371,14 +371,6 @@ namespace Example
             box.size = size;
             box.isTrigger = trigger;
             return box;
-        }
-
-        /// <summary>A window of the UI: an object with a Canvas (so that the state lists it while it shows).</summary>
-        static GameObject PlayWindow(string name, Transform parent, bool active, params System.Type[] components)
-        {
-            GameObject window = Make(name, parent, new[] { typeof(Canvas) }.Concat(components).ToArray());
-            window.SetActive(active);
-            return window;
         }
     }
 }
