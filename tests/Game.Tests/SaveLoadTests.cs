@@ -25,9 +25,11 @@ namespace Game.Tests
             GameConstants.BestFloor = 33;
             ToTheTop.SaveLoadData.SaveData();
 
-            string file = File.ReadAllText(PlayerPrefs.FilePath);
-            Assert.DoesNotContain("4321", file);
-            Assert.DoesNotContain("Zoe", file);
+            var file = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, string>>(File.ReadAllText(PlayerPrefs.FilePath));
+            Assert.NotEqual("4321", file["Money"]);
+            Assert.Equal("4321", SPlayerPrefs.decrypt(file["Money"]));
+            Assert.NotEqual("Zoe", file["Settings.Name"]);
+            Assert.Equal("Zoe", SPlayerPrefs.decrypt(file["Settings.Name"]));
 
             GameConstants.ResetGameData();
             PlayerPrefs.Reload();
