@@ -49,7 +49,7 @@ namespace UnityEngine
                 string file = new[] { ".json", ".txt", ".bytes", "" }.Select(e => Path.Combine(Root, path + e)).FirstOrDefault(File.Exists);
                 if (file == null)
                     return null;
-                asset = new TextAsset(File.ReadAllText(file)) { bytes = File.ReadAllBytes(file) };
+                asset = new TextAsset(File.ReadAllText(file));
             }
             else if (type == typeof(GameObject))
             {
@@ -176,11 +176,6 @@ namespace UnityEngine
             if (string.IsNullOrEmpty(json))
                 return null;
             return JsonConvert.DeserializeObject(json, type, settings);
-        }
-
-        public static void FromJsonOverwrite(string json, object target)
-        {
-            JsonConvert.PopulateObject(json, target, settings);
         }
 
         public static string ToJson(object obj)

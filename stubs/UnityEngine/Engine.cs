@@ -186,7 +186,6 @@ namespace UnityEngine
         public static void Frame()
         {
             Time.frameCount++;
-            Time.unscaledDeltaTime = FrameStep;
             Time.unscaledTime += FrameStep;
             Time.realtimeSinceStartup += FrameStep;
             Time.deltaTime = FrameStep * Time.timeScale;
@@ -200,7 +199,6 @@ namespace UnityEngine
             {
                 fixedAccumulator -= Time.fixedDeltaTime;
                 Time.deltaTime = Time.fixedDeltaTime;
-                Time.fixedTime += Time.fixedDeltaTime;
                 Broadcast("FixedUpdate");
                 Physics.Step();
                 Resume(Wait.FixedUpdate);
@@ -517,8 +515,6 @@ namespace UnityEngine
             {
                 r.sizeDelta = sr.sizeDelta;
                 r.pivot = sr.pivot;
-                r.anchorMin = sr.anchorMin;
-                r.anchorMax = sr.anchorMax;
             }
             foreach (Component c in source.components.Skip(1))
             {

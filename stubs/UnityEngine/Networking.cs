@@ -52,11 +52,6 @@ namespace UnityEngine.Networking
             return new UnityWebRequest { url = uri, method = "POST", form = form };
         }
 
-        public static UnityWebRequest Get(string uri)
-        {
-            return new UnityWebRequest { url = uri, method = "GET" };
-        }
-
         public UnityWebRequestAsyncOperation Send()
         {
             return SendWebRequest();

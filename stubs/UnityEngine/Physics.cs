@@ -21,11 +21,6 @@ namespace UnityEngine
         {
             get { return new Bounds(transform.position, Vector3.zero); }
         }
-
-        public Rigidbody attachedRigidbody
-        {
-            get { return GetComponentInParent<Rigidbody>(); }
-        }
     }
 
     public class BoxCollider : Collider
@@ -54,19 +49,11 @@ namespace UnityEngine
     public class Rigidbody : Component
     {
         public Vector3 velocity;
-        public Vector3 angularVelocity;
-        public bool isKinematic;
-        public bool useGravity = true;
         public float mass = 1f;
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force)
         {
             velocity += mode == ForceMode.Impulse || mode == ForceMode.VelocityChange ? force / (mode == ForceMode.Impulse ? mass : 1f) : force * Time.fixedDeltaTime;
-        }
-
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
-        {
-            angularVelocity += torque;
         }
     }
 
@@ -169,11 +156,6 @@ namespace UnityEngine
                 }
             }
             return hit.collider != null;
-        }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance)
-        {
-            return Raycast(new Ray(origin, direction), out hit, maxDistance);
         }
     }
 }

@@ -7,7 +7,6 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         public string text;
-        public byte[] bytes;
 
         public TextAsset()
         {
@@ -73,10 +72,6 @@ namespace UnityEngine
         {
             return new RenderTexture(width, height, depth);
         }
-
-        public static void ReleaseTemporary(RenderTexture temp)
-        {
-        }
     }
 
     public class Sprite : Object
@@ -94,90 +89,24 @@ namespace UnityEngine
         {
             return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture?.name };
         }
-
-        public Bounds bounds
-        {
-            get { return new Bounds(Vector3.zero, new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit, 0f)); }
-        }
-    }
-
-    public class Shader : Object
-    {
-        public static Shader Find(string name)
-        {
-            return new Shader { name = name };
-        }
-    }
-
-    public class Material : Object
-    {
-        public Color color = Color.white;
-        public Texture mainTexture;
-        public Shader shader;
-
-        public Material()
-        {
-        }
-
-        public Material(Material source)
-        {
-            color = source.color;
-            mainTexture = source.mainTexture;
-            shader = source.shader;
-        }
-
-        public Material(Shader shader)
-        {
-            this.shader = shader;
-        }
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
-        public Material material = new Material();
         public int sortingOrder;
-        public string sortingLayerName = "Default";
-
-        public Material sharedMaterial
-        {
-            get { return material; }
-            set { material = value; }
-        }
-
-        public Bounds bounds
-        {
-            get { return new Bounds(transform.position, transform.lossyScale); }
-        }
     }
 
     public class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX;
-        public bool flipY;
-        public Vector2 size = Vector2.one;
-    }
-
-    public enum CameraClearFlags
-    {
-        Skybox = 1,
-        SolidColor = 2,
-        Depth = 3,
-        Nothing = 4
     }
 
     public class Camera : Behaviour
     {
         public RenderTexture targetTexture;
         public float orthographicSize = 6.4f;
-        public bool orthographic = true;
-        public float fieldOfView = 60f;
-        public Color backgroundColor = Color.black;
-        public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        public int cullingMask = -1;
-        public float depth;
         public int RenderCount;
 
         public static Camera main
@@ -208,22 +137,6 @@ namespace UnityEngine
         public Vector3 ScreenToWorldPoint(Vector3 p)
         {
             return transform.position + new Vector3((p.x - Screen.width / 2f) * UnitsPerPixel, (p.y - Screen.height / 2f) * UnitsPerPixel, p.z);
-        }
-
-        public Vector3 WorldToViewportPoint(Vector3 p)
-        {
-            Vector3 s = WorldToScreenPoint(p);
-            return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z);
-        }
-
-        public Vector3 ViewportToWorldPoint(Vector3 p)
-        {
-            return ScreenToWorldPoint(new Vector3(p.x * Screen.width, p.y * Screen.height, p.z));
-        }
-
-        public Ray ScreenPointToRay(Vector3 p)
-        {
-            return new Ray(ScreenToWorldPoint(p), transform.forward);
         }
     }
 
@@ -279,17 +192,12 @@ namespace UnityEngine
             public MinMaxGradient startColor = new MinMaxGradient(Color.white);
             public MinMaxCurve startRotation = new MinMaxCurve(0f);
             public MinMaxCurve startSize = new MinMaxCurve(1f);
-            public MinMaxCurve startSpeed = new MinMaxCurve(1f);
-            public MinMaxCurve startLifetime = new MinMaxCurve(1f);
-            public float duration = 1f;
             public bool loop = true;
-            public float simulationSpeed = 1f;
         }
 
         public class EmissionModule
         {
             public bool enabled = true;
-            public MinMaxCurve rateOverTime = new MinMaxCurve(10f);
         }
 
         public struct MinMaxGradient
@@ -319,19 +227,10 @@ namespace UnityEngine
         public struct MinMaxCurve
         {
             public float constant;
-            public float constantMin;
-            public float constantMax;
 
             public MinMaxCurve(float constant)
             {
-                this.constant = constantMin = constantMax = constant;
-            }
-
-            public MinMaxCurve(float min, float max)
-            {
-                constant = max;
-                constantMin = min;
-                constantMax = max;
+                this.constant = constant;
             }
 
             public static implicit operator MinMaxCurve(float constant)
@@ -363,7 +262,6 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public RuntimeAnimatorController runtimeAnimatorController;
         public float speed = 1f;
         public string CurrentState;
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
@@ -378,32 +276,7 @@ namespace UnityEngine
             CurrentState = stateName;
         }
 
-        public void SetTrigger(string name)
-        {
-            parameters[name] = true;
-        }
-
-        public void ResetTrigger(string name)
-        {
-            parameters.Remove(name);
-        }
-
-        public void SetBool(string name, bool value)
-        {
-            parameters[name] = value;
-        }
-
-        public bool GetBool(string name)
-        {
-            return parameters.TryGetValue(name, out object v) && v is bool b && b;
-        }
-
         public void SetFloat(string name, float value)
-        {
-            parameters[name] = value;
-        }
-
-        public void SetInteger(string name, int value)
         {
             parameters[name] = value;
         }
@@ -425,7 +298,6 @@ namespace UnityEngine
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
-        public bool mute;
         public bool playOnAwake = true;
         public bool isPlaying;
         public float time;
@@ -446,10 +318,6 @@ namespace UnityEngine
         }
 
         public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
         {
         }
     }

@@ -11,8 +11,6 @@ namespace UnityEngine
         public static float time;
         public static float deltaTime;
         public static float unscaledTime;
-        public static float unscaledDeltaTime;
-        public static float fixedTime;
         public static float fixedDeltaTime = 0.02f;
         public static float realtimeSinceStartup;
         public static float timeScale = 1f;
@@ -25,7 +23,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = unscaledDeltaTime = fixedTime = realtimeSinceStartup = 0f;
+            time = deltaTime = unscaledTime = realtimeSinceStartup = 0f;
             timeScale = 1f;
             frameCount = 0;
         }
@@ -36,31 +34,24 @@ namespace UnityEngine
         None,
         Escape,
         Space,
-        Return,
         A,
         D,
-        S,
         W,
         UpArrow,
-        DownArrow,
         LeftArrow,
         RightArrow,
-        Mouse0,
-        Mouse1
+        Mouse0
     }
 
     public enum TouchPhase
     {
         Began,
         Moved,
-        Stationary,
-        Ended,
-        Canceled
+        Ended
     }
 
     public struct Touch
     {
-        public int fingerId;
         public Vector2 position;
         public TouchPhase phase;
     }
@@ -70,9 +61,7 @@ namespace UnityEngine
     {
         static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> released = new HashSet<KeyCode>();
         static readonly HashSet<KeyCode> pressedNext = new HashSet<KeyCode>();
-        static readonly HashSet<KeyCode> releasedNext = new HashSet<KeyCode>();
         public static Vector3 mousePosition;
         public static readonly List<Touch> touches = new List<Touch>();
 
@@ -81,8 +70,6 @@ namespace UnityEngine
         {
             if (down && !held.Contains(key))
                 pressedNext.Add(key);
-            if (!down && held.Contains(key))
-                releasedNext.Add(key);
             if (down)
                 held.Add(key);
             else
@@ -92,20 +79,15 @@ namespace UnityEngine
         internal static void BeginFrame()
         {
             pressed.Clear();
-            released.Clear();
             pressed.UnionWith(pressedNext);
-            released.UnionWith(releasedNext);
             pressedNext.Clear();
-            releasedNext.Clear();
         }
 
         public static void Clear()
         {
             held.Clear();
             pressed.Clear();
-            released.Clear();
             pressedNext.Clear();
-            releasedNext.Clear();
             touches.Clear();
         }
 
@@ -117,21 +99,6 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key)
         {
             return pressed.Contains(key);
-        }
-
-        public static bool GetKeyUp(KeyCode key)
-        {
-            return released.Contains(key);
-        }
-
-        public static bool GetMouseButton(int button)
-        {
-            return held.Contains(button == 0 ? KeyCode.Mouse0 : KeyCode.Mouse1);
-        }
-
-        public static bool GetMouseButtonDown(int button)
-        {
-            return pressed.Contains(button == 0 ? KeyCode.Mouse0 : KeyCode.Mouse1);
         }
 
         public static int touchCount
@@ -149,7 +116,6 @@ namespace UnityEngine
     {
         public static int width = 720;
         public static int height = 1280;
-        public static int sleepTimeout;
     }
 
     public enum RuntimePlatform
@@ -174,8 +140,6 @@ namespace UnityEngine
         public static string version = "1.0";
         public static string identifier = "com.belvatra.climbordie";
         public static SystemLanguage systemLanguage = SystemLanguage.English;
-        public static int targetFrameRate = -1;
-        public static readonly List<string> OpenedUrls = new List<string>();
         public static bool isQuitting;
 
         public static string persistentDataPath
@@ -185,7 +149,6 @@ namespace UnityEngine
 
         public static void OpenURL(string url)
         {
-            OpenedUrls.Add(url);
             Debug.Log("OpenURL " + url);
         }
 
@@ -238,7 +201,6 @@ namespace UnityEngine
     {
         public static float batteryLevel = -1f;
         public static string deviceModel = "stand-in";
-        public static string deviceUniqueIdentifier = "stand-in-device";
         public static string operatingSystem = Environment.OSVersion.ToString();
         public static string processorType = "stand-in";
         public static int processorCount = Environment.ProcessorCount;
@@ -250,11 +212,8 @@ namespace UnityEngine
 
     public static class Handheld
     {
-        public static int VibrateCount;
-
         public static void Vibrate()
         {
-            VibrateCount++;
         }
     }
 
@@ -350,8 +309,6 @@ namespace UnityEngine
     {
         public bool isDone;
         public float progress;
-        public bool allowSceneActivation = true;
-        public int priority;
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
@@ -387,33 +344,9 @@ namespace UnityEngine
         }
     }
 
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class HeaderAttribute : Attribute
-    {
-        public HeaderAttribute(string header)
-        {
-        }
-    }
-
-    [AttributeUsage(AttributeTargets.Field)]
-    public sealed class RangeAttribute : Attribute
-    {
-        public RangeAttribute(float min, float max)
-        {
-        }
-    }
-
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class ExecuteInEditMode : Attribute
     {
-    }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public sealed class RequireComponent : Attribute
-    {
-        public RequireComponent(Type type)
-        {
-        }
     }
 
     public static class Random
@@ -453,16 +386,7 @@ namespace UnityEngine
             return default(T);
         }
 
-        public void Call(string method, params object[] args)
-        {
-        }
-
         public T GetStatic<T>(string field)
-        {
-            return default(T);
-        }
-
-        public T CallStatic<T>(string method, params object[] args)
         {
             return default(T);
         }

@@ -10,7 +10,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name;
-        public int buildIndex;
     }
 
     public static class SceneManager
@@ -62,7 +61,7 @@ namespace UnityEngine.SceneManagement
         {
             foreach (GameObject go in Engine.LiveObjects().Where(g => g.transform.parent == null && !g.dontDestroyOnLoad).ToArray())
                 Engine.DestroyNow(go);
-            active = new Scene { name = name, buildIndex = builders.Keys.ToList().IndexOf(name) };
+            active = new Scene { name = name };
             Engine.Build(builders[name], false);
         }
 

@@ -53,16 +53,6 @@ namespace UnityEngine
             parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
         }
 
-        public void SetAsLastSibling()
-        {
-            SetSiblingIndex(int.MaxValue);
-        }
-
-        public void SetAsFirstSibling()
-        {
-            SetSiblingIndex(0);
-        }
-
         public void SetParent(Transform p)
         {
             SetParent(p, true);
@@ -111,14 +101,6 @@ namespace UnityEngine
             return t;
         }
 
-        public bool IsChildOf(Transform p)
-        {
-            for (Transform t = this; t != null; t = t.parentValue)
-                if (t == p)
-                    return true;
-            return false;
-        }
-
         public IEnumerator GetEnumerator()
         {
             return new List<Transform>(children).GetEnumerator();
@@ -158,14 +140,9 @@ namespace UnityEngine
             get { return rotation * Vector3.forward; }
         }
 
-        public Vector3 up
+        public void LookAt(Transform target)
         {
-            get { return rotation * Vector3.up; }
-        }
-
-        public Vector3 right
-        {
-            get { return rotation * Vector3.right; }
+            rotation = Quaternion.LookRotation(target.position - position);
         }
 
         public Vector3 TransformPoint(Vector3 p)
@@ -178,21 +155,6 @@ namespace UnityEngine
             Vector3 local = Quaternion.Inverse(rotation) * (p - position);
             Vector3 s = lossyScale;
             return new Vector3(Div(local.x, s.x), Div(local.y, s.y), Div(local.z, s.z));
-        }
-
-        public void Translate(Vector3 translation)
-        {
-            Translate(translation, Space.Self);
-        }
-
-        public void Translate(Vector3 translation, Space relativeTo)
-        {
-            position += relativeTo == Space.World ? translation : rotation * translation;
-        }
-
-        public void Translate(float x, float y, float z)
-        {
-            Translate(new Vector3(x, y, z));
         }
 
         public void Rotate(Vector3 eulers)
@@ -213,31 +175,13 @@ namespace UnityEngine
         {
             Rotate(new Vector3(x, y, z));
         }
-
-        public void Rotate(Vector3 axis, float angle)
-        {
-            localRotation = localRotation * Quaternion.AngleAxis(angle, axis);
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            rotation = Quaternion.LookRotation(worldPosition - position);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position);
-        }
     }
 
     public class RectTransform : Transform
     {
         public Vector2 sizeDelta = new Vector2(100f, 100f);
         public Vector2 pivot = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMin = new Vector2(0.5f, 0.5f);
-        public Vector2 anchorMax = new Vector2(0.5f, 0.5f);
         public Vector2 offsetMin;
-        public Vector2 offsetMax;
 
         public Vector2 anchoredPosition
         {
@@ -254,20 +198,6 @@ namespace UnityEngine
         public Rect rect
         {
             get { return new Rect(-sizeDelta.x * pivot.x, -sizeDelta.y * pivot.y, sizeDelta.x, sizeDelta.y); }
-        }
-
-        public void SetSizeWithCurrentAnchors(RectTransform.Axis axis, float size)
-        {
-            if (axis == Axis.Horizontal)
-                sizeDelta.x = size;
-            else
-                sizeDelta.y = size;
-        }
-
-        public enum Axis
-        {
-            Horizontal,
-            Vertical
         }
     }
 }

@@ -22,11 +22,6 @@ namespace UnityEngine.Events
             listeners.Add(call);
         }
 
-        public void RemoveListener(UnityAction call)
-        {
-            listeners.Remove(call);
-        }
-
         public void RemoveAllListeners()
         {
             listeners.Clear();
@@ -46,11 +41,6 @@ namespace UnityEngine.Events
         public void AddListener(UnityAction<T0> call)
         {
             listeners.Add(call);
-        }
-
-        public void RemoveListener(UnityAction<T0> call)
-        {
-            listeners.Remove(call);
         }
 
         public void RemoveAllListeners()
@@ -91,15 +81,6 @@ namespace UnityEngine
         public RenderMode renderMode;
         public int sortingOrder;
         public bool overrideSorting;
-        public Camera worldCamera;
-        public float planeDistance = 100f;
-    }
-
-    public class CanvasGroup : Behaviour
-    {
-        public float alpha = 1f;
-        public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
@@ -108,22 +89,10 @@ namespace UnityEngine.UI
     public class Graphic : EventSystems.UIBehaviour
     {
         public Color color = Color.white;
-        public bool raycastTarget = true;
-        public Material material;
 
         public RectTransform rectTransform
         {
             get { return (RectTransform)transform; }
-        }
-
-        public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-        {
-            color.a = alpha;
-        }
-
-        public void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
-        {
-            color = targetColor;
         }
 
         public virtual void SetNativeSize()
@@ -135,88 +104,25 @@ namespace UnityEngine.UI
     {
     }
 
-    public enum TextAnchor
-    {
-        UpperLeft,
-        UpperCenter,
-        UpperRight,
-        MiddleLeft,
-        MiddleCenter,
-        MiddleRight,
-        LowerLeft,
-        LowerCenter,
-        LowerRight
-    }
-
-    public class Font : Object
-    {
-    }
-
     public class Text : MaskableGraphic
     {
         public string text = "";
         public int fontSize = 14;
-        public Font font;
-        public TextAnchor alignment;
-        public bool resizeTextForBestFit;
 
         public float preferredHeight
         {
             get { return fontSize * (1 + (text ?? "").Split('\n').Length); }
         }
-
-        public float preferredWidth
-        {
-            get { return fontSize * (text ?? "").Length * 0.5f; }
-        }
     }
 
     public class Image : MaskableGraphic
     {
-        public enum Type
-        {
-            Simple,
-            Sliced,
-            Tiled,
-            Filled
-        }
-
-        public enum FillMethod
-        {
-            Horizontal,
-            Vertical,
-            Radial90,
-            Radial180,
-            Radial360
-        }
-
         public Sprite sprite;
-        public Sprite overrideSprite;
-        public float fillAmount = 1f;
-        public Type type;
-        public FillMethod fillMethod;
-        public bool preserveAspect;
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        public Texture texture;
     }
 
     public class Selectable : EventSystems.UIBehaviour
     {
         public bool interactable = true;
-        public Graphic targetGraphic;
-
-        public Image image
-        {
-            get { return targetGraphic as Image ?? GetComponent<Image>(); }
-            set { targetGraphic = value; }
-        }
-
-        public void Select()
-        {
-        }
     }
 
     public class Button : Selectable
@@ -306,63 +212,23 @@ namespace UnityEngine.UI
         {
         }
 
-        public class SubmitEvent : UnityEvent<string>
-        {
-        }
-
         public string text = "";
-        public int characterLimit;
-        public Graphic placeholder;
-        public Text textComponent;
-        public bool readOnly;
         public OnChangeEvent onValueChanged = new OnChangeEvent();
-        public SubmitEvent onEndEdit = new SubmitEvent();
-
-        public void ActivateInputField()
-        {
-        }
     }
 
     public class ScrollRect : EventSystems.UIBehaviour
     {
         public RectTransform content;
-        public RectTransform viewport;
-        public bool vertical = true;
-        public bool horizontal;
-        public Vector2 normalizedPosition;
         public Vector2 velocity;
-
-        public float verticalNormalizedPosition
-        {
-            get { return normalizedPosition.y; }
-            set { normalizedPosition.y = value; }
-        }
-
-        public float horizontalNormalizedPosition
-        {
-            get { return normalizedPosition.x; }
-            set { normalizedPosition.x = value; }
-        }
     }
 
     public class LayoutGroup : EventSystems.UIBehaviour
     {
-        public RectOffset padding = new RectOffset();
-        public TextAnchor childAlignment;
-    }
-
-    public class RectOffset
-    {
-        public int left, right, top, bottom;
     }
 
     public class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
         public float spacing;
-        public bool childControlHeight;
-        public bool childControlWidth;
-        public bool childForceExpandHeight;
-        public bool childForceExpandWidth;
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -396,12 +262,6 @@ namespace UnityEngine.UI
         {
             Text text = rect.GetComponent<Text>();
             return text != null ? text.preferredHeight : rect.sizeDelta.y;
-        }
-
-        public static float GetPreferredWidth(RectTransform rect)
-        {
-            Text text = rect.GetComponent<Text>();
-            return text != null ? text.preferredWidth : rect.sizeDelta.x;
         }
     }
 }
