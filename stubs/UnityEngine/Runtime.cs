@@ -164,7 +164,6 @@ namespace UnityEngine
     public static class Debug
     {
         public static readonly List<string> Lines = new List<string>();
-        public static bool Echo;
 
         static void Write(string kind, object message)
         {
@@ -172,8 +171,6 @@ namespace UnityEngine
             Lines.Add(line);
             if (Lines.Count > 500)
                 Lines.RemoveAt(0);
-            if (Echo)
-                Console.Error.WriteLine(line);
         }
 
         public static void Log(object message)
