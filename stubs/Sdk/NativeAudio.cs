@@ -3,11 +3,8 @@ namespace E7.Native
 {
     public class NativeAudioController
     {
-        public bool isPlaying = true;
-
         public void Stop()
         {
-            isPlaying = false;
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing): a store that holds the products the game
-// configures, each with a localized price, and hands itself to the listener at once on Initialize.
+// configures, knows no prices (a product's localized price stays empty), and hands itself to the
+// listener at once on Initialize.
 // InitiatePurchase only records the request: the purchase stays unpaid (pending) and nothing is
 // granted. A test's own call UnityPurchasing.CompletePurchase(id) reports a payment, which goes to the
 // listener's ProcessPurchase. Every call is kept in UnityPurchasing.Calls.
@@ -11,29 +12,20 @@ namespace UnityEngine.Purchasing
     public enum ProductType
     {
         Consumable,
-        NonConsumable,
-        Subscription
+        NonConsumable
     }
 
     public enum PurchaseProcessingResult
     {
-        Complete,
-        Pending
+        Complete
     }
 
     public enum InitializationFailureReason
     {
-        PurchasingUnavailable,
-        NoProductsAvailable,
-        AppNotKnown
     }
 
     public enum PurchaseFailureReason
     {
-        PurchasingUnavailable,
-        ProductUnavailable,
-        UserCancelled,
-        Unknown
     }
 
     public class ProductDefinition
@@ -52,7 +44,6 @@ namespace UnityEngine.Purchasing
         public ProductDefinition definition;
         public ProductMetadata metadata;
         public bool availableToPurchase = true;
-        public bool hasReceipt;
     }
 
     public class ProductCollection
@@ -122,7 +113,6 @@ namespace UnityEngine.Purchasing
 
     public static class UnityPurchasing
     {
-        public const string Price = "$0.99";
         public static readonly List<string> Calls = new List<string>();
         static Store store;
 
@@ -141,7 +131,7 @@ namespace UnityEngine.Purchasing
         {
             Calls.Add("Initialize");
             store = new Store { listener = listener };
-            store.products.all = builder.definitions.Select(d => new Product { definition = d, metadata = new ProductMetadata { localizedPriceString = Price } }).ToArray();
+            store.products.all = builder.definitions.Select(d => new Product { definition = d, metadata = new ProductMetadata() }).ToArray();
             listener.OnInitialized(store, store);
         }
 
@@ -150,7 +140,6 @@ namespace UnityEngine.Purchasing
         {
             Calls.Add("CompletePurchase " + id);
             Product product = store.products.WithID(id);
-            product.hasReceipt = true;
             return store.listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
         }
     }

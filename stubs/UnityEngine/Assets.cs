@@ -99,19 +99,7 @@ namespace UnityEngine
             values = null;
         }
 
-        public static void SetInt(string key, int value) { Values[key] = value.ToString(System.Globalization.CultureInfo.InvariantCulture); }
-        public static void SetFloat(string key, float value) { Values[key] = value.ToString("R", System.Globalization.CultureInfo.InvariantCulture); }
         public static void SetString(string key, string value) { Values[key] = value; }
-
-        public static int GetInt(string key, int defaultValue = 0)
-        {
-            return Values.TryGetValue(key, out string s) && int.TryParse(s, out int v) ? v : defaultValue;
-        }
-
-        public static float GetFloat(string key, float defaultValue = 0f)
-        {
-            return Values.TryGetValue(key, out string s) && float.TryParse(s, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float v) ? v : defaultValue;
-        }
 
         public static string GetString(string key, string defaultValue = "")
         {
@@ -126,11 +114,6 @@ namespace UnityEngine
         public static void DeleteKey(string key)
         {
             Values.Remove(key);
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
         }
 
         public static void Save()

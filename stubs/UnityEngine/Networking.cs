@@ -14,11 +14,6 @@ namespace UnityEngine
         {
             fields.Add(new KeyValuePair<string, string>(fieldName, value));
         }
-
-        public void AddField(string fieldName, int i)
-        {
-            AddField(fieldName, i.ToString());
-        }
     }
 }
 
@@ -64,9 +59,7 @@ namespace UnityEngine.Networking
             {
                 try
                 {
-                    HttpResponseMessage response = method == "POST"
-                        ? await client.PostAsync(url, new FormUrlEncodedContent(form?.fields ?? new List<KeyValuePair<string, string>>()))
-                        : await client.GetAsync(url);
+                    HttpResponseMessage response = await client.PostAsync(url, new FormUrlEncodedContent(form?.fields ?? new List<KeyValuePair<string, string>>()));
                     responseCode = (long)response.StatusCode;
                     downloadHandler.text = await response.Content.ReadAsStringAsync();
                     isHttpError = responseCode >= 400;

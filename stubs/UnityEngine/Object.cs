@@ -118,11 +118,6 @@ namespace UnityEngine
             Engine.Destroy(obj, t);
         }
 
-        public static void DestroyImmediate(Object obj)
-        {
-            Engine.DestroyNow(obj);
-        }
-
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -282,11 +277,6 @@ namespace UnityEngine
             return Engine.LiveObjects().FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
 
-        public static GameObject FindWithTag(string tag)
-        {
-            return FindGameObjectWithTag(tag);
-        }
-
         public static GameObject FindGameObjectWithTag(string tag)
         {
             return Engine.LiveObjects().FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
@@ -406,11 +396,6 @@ namespace UnityEngine
         public void StopAllCoroutines()
         {
             Engine.StopAllCoroutines(this);
-        }
-
-        public static void print(object message)
-        {
-            Debug.Log(message);
         }
     }
 }

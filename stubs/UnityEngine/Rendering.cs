@@ -133,30 +133,12 @@ namespace UnityEngine
             Vector3 d = p - transform.position;
             return new Vector3(Screen.width / 2f + d.x / UnitsPerPixel, Screen.height / 2f + d.y / UnitsPerPixel, d.z);
         }
-
-        public Vector3 ScreenToWorldPoint(Vector3 p)
-        {
-            return transform.position + new Vector3((p.x - Screen.width / 2f) * UnitsPerPixel, (p.y - Screen.height / 2f) * UnitsPerPixel, p.z);
-        }
     }
 
-    public class ParticleSystem : Component
+    /// <summary>What ParticleSystem and AudioSource share here (not a Unity class): they only remember whether they play.</summary>
+    public abstract class PlaybackBehaviour : Behaviour
     {
         public bool isPlaying;
-        public bool enableEmission = true;
-        public int EmittedCount;
-        MainModule mainModule = new MainModule();
-        EmissionModule emissionModule = new EmissionModule();
-
-        public MainModule main
-        {
-            get { return mainModule; }
-        }
-
-        public EmissionModule emission
-        {
-            get { return emissionModule; }
-        }
 
         public void Play()
         {
@@ -171,6 +153,24 @@ namespace UnityEngine
         public void Pause()
         {
             isPlaying = false;
+        }
+    }
+
+    public class ParticleSystem : PlaybackBehaviour
+    {
+        public bool enableEmission = true;
+        public int EmittedCount;
+        MainModule mainModule = new MainModule();
+        EmissionModule emissionModule = new EmissionModule();
+
+        public MainModule main
+        {
+            get { return mainModule; }
+        }
+
+        public EmissionModule emission
+        {
+            get { return emissionModule; }
         }
 
         public void Clear()
@@ -245,7 +245,6 @@ namespace UnityEngine
             public Vector3 velocity;
             public Color32 startColor;
             public float startSize;
-            public float startLifetime;
             public float rotation;
         }
     }
@@ -292,33 +291,13 @@ namespace UnityEngine
         public float length = 1f;
     }
 
-    public class AudioSource : Behaviour
+    public class AudioSource : PlaybackBehaviour
     {
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        public bool isPlaying;
         public float time;
-
-        public void Play()
-        {
-            isPlaying = true;
-        }
-
-        public void Stop()
-        {
-            isPlaying = false;
-        }
-
-        public void Pause()
-        {
-            isPlaying = false;
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
     }
 }

@@ -178,11 +178,6 @@ namespace UnityEngine
             Write("", message);
         }
 
-        public static void LogWarning(object message)
-        {
-            Write("warning: ", message);
-        }
-
         public static void LogError(object message)
         {
             Write("error: ", message);

@@ -40,19 +40,6 @@ namespace UnityEngine
             return children[index];
         }
 
-        public int GetSiblingIndex()
-        {
-            return parentValue == null ? 0 : parentValue.children.IndexOf(this);
-        }
-
-        public void SetSiblingIndex(int index)
-        {
-            if (parentValue == null)
-                return;
-            parentValue.children.Remove(this);
-            parentValue.children.Insert(Mathf.Clamp(index, 0, parentValue.children.Count), this);
-        }
-
         public void SetParent(Transform p)
         {
             SetParent(p, true);

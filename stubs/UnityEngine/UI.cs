@@ -72,8 +72,7 @@ namespace UnityEngine
     public enum RenderMode
     {
         ScreenSpaceOverlay,
-        ScreenSpaceCamera,
-        WorldSpace
+        ScreenSpaceCamera
     }
 
     public class Canvas : Behaviour
@@ -164,7 +163,6 @@ namespace UnityEngine.UI
 
         public SliderEvent onValueChanged = new SliderEvent();
         public RectTransform fillRect;
-        public RectTransform handleRect;
         public bool wholeNumbers;
         float min;
         float max = 1f;
@@ -186,12 +184,6 @@ namespace UnityEngine.UI
         {
             get { return current; }
             set { Set(value); }
-        }
-
-        public float normalizedValue
-        {
-            get { return max == min ? 0f : (current - min) / (max - min); }
-            set { this.value = Mathf.Lerp(min, max, value); }
         }
 
         void Set(float v)
@@ -228,7 +220,6 @@ namespace UnityEngine.UI
 
     public class HorizontalOrVerticalLayoutGroup : LayoutGroup
     {
-        public float spacing;
     }
 
     public class VerticalLayoutGroup : HorizontalOrVerticalLayoutGroup
@@ -241,15 +232,6 @@ namespace UnityEngine.UI
 
     public class ContentSizeFitter : EventSystems.UIBehaviour
     {
-        public enum FitMode
-        {
-            Unconstrained,
-            MinSize,
-            PreferredSize
-        }
-
-        public FitMode horizontalFit;
-        public FitMode verticalFit;
     }
 
     public class GraphicRaycaster : EventSystems.UIBehaviour
