@@ -124,7 +124,7 @@ namespace Example
         /// (e.g. "Sword/BuyButton", "ConfirmationWindow/Yes", "PopupOk/Ok"): what a tap on it does.</summary>
         public static string Click(string path)
         {
-            UnityEngine.UI.Button button = Engine.LiveObjects().Where(g => g.activeInHierarchy && ExtensionCloseable.AmIActive(g) && PathOf(g.transform).EndsWith("/" + path))
+            UnityEngine.UI.Button button = Engine.LiveObjects().Where(g => ExtensionCloseable.IsShown(g) && PathOf(g.transform).EndsWith("/" + path))
                 .Select(g => g.GetComponent<UnityEngine.UI.Button>()).FirstOrDefault(b => b != null && b.interactable);
             if (button == null)
                 return "no shown button " + path;

@@ -1,6 +1,7 @@
 // The "MainMenu" scene: the boot object (InitializeTTT with Telemetry, kept across scenes), the camera,
 // the loading overlay and the MainMenuLoadController with its menu prefab. The prefab holds MainMenu and
 // the menu's panels and windows; the other parts fill the shop, rewards, leaderboard and cheats panels.
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -54,6 +55,14 @@ namespace Example
             Make("DailyGifts", t, typeof(DailyGifts));
             Make("Version", t, typeof(Text), typeof(ShowCheats)).GetComponent<Text>().text = Application.version;
             menu.playButtonWindow = Make("PlayButton", t, typeof(OpenableWindow)).GetComponent<OpenableWindow>();
+            // the play button slides in with the menu (StartOpenMenuEffects); the gift panel slides out while a gift waits
+            menu.playButtonWindow.window = At(menu.playButtonWindow.transform, "Window", 0f, -1500f);
+            menu.playButtonWindow.closedPosition = At(menu.playButtonWindow.transform, "ClosedPosition", 0f, -1500f);
+            menu.playButtonWindow.openedPosition = At(menu.playButtonWindow.transform, "OpenedPosition", 0f, -600f);
+            menu.giftPanel = At(t, "GiftPanel", -1000f, 0f).transform;
+            menu.giftPanelClosedPosition = At(t, "GiftPanelClosed", -1000f, 0f).transform;
+            menu.giftPanelPreOpenedPosition = At(t, "GiftPanelPreOpened", -700f, 0f).transform;
+            menu.giftPanelOpenedPosition = At(t, "GiftPanelOpened", -400f, 0f).transform;
             menu.gameRules = Resources.Load<GameObject>(GameRulesPrefab);
 
             menu.PlayersButtons = new GameObject[3];
@@ -66,8 +75,13 @@ namespace Example
             menu.leaderboardAppearable = MenuPanel("Leaderboard", t, false);
             menu.settingsAppearable = MenuPanel("Settings", t, false);
             menu.infoAppearable = MenuPanel("Info", t, true, typeof(InfoWindow));
+            UnityEventTools.AddPersistentListener(CloseButton(menu.settingsAppearable.gameObject), menu.settingsAppearable.Close);
+            UnityEventTools.AddPersistentListener(CloseButton(menu.infoAppearable.gameObject), menu.infoAppearable.Close);
 
             menu.TipsG = Window("Tips", t, false);
+            UnityEngine.Events.UnityEvent closeTips = CloseButton(menu.TipsG);
+            UnityEventTools.AddBoolPersistentListener(closeTips, menu.TipsG.SetActive, false);
+            UnityEventTools.AddPersistentListener(closeTips, menu.StartOpenMenuEffects);
             NickName nickName = Window("NickName", t, false, typeof(NickName)).GetComponent<NickName>();
             nickName.Tips = menu.TipsG;
             menu.NickNameWindow = nickName.gameObject;
@@ -95,6 +109,12 @@ namespace Example
             GameObject panel = Window(name, parent, active, more);
             panel.GetComponent<Canvas>().enabled = false;
             return panel.AddComponent<Appearable>();
+        }
+
+        /// <summary>The onClick of the window's new "Close" button, for the scene's calls.</summary>
+        static UnityEngine.Events.UnityEvent CloseButton(GameObject window)
+        {
+            return Make("Close", window.transform, typeof(Button)).GetComponent<Button>().onClick;
         }
 
         /// <summary>A window: an object with a Canvas (so that the state lists it while it shows), active or not.</summary>

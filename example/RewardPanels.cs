@@ -154,13 +154,13 @@ namespace Example
     }
 
     /// <summary>The player's finger on the menu's gift box: its button opens the gift window. The box is in reach
-    /// while the gift panel is out (MainMenu keeps it out while a gift waits) and its button is on (GiftContaintsWindow
+    /// while the gift panel is out where MainMenu puts it while a gift waits, and its button is on (GiftContaintsWindow
     /// switches it off once the gift is taken).</summary>
     public class GiftBoxHands : MonoBehaviour
     {
         public void Open()
         {
-            if (GameConstants.hasMainMenuGift && GetComponent<Button>().enabled)
+            if (Vector3.Distance(MainMenu.Instance.giftPanel.position, MainMenu.Instance.giftPanelOpenedPosition.position) < 1f && GetComponent<Button>().enabled)
             {
                 MainMenu.Instance.giftWindow.SetActive(true);
             }

@@ -583,8 +583,14 @@ namespace UnityEngine
             {
                 return map.TryGetValue(o, out object mapped) ? mapped : o;
             }
-            if (value is Events.UnityEventBase)
-                return Activator.CreateInstance(value.GetType());
+            if (value is Events.UnityEventBase unityEvent)
+            {
+                // runtime listeners stay behind; the scene's persistent calls go to the copies of their objects
+                Events.UnityEventBase copied = (Events.UnityEventBase)Activator.CreateInstance(value.GetType());
+                foreach (KeyValuePair<Delegate, object[]> call in unityEvent.persistent)
+                    copied.persistent.Add(new KeyValuePair<Delegate, object[]>(Delegate.CreateDelegate(call.Key.GetType(), CopyValue(call.Key.Target, map), call.Key.Method), call.Value));
+                return copied;
+            }
             if (value is Delegate)
                 return null;
             Type type = value.GetType();

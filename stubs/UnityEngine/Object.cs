@@ -129,6 +129,11 @@ namespace UnityEngine
         {
             return Engine.LiveComponents().OfType<T>().FirstOrDefault();
         }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.LiveComponents().OfType<T>().ToArray();
+        }
     }
 
     public class GameObject : Object

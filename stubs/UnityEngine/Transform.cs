@@ -88,6 +88,14 @@ namespace UnityEngine
             return t;
         }
 
+        public bool IsChildOf(Transform parent)
+        {
+            for (Transform t = this; t != null; t = t.parentValue)
+                if (t == parent)
+                    return true;
+            return false;
+        }
+
         public IEnumerator GetEnumerator()
         {
             return new List<Transform>(children).GetEnumerator();

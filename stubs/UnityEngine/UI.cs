@@ -1,5 +1,7 @@
 // Stand-in for Unity's UI (UnityEngine.UI, UnityEngine.Events, UnityEngine.EventSystems): widgets
 // hold their values and draw nothing; a button's onClick is invoked by whoever presses it (the start).
+// UnityEditor.Events.UnityEventTools writes a scene's persistent listeners, which Instantiate points at the copies.
+using System;
 using System.Collections.Generic;
 using UnityEngine.Events;
 
@@ -11,6 +13,8 @@ namespace UnityEngine.Events
 
     public abstract class UnityEventBase
     {
+        /// <summary>The calls the scene file holds (a method on an object, its arguments).</summary>
+        internal readonly List<KeyValuePair<Delegate, object[]>> persistent = new List<KeyValuePair<Delegate, object[]>>();
     }
 
     public class UnityEvent : UnityEventBase
@@ -29,6 +33,8 @@ namespace UnityEngine.Events
 
         public void Invoke()
         {
+            foreach (KeyValuePair<Delegate, object[]> call in persistent.ToArray())
+                call.Key.DynamicInvoke(call.Value);
             foreach (UnityAction a in listeners.ToArray())
                 a();
         }
@@ -52,6 +58,22 @@ namespace UnityEngine.Events
         {
             foreach (UnityAction<T0> a in listeners.ToArray())
                 a(arg);
+        }
+    }
+}
+
+namespace UnityEditor.Events
+{
+    public static class UnityEventTools
+    {
+        public static void AddPersistentListener(UnityEvent unityEvent, UnityAction call)
+        {
+            unityEvent.persistent.Add(new KeyValuePair<Delegate, object[]>(call, new object[0]));
+        }
+
+        public static void AddBoolPersistentListener(UnityEventBase unityEvent, UnityAction<bool> call, bool argument)
+        {
+            unityEvent.persistent.Add(new KeyValuePair<Delegate, object[]>(call, new object[] { argument }));
         }
     }
 }

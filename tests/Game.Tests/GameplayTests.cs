@@ -133,6 +133,30 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void J3_EscapePausesTheTutorialAndContinueResumesIt()
+        {
+            BootWithSave(false);
+            Driver.Run("press MainMenu.StartGame");
+            Driver.Run("press SkipTutorial.PlayTutorialNow");
+            Driver.Run("press HowToPlayWindow.CloseWindow");
+            TapOk();
+            EnemyManager.Instance.CreateEnemy(1, 0);
+            Transform enemy = EnemyManager.Instance.fallingEnemy.GetChild(EnemyManager.Instance.fallingEnemy.childCount - 1);
+            Transform floor = GameObject.FindGameObjectsWithTag("Floor")[0].transform;
+            Driver.Frames(5);
+            Driver.Run("key Escape");
+            Assert.Contains("PauseWindow", Open());
+            float z = enemy.position.z, floorZ = floor.position.z;
+            Driver.Frames(100);
+            Assert.Equal(z, enemy.position.z);
+            Assert.Equal(floorZ, floor.position.z);
+
+            Driver.Run("press Tutorial.Continue");
+            Driver.Frames(10);
+            Assert.NotEqual(z, enemy.position.z);
+        }
+
+        [Fact]
         public void J4_DeathShowsTheDeathScreenThenTheResultsSavesTheBestFloorAsksForTheAdAndRestartOrMenuFollow()
         {
             StartRun();
@@ -159,6 +183,7 @@ namespace Game.Tests
             Driver.Run("press GameOver.RetartGame");
             Driver.Frames(60);
             Assert.Equal("Game", Scene());
+            Assert.DoesNotContain("HowToPlay", Open());
             Assert.False(GameConstants.isGameOver);
             Assert.True(GameConstants.MaxFloor < floor);
 

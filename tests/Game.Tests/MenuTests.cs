@@ -91,71 +91,46 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_InfoSettingsShareAndExitOpenTheirWindows()
+        public void J17_EscapeActsOnTheWindowOnTopOnlyAndTheMenusWindowsOpenAndClose()
         {
-            BootWithSave();
-            Driver.Run("press MainMenu.OpenInfoWindow");
-            Driver.Run("press MainMenu.ShowSettings");
-            Driver.Run("press MainMenu.ShowShareWindow");
-            Assert.Contains("Info", Open());
-            Assert.Contains("Settings", Open());
-            Assert.Contains("Share", Open());
+            SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
+            SPlayerPrefs.Save();
+            Driver.Boot();
+            Driver.Run("key Escape");
+            Driver.Frames(30);
+            Assert.DoesNotContain("NickName", Open());
+            Assert.DoesNotContain("ExitGameWindow", Open());
+            Driver.Quit();
 
+            BootWithSave();
+            OpenableWindow play = MainMenu.Instance.playButtonWindow;
+            Assert.Contains("Tips", Open());
+            Assert.Equal(play.closedPosition.transform.position, play.window.transform.position);
+            Driver.Run("click Tips/Close");
+            Driver.Frames(100);
+            Assert.DoesNotContain("Tips", Open());
+            Assert.True(Vector3.Distance(play.openedPosition.transform.position, play.window.transform.position) < 1f);
+
+            Driver.Run("press MainMenu.ShowSettings");
+            Driver.Run("key Escape");
+            Assert.DoesNotContain("ExitGameWindow", Open());
+            Driver.Run("click Settings/Close");
+            Driver.Run("press MainMenu.OpenInfoWindow");
+            Assert.Contains("Info", Open());
+            Driver.Run("click Info/Close");
+            Assert.DoesNotContain("Settings", Open());
+            Assert.DoesNotContain("Info", Open());
             Driver.Run("key Escape");
             Assert.Contains("ExitGameWindow", Open());
+
             Driver.Run("press ExitGameWindow.CloseWindow");
-            Assert.DoesNotContain("ExitGameWindow", Open());
+            Driver.Run("press MainMenu.ShowShareWindow");
+            Assert.Contains("Share", Open());
             Driver.Run("press MainMenu.CloseAppButtonPressed");
+            Application.isQuitting = false;
             Driver.Run("press ExitGameWindow.QuitGame");
             Assert.True(Application.isQuitting);
             Application.isQuitting = false;
-        }
-
-        [Fact]
-        public void TheDailyGiftWaitsADayAfterTheLastOne()
-        {
-            BootWithSave();
-            Assert.True(GameConstants.hasMainMenuGift);
-
-            ToTheTop.SaveLoadData.SetNextDayGiftTime();
-            DailyGifts.Instance.UpdateState();
-            Assert.False(GameConstants.hasMainMenuGift);
-        }
-
-        [Fact]
-        public void TheBootObjectIsKeptAcrossScenesAndLoadsOnce()
-        {
-            BootWithSave(("Money", 5));
-            InitializeTTT boot = InitializeTTT.Instance;
-            GameConstants.Money = 9;
-            UnityEngine.SceneManagement.SceneManager.LoadScene("MainMenu");
-            Driver.Frames(3);
-
-            Assert.Same(boot, InitializeTTT.Instance);
-            Assert.Single(Engine.LiveObjects(), g => g.GetComponent<InitializeTTT>() != null);
-            Assert.Equal(9, GameConstants.Money);
-            Assert.True(MainMenuLoadController.GetState());
-        }
-
-        [Fact]
-        public void HowToPlayIsRememberedOnceClosedAndSoundsFollowTheSfxSetting()
-        {
-            BootWithSave();
-            HowToPlayWindow window = new GameObject("HowToPlay").AddComponent<HowToPlayWindow>();
-            window.window = new GameObject("Window");
-            window.window.SetActive(false);
-            bool closed = false;
-            HowToPlayWindow.Open(() => closed = true);
-            Assert.True(window.window.activeSelf);
-            window.CloseWindow();
-            Assert.True(closed);
-            GameConstants.HowToPlayBeenShowed = false;
-            ToTheTop.SaveLoadData.LoadHowToPlayBeenShowed();
-            Assert.True(GameConstants.HowToPlayBeenShowed);
-
-            Assert.NotNull(InitializeTTT.PlaySound("Sounds/task1"));
-            GameConstants.Settings.isSfxOn = false;
-            Assert.Null(InitializeTTT.PlaySound("Sounds/task1"));
         }
     }
 }

@@ -55,6 +55,10 @@ namespace Game.Tests
         {
             BootWithSave();
             Driver.Press("GiftBoxHands", "Open");
+            Assert.False(IsOpen("GiftWindow"));
+            Driver.Run("click Tips/Close");
+            Driver.Frames(100);
+            Driver.Press("GiftBoxHands", "Open");
             Driver.Frames(200);
             Assert.Equal("1 000", MainMenu.Instance.giftWindow.GetComponent<GiftContaintsWindow>().text.text);
             Driver.Press("GiftContaintsWindow", "GetGift");
@@ -70,6 +74,8 @@ namespace Game.Tests
             SaveLoadData.DecreaseLastGiftTime(24 * 60);
             PlayerPrefs.Save();
             Driver.Boot();
+            Driver.Run("click Tips/Close");
+            Driver.Frames(100);
             Driver.Press("GiftBoxHands", "Open");
             Driver.Frames(200);
             Driver.Press("GiftContaintsWindow", "GetDoubleGift");

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using E7.Native;
 using UnityEngine;
 
@@ -14,6 +15,11 @@ public class InitializeTTT : MonoBehaviour
     /// </summary>
     public static int currentCloseableId = 0;
 
+    /// <summary>
+    /// The canvases shown at the end of the last frame, with the frame each was shown in (ExtensionCloseable).
+    /// </summary>
+    public static Dictionary<Canvas, int> shownCanvases = new Dictionary<Canvas, int>();
+
     public AudioSource shieldSound;
 
     private const string climberSprites = "Textures/Players/Climber/";
@@ -28,6 +34,11 @@ public class InitializeTTT : MonoBehaviour
         Instance = this;
         DontDestroyOnLoad(gameObject);
         GameLoad.Load();
+    }
+
+    private void LateUpdate()
+    {
+        ExtensionCloseable.RememberShownWindows();
     }
 
     public static NativeAudioController PlaySound(string path)
