@@ -34,7 +34,7 @@ namespace Example
                 // first: GameUI hides the menu in its Awake, before the effect hosts below choose their instance
                 BuildGameUI();
                 Building(8, true);
-                GameRoot(false);
+                GameRoot();
                 Make("PlayerManager", null, typeof(PlayerManager));
                 Make("BuildingController", null, typeof(ToTheTop.BuildingController));
                 Make("Weather", null, typeof(WheaherManager));
@@ -78,7 +78,7 @@ namespace Example
                 Make("Hand", tutorial.transform, typeof(TutorialHand));
 
                 Building(7, false);
-                GameRoot(true);
+                GameRoot();
                 Make("PlayerManager", null, typeof(PlayerManager));
                 Make("Weather", null, typeof(WheaherManager));
                 EffectHosts();
@@ -140,14 +140,10 @@ namespace Example
         }
 
         /// <summary>GameRoot/EnemyManager/FallingEnemy: where falling things live (the tutorial's enemies, alien blood).</summary>
-        static void GameRoot(bool withManager)
+        static void GameRoot()
         {
             GameObject manager = Make("EnemyManager", Make("GameRoot", null).transform);
-            GameObject falling = Make("FallingEnemy", manager.transform);
-            if (withManager)
-            {
-                manager.AddComponent<EnemyManager>().fallingEnemy = falling.transform;
-            }
+            manager.AddComponent<EnemyManager>().fallingEnemy = Make("FallingEnemy", manager.transform).transform;
         }
 
         static void EffectHosts()
@@ -343,7 +339,8 @@ namespace Example
             Enemy component = enemy.GetComponent<Enemy>();
             component.spriteRenderer = Make("Sprite", enemy.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
             component.shadowRenderer = Make("Shadow", enemy.transform, typeof(SpriteRenderer)).GetComponent<SpriteRenderer>();
-            Collide(enemy, ThingSize);
+            // the whale falls over both columns
+            Collide(enemy, e.EnemyType == JsonClasses.EnemyParam.ENEMY_TYPE.DOUBLE_DOWN ? WallWideSize : ThingSize);
             return enemy;
         }
 

@@ -46,7 +46,7 @@ namespace Game.Tests
         }
 
         /// <summary>An enemy of the data thrown at the hero from just above, in the hero's column.</summary>
-        static GameObject ThrowAtHero(string id)
+        internal static GameObject ThrowAtHero(string id)
         {
             JsonClasses.EnemyParam param = ToTheTop.BuildingController.Instance.windowedEnemys.enemysList.First(e => e.ID == id);
             GameObject enemy = Object.Instantiate(Resources.Load<GameObject>(param.PrefabPath), GameObject.Find("GameRoot/EnemyManager/FallingEnemy").transform);
@@ -59,13 +59,13 @@ namespace Game.Tests
         /// <summary>An item of the data put where the hero is.</summary>
         static void PutAtHero(string id)
         {
-            JsonClasses.ItemParams param = ToTheTop.BuildingController.windowedItems.itemsList.First(i => i.ID == id);
+            JsonClasses.ItemParams param = JsonUtility.FromJson<JsonClasses.Items>(Resources.Load<TextAsset>("JsonData/WindowedItems").text).itemsList.First(i => i.ID == id);
             GameObject item = Object.Instantiate(Resources.Load<GameObject>(param.PrefabPath ?? param.possibilities[0].PrefabPath), GameObject.Find("GameRoot/EnemyManager/FallingEnemy").transform);
             item.GetComponent<Item>().Initialize(param);
             item.transform.position = Player.Instance.transform.position;
         }
 
-        static GameObject Die(string by = "Cat")
+        internal static GameObject Die(string by = "Cat")
         {
             GameConstants.Cheats.GodMode = false;
             GameObject enemy = ThrowAtHero(by);
@@ -154,6 +154,50 @@ namespace Game.Tests
             Driver.Run("press Tutorial.Continue");
             Driver.Frames(10);
             Assert.NotEqual(z, enemy.position.z);
+        }
+
+        [Fact]
+        public void ABoxsEnemyBonusDropsTheWhaleWhoseGodModeEndsWhenThePlayerHoldsTheScreenUnderIt()
+        {
+            StartRun();
+            Driver.Hold(true);
+            Driver.Frames(40);
+            Driver.Release();
+            for (int i = 0; i < 50 && GameConstants.Statistics.EnemyBoxCntr == 0; i++)
+            {
+                PutAtHero("Box");
+                Driver.Frames(5);
+            }
+            Transform falling = EnemyManager.Instance.fallingEnemy;
+            for (int i = 0; i < 600 && falling.Find("DON'T PANIC") == null; i++)
+            {
+                Driver.Hold(i % 100 < 50);
+                Driver.Frames(1);
+            }
+            Driver.Release();
+            Driver.Frames(2);
+            Assert.NotNull(falling.Find("DON'T PANIC"));
+            Assert.True(GameConstants.isWhalePetunGodMode);
+            Assert.False(GameConstants.isWhale_petun);
+
+            Driver.Frames(100);
+            Driver.Hold(true);
+            Driver.Frames(5);
+            Assert.False(GameConstants.isWhalePetunGodMode);
+        }
+
+        [Fact]
+        public void EachDeathCountsOnceForTheDeadsAchievement()
+        {
+            StartRun();
+            int deads = GameConstants.Achievements.DeadCntr;
+            Die();
+            Driver.Frames(60);
+            Driver.Run("press GameOver.RetartGame");
+            Driver.Frames(60);
+            Die();
+            Assert.Equal(deads + 2, GameConstants.Achievements.DeadCntr);
+            Assert.Equal(deads + 2, CalculateAchievements.achievementsList.achievementsList.First(a => a.ID == "Deads").Quantity);
         }
 
         [Fact]
@@ -247,12 +291,19 @@ namespace Game.Tests
         public void SkipOnTheTutorialOfferMarksItCompleteAndLoadsTheGame()
         {
             BootWithSave(false);
+            Driver.Run("click Tips/Close");
+            Driver.Frames(100);
+            Driver.Run("press GiftBoxHands.Open");
+            Driver.Frames(200);
+            Driver.Run("press GiftContaintsWindow.GetGift");
+            Assert.Equal(1000, GameConstants.OneGameStatistics.Money);
             Driver.Run("press MainMenu.StartGame");
             Driver.Run("press SkipTutorial.SkipTutorialNow");
             Driver.Frames(5);
             Assert.Equal("Game", Scene());
             Assert.True(GameConstants.Tutorial.isComplete);
             Assert.Equal(1, SPlayerPrefs.GetInt("Tutorial.isComplete", 0));
+            Assert.Equal(0, GameConstants.OneGameStatistics.Money);
         }
 
         [Theory]
@@ -299,10 +350,18 @@ namespace Game.Tests
             Assert.False(GameConstants.Tutorial.haveKatana);
             Assert.False(GameConstants.Tutorial.isDead);
 
+            int money = GameConstants.Money;
+            PutAtHero("Money");
+            Driver.Frames(5);
+            Assert.Equal(GameConstants.Money - money, Tutorial.Instance.TutorialMoney);
+            Assert.True(Tutorial.Instance.TutorialMoney > 0);
+
+            int deaths = GameConstants.Tutorial.deadCntd;
             EnemyManager.Instance.CreateEnemy(0, 0, 300);
             Driver.Frames(100);
             Assert.True(GameConstants.Tutorial.isDead);
             Assert.True(DeadUI.Instance.canvas.enabled);
+            Assert.Equal(deaths + 1, GameConstants.Tutorial.deadCntd);
         }
 
         [Fact]

@@ -59,21 +59,49 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_TheAppStartComesFirstThenTheNicknameScenesAndGameStatsReachTheServer()
+        public void J20_TheAppStartComesFirstThenTheNicknameTheTutorialsStepAndEachGamesStatsReachTheServer()
         {
+            SPlayerPrefs.SetInt("GameConstants.experiment2ID", (int)GameConstants.Experiment2.none);
+            SPlayerPrefs.Save();
             Driver.Boot();
             Driver.Run("press GameRules.AcceptRules");
             Driver.Run("type Ann");
             Driver.Run("press NickName.OnOkClick");
-            GameConstants.MaxFloor = 14;
-            Telemetry.SendGameStats(GameStatistics.GameStatsJson());
-            Telemetry.UploadTutorialData(3, 4, 60, 1);
-            Until(() => Sent("setnickname").Length > 0 && Sent("game-over").Length > 0 && Sent("tutorial").Length > 0 && Sent("openscene").Any(c => c.Contains("\"Name\":\"MainMenu\"")));
+            Driver.Run("press MainMenu.StartGame");
+            Driver.Run("press SkipTutorial.PlayTutorialNow");
+            Driver.Run("press HowToPlayWindow.CloseWindow");
+            Driver.Run("click PopupOk/Ok");
+            Driver.Run("hold right");
+            Driver.Frames(50);
+            Driver.Run("release");
+            Driver.Run("key Escape");
+            Driver.Run("press Tutorial.Dead");
+            Driver.Frames(100);
+
+            UnityEngine.Random.InitState(1);
+            Driver.Run("press MainMenu.StartGame");
+            int[] scores = new int[2];
+            for (int game = 0; game < 2; game++)
+            {
+                Driver.Run(game == 0 ? "frames 60" : "press GameOver.RetartGame");
+                Driver.Frames(60);
+                GameConstants.Cheats.GodMode = true;
+                Driver.Run("hold left");
+                Driver.Frames(60 + 30 * game);
+                GameplayTests.Die();
+                scores[game] = GameConstants.LastScore;
+                Driver.Frames(100);
+            }
+            Until(() => Sent("setnickname").Length > 0 && Sent("tutorial").Length == 1 && Sent("game-over").Length == 3);
 
             Assert.Equal("start-application", server.Commands[0].Key);
             Assert.Contains("\"NickName\":\"Ann\"", Sent("setnickname")[0]);
-            Assert.Contains("{\"ID\":\"Floor\",\"Count\":\"13\"}", Sent("game-over")[0]);
-            Assert.Contains("\"BreakStep\":4", Sent("tutorial")[0]);
+            Assert.Contains("\"BreakStep\":1", Sent("tutorial")[0]);
+            string[] games = Sent("game-over").Skip(1).ToArray();
+            Assert.True(scores[0] > 0 && scores[1] > 0);
+            for (int game = 0; game < 2; game++)
+                Assert.Contains("{\"ID\":\"Score\",\"Count\":\"" + scores[game] + "\"}", games[game]);
+            Assert.NotEqual(games[0].Split("\"GameUUID\":")[1].Substring(0, 40), games[1].Split("\"GameUUID\":")[1].Substring(0, 40));
         }
 
         [Fact]

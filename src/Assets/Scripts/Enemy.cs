@@ -200,6 +200,7 @@ public class Enemy : MonoBehaviour {
 				if (!go) {
 
 					GameOver ();
+					return;
 
 				} else {
 

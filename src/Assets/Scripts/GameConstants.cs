@@ -947,6 +947,7 @@ public static class GameConstants
     }
     public static void ClearGameData() {
         GameConstants.OneGameStatistics.Clear();
+        GameStatistics.ClearGameUIID();
         Utils.BeenVibratedOnItSoon.Clear();
         EnemyRules.Clear();
         MaxGeneratedFloor = 8;

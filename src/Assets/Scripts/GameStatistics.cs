@@ -138,7 +138,7 @@ public static class GameStatistics
         gameStats.gameAchievements[1].Count = GameConstants.OneGameStatistics.Money.ToString();
 
         gameStats.gameAchievements[2].ID = "Score";
-        gameStats.gameAchievements[2].Count = ((int)(Utils.tempScoreKeeper)).ToString();
+        gameStats.gameAchievements[2].Count = GameConstants.LastScore.ToString();
 
         gameStats.gameAchievements[3].ID = "GameTime";
         gameStats.gameAchievements[3].Count = ((int)GameConstants.OneGameStatistics.GameTime).ToString();

@@ -220,7 +220,6 @@ public partial class Item : MonoBehaviour
 				if (itemParam.ID == "Money")
 				{
 					Enemy.ShowMoneyAnim(itemParam.Money, default);
-					Tutorial.Instance.TutorialMoney += itemParam.Money;
 				}
 				if (itemParam.ID == "AlienBlood")
 				{

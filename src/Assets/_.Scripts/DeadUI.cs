@@ -38,6 +38,8 @@ public class DeadUI : MonoBehaviour
 
     public void ShowDeadUI(string killedBy)
     {
+        GameConstants.Achievements.DeadCntr++;
+        CalculateAchievements.Calculate("Deads");
         canvas.enabled = true;
         killedByText.text = killedBy;
 

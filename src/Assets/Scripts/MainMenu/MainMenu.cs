@@ -561,6 +561,7 @@ public partial class MainMenu : MonoBehaviour
     {
         Telemetry.UploadTutorialData(2, 0, 0, 0);
         GameConstants.Tutorial.isComplete = true;
+        GameConstants.ClearGameData();
         UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("Game");
     }
 

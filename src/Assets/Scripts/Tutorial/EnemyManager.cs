@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 
 /// <summary>
-/// Drops the tutorial's falling enemies from the top of the screen into the left or right column.
+/// Drops falling enemies from the top of the screen: the tutorial's, into the left or right column, and a run's whale.
 /// The enemies live under its child "FallingEnemy" (GameRoot/EnemyManager/FallingEnemy).
 /// </summary>
 public class EnemyManager : MonoBehaviour
@@ -26,9 +26,21 @@ public class EnemyManager : MonoBehaviour
     }
 
     /// <summary>
+    /// Drops the whale that a surprise box brought (BuildingController leaves it in GameConstants.Whale_petun_Param).
+    /// </summary>
+    void Update()
+    {
+        if (GameConstants.isWhale_petun)
+        {
+            GameConstants.isWhale_petun = false;
+            Drop(GameConstants.Whale_petun_Param, 0f);
+        }
+    }
+
+    /// <summary>
     /// Drops enemy number index in the left (side 1) or right (side 0) column; a speed of 0 keeps the data's speed.
     /// </summary>
-    public void CreateEnemy(int index, int side, int speed = default)
+    public void CreateEnemy(int index, int side, int speed = 0)
     {
         JsonClasses.EnemyParam enemyParam = enemys.enemysList.First(x => x.ID == enemyIds[index]);
         if (speed != 0)
@@ -37,12 +49,16 @@ public class EnemyManager : MonoBehaviour
             enemyParam.Speed = speed;
         }
 
-        GameObject enemy = Instantiate(Resources.Load<GameObject>(enemyParam.PrefabPath), fallingEnemy);
-        enemy.name = enemyParam.ID;
-        enemy.transform.position = new Vector3(side == 1 ? -GameConstants.Player.X_Indent : GameConstants.Player.X_Indent,
-            fallingEnemy.position.y, GameConstants.Game.UnityScreenMax);
-        enemy.GetComponent<Enemy>().Initialize(enemyParam);
+        Drop(enemyParam, side == 1 ? -GameConstants.Player.X_Indent : GameConstants.Player.X_Indent);
 
         GameConstants.Tutorial.isEnemyOut = false;
+    }
+
+    private void Drop(JsonClasses.EnemyParam enemyParam, float x)
+    {
+        GameObject enemy = Instantiate(Resources.Load<GameObject>(enemyParam.PrefabPath), fallingEnemy);
+        enemy.name = enemyParam.ID;
+        enemy.transform.position = new Vector3(x, fallingEnemy.position.y, GameConstants.Game.UnityScreenMax);
+        enemy.GetComponent<Enemy>().Initialize(enemyParam);
     }
 }
