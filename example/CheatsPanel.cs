@@ -1,5 +1,6 @@
-// The hidden cheats panel of the menu: ten taps on the version label (ShowCheats) open it; its rows
-// (the "Prefabs/UI/CheatItem" prefab) hold the values typed in.
+// The hidden cheats panel of the "MainMenu" scene (not of the kept menu: loading another scene destroys it,
+// and its rows apply the values typed in once): ten taps on the version label (ShowCheats) open it; its rows
+// are the "Prefabs/UI/CheatItem" prefab.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -7,7 +8,7 @@ namespace Example
 {
     public static partial class Scenes
     {
-        static partial void BuildCheats(GameObject menu)
+        static partial void BuildCheats()
         {
             Resources.RegisterPrefab("Prefabs/UI/CheatItem", () =>
             {
@@ -16,12 +17,13 @@ namespace Example
                 row.Count = Make("Count", row.transform, typeof(InputField)).GetComponent<InputField>();
                 return row.gameObject;
             });
-            GameObject panel = Make("CheatsPanel", menu.transform, typeof(Canvas));
+            GameObject panel = Make("CheatsPanel", null, typeof(Canvas));
             Cheats cheats = panel.AddComponent<Cheats>();
             cheats.content = Make("Content", Make("Scroll", panel.transform).transform).transform;
             panel.SetActive(false);
-            ShowCheats show = menu.GetComponentInChildren<ShowCheats>(true) ?? Make("Version", menu.transform, typeof(Text)).AddComponent<ShowCheats>();
-            show.OpenHided = new[] { panel };
+            GameObject version = Make("Version", null, typeof(Text), typeof(ShowCheats));
+            version.GetComponent<Text>().text = Application.version;
+            version.GetComponent<ShowCheats>().OpenHided = new[] { panel };
         }
     }
 }

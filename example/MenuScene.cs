@@ -1,6 +1,6 @@
 // The "MainMenu" scene: the boot object (InitializeTTT with Telemetry, kept across scenes), the camera,
-// the loading overlay and the MainMenuLoadController with its menu prefab. The prefab holds MainMenu and
-// the menu's panels and windows; the other parts fill the shop, rewards, leaderboard and cheats panels.
+// the loading overlay, the MainMenuLoadController with its menu prefab and the cheats panel. The prefab holds
+// MainMenu and the menu's panels and windows; the other parts fill the shop, rewards and leaderboard panels.
 using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -26,6 +26,7 @@ namespace Example
                 loading.myCanvas = loading.GetComponent<Canvas>();
                 loading.myCanvas.enabled = false;
                 Make("MainMenuLoadController", null, typeof(MainMenuLoadController)).GetComponent<MainMenuLoadController>().MainMenuPrefab = Resources.Load<GameObject>(MenuPrefab);
+                BuildCheats();
             });
         }
 
@@ -53,7 +54,6 @@ namespace Example
             Make("Player", t, typeof(MainMenuPlayerControl));
             Make("PlayersAnimation", t, typeof(MainMenuPlayersAnimation));
             Make("DailyGifts", t, typeof(DailyGifts));
-            Make("Version", t, typeof(Text), typeof(ShowCheats)).GetComponent<Text>().text = Application.version;
             menu.playButtonWindow = Make("PlayButton", t, typeof(OpenableWindow)).GetComponent<OpenableWindow>();
             // the play button slides in with the menu (StartOpenMenuEffects); the gift panel slides out while a gift waits
             menu.playButtonWindow.window = At(menu.playButtonWindow.transform, "Window", 0f, -1500f);
@@ -98,7 +98,6 @@ namespace Example
             BuildShop(menu.shopAppearable.gameObject);
             BuildLeaderboard(menu.leaderboardAppearable.gameObject);
             BuildRewards(root);
-            BuildCheats(root);
             return root;
         }
 

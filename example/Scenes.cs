@@ -32,8 +32,8 @@ namespace Example
         /// <summary>Fills the leaderboard panel of the menu.</summary>
         static partial void BuildLeaderboard(GameObject leaderboardPanel);
 
-        /// <summary>Adds the hidden cheats panel to the menu.</summary>
-        static partial void BuildCheats(GameObject menu);
+        /// <summary>Adds the version label and the hidden cheats panel to the "MainMenu" scene.</summary>
+        static partial void BuildCheats();
 
         /// <summary>A new object with the given components, under <paramref name="parent"/>.</summary>
         public static GameObject Make(string name, Transform parent, params System.Type[] components)

@@ -1,6 +1,7 @@
 // Stand-in for Unity's runtime services: simulated Time, Input set by the start, a fixed portrait
-// Screen, Application, Debug (kept in a log the start can print), yield instructions, attributes,
-// Random, SystemInfo, Handheld and the Android bridge (answers nothing, as off-device).
+// Screen, Application (its system language is the process's culture, which LANG sets), Debug (kept in a
+// log the start can print), yield instructions, attributes, Random, SystemInfo, Handheld and the
+// Android bridge (answers nothing, as off-device).
 using System;
 using System.Collections.Generic;
 
@@ -139,7 +140,8 @@ namespace UnityEngine
         public static RuntimePlatform platform = RuntimePlatform.LinuxPlayer;
         public static string version = "1.0";
         public static string identifier = "com.belvatra.climbordie";
-        public static SystemLanguage systemLanguage = SystemLanguage.English;
+        public static SystemLanguage systemLanguage = Enum.TryParse(System.Globalization.CultureInfo.GetCultureInfo(
+            System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName).EnglishName, out SystemLanguage language) ? language : SystemLanguage.Unknown;
         public static bool isQuitting;
 
         public static string persistentDataPath

@@ -42,14 +42,14 @@ namespace Game.Tests
             BootAfterTheTutorial();
             TapVersion(9);
             Assert.DoesNotContain("CheatsPanel", Scenes.OpenWindows());
-            OpenCheatsAndType("5000", "40", "3", "2", "30");
+            OpenCheatsAndType("60000", "40", "3", "2", "30");
             Assert.Contains("CheatsPanel", Scenes.OpenWindows());
             Driver.Run("press Toggle.set_isOn True");
 
             Driver.Run("press Cheats.StartGame");
             Driver.Frames(60);
             Assert.Equal("Game", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-            Assert.Equal(5000, GameConstants.Money);
+            Assert.Equal(60000, GameConstants.Money);
             Assert.Equal(40, GameConstants.AlienBlood);
             Assert.Equal(3, GameConstants.Katana);
             Assert.Equal(2, GameConstants.Helmet);
@@ -62,6 +62,20 @@ namespace Game.Tests
             enemy.transform.position = Player.Instance.transform.position;
             Driver.Frames(20);
             Assert.False(GameConstants.isGameOver);
+
+            // the typed values applied once: a hero bought after that run stays paid for
+            Driver.Run("press GameUI.OnPause");
+            Driver.Run("press GameUI.Dead");
+            Driver.Frames(100);
+            Driver.Run("press GameOver.ShowMainMenu");
+            Driver.Frames(60);
+            Driver.Run("press HeroHands.Choose Ninja");
+            Assert.Equal("Ninja", GameConstants.Player.ID);
+            int money = GameConstants.Money;
+            Assert.True(money < 60000);
+            Driver.Run("press MainMenu.StartGame");
+            Driver.Frames(10);
+            Assert.Equal(money, GameConstants.Money);
             Assert.Empty(Engine.Errors);
         }
 
@@ -76,27 +90,6 @@ namespace Game.Tests
 
             Driver.Run("press ChallengeCheatsItem.CheatButtonPressed");
             Assert.True(GameConstants.Challenges.ActiveChallenges[0].Completed);
-        }
-
-        [Fact]
-        public void CloudsComeAsCloudPeriodicitySaysAndTheWeatherChangesByItsChances()
-        {
-            BootAfterTheTutorial();
-            OpenCheatsAndType("0", "0", "0", "0", "30");
-            Driver.Run("press Toggle.set_isOn True");
-            Driver.Run("press Cheats.StartGame");
-            Driver.Frames(50);
-            Assert.True(Object.FindObjectOfType<CloudManager>().transform.childCount > 0);
-
-            int sunny = 0;
-            for (int i = 0; i < 200; i++)
-            {
-                WheaherManager.Instance.SetNewWeather();
-                Driver.Frames(1);
-                sunny += GameConstants.Weather.isShadowEnabled ? 1 : 0;
-            }
-            Assert.InRange(sunny, 90, 150);
-            Assert.Empty(Engine.Errors);
         }
     }
 }

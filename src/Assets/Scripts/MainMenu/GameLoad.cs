@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Loads the game once, at the start, before the menu wakes (InitializeTTT runs it): the saved game, the
-/// localization and the active hero, then sends the app-start telemetry. The main menu waits for LoadCompleted.
+/// Loads the game once, at the start, before the menu wakes (InitializeTTT runs it): the saved game (with the
+/// device's language when it holds none), the localization and the active hero, then sends the app-start telemetry. The main menu waits for LoadCompleted.
 /// </summary>
 public static class GameLoad
 {
@@ -12,6 +12,10 @@ public static class GameLoad
     public static void Load()
     {
         ToTheTop.SaveLoadData.LoadData();
+        if (string.IsNullOrEmpty(GameConstants.Settings.Language))
+        {
+            GameConstants.Settings.Language = GameStatistics.GetLanguage();
+        }
         LocalizationManager.LoadLocalizedText("Localization/English");
 
         JsonClasses.Players players = JsonUtility.FromJson<JsonClasses.Players>(Resources.Load<TextAsset>("JsonData/Players").text);
