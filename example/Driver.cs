@@ -3,7 +3,6 @@
 using System;
 using System.Linq;
 using System.Reflection;
-using System.Reflection.Emit;
 using System.Text;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -18,7 +17,6 @@ namespace Example
         public static void Boot()
         {
             Engine.Reset();
-            ResetGameStatics();
             Input.Clear();
             PlayerPrefs.Reload();
             string server = Environment.GetEnvironmentVariable("GAME_SERVER_ADDR");
@@ -27,25 +25,6 @@ namespace Example
             Scenes.Register();
             SceneManager.LoadScene("MainMenu");
             Frames(50);
-        }
-
-        /// <summary>A new start is a new process: every static field of the game's own classes gets its first value again.</summary>
-        static void ResetGameStatics()
-        {
-            foreach (Type type in typeof(MainMenu).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains("<")))
-            {
-                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    if (!f.IsLiteral && !f.IsInitOnly)
-                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-                if (type.TypeInitializer == null)
-                    continue;
-                // ConstructorInfo.Invoke does not run a static constructor twice; a call from IL does
-                DynamicMethod rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, type.Module, true);
-                ILGenerator il = rerun.GetILGenerator();
-                il.Emit(OpCodes.Call, type.TypeInitializer);
-                il.Emit(OpCodes.Ret);
-                ((Action)rerun.CreateDelegate(typeof(Action)))();
-            }
         }
 
         /// <summary>Quits as the player does: the objects are destroyed (OnDisable saves) and the prefs are written.</summary>

@@ -13,7 +13,8 @@ namespace Example
         static readonly string[] ItemsTab = { "LearnEnergySkill", "Sword", "Helmet", "Energy", "IncreaseSwordSlot", "IncreaseHelmetSlot", "IncreaseEnergySlot" };
         static readonly string[] SkillsTab = { "IncreaseShieldTime", "IncreaseEnergydTime", "BonusMoneyMuliplier", "IncreaseMedalPoints", "IncreaseMeatgrinderTime", "TraderCoefficient" };
 
-        /// <summary>How many katana, helmet or energy slots each range of levels opens.</summary>
+        /// <summary>How many katana, helmet or energy slots each range of levels opens: ShopElement's inspector values,
+        /// as the scene would hold them.</summary>
         static JsonClasses.SlotsByLevel[] Slots()
         {
             return new[]

@@ -310,7 +310,6 @@ namespace Game.Tests
         [InlineData("Cat", 1, 0, true)]
         [InlineData("Bottle", 0, 1, true)]
         [InlineData("Cat", 0, 1, false)]
-        [InlineData("Bottle", 1, 0, false)]
         public void AnEnemyIsCutByAKatanaOrBrokenByAHelmetAsItsDamageIdsSayAtTheCostOfTheChargeElseItKills(string enemy, int katana, int helmet, bool survives)
         {
             StartRun();

@@ -10,7 +10,7 @@ namespace Game.Tests
         [Fact]
         public void J1_FirstStartShowsTheRulesThenTheNicknameAndASecondStartGoesStraightToTheMenu()
         {
-            Driver.Boot();
+            Boot();
             Assert.Contains("GameRules(Clone)", Open());
             Assert.DoesNotContain("NickName", Open());
 
@@ -20,7 +20,7 @@ namespace Game.Tests
             Driver.Run("type Bob");
             Driver.Run("press NickName.OnOkClick");
 
-            Driver.Boot();
+            Boot();
             Assert.DoesNotContain("GameRules(Clone)", Open());
             Assert.DoesNotContain("NickName", Open());
             Assert.Contains("MainMenu(Clone)", Open());
@@ -47,18 +47,18 @@ namespace Game.Tests
         {
             SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
             SPlayerPrefs.Save();
-            Driver.Boot();
+            Boot();
             Driver.Run("press NickName.OnOkClick");
             Assert.Equal("", GameConstants.Settings.Name);
 
-            Driver.Boot();
+            Boot();
             Assert.Contains("NickName", Open());
             Driver.Run("type Bob");
             Driver.Run("press NickName.OnOkClick");
             Assert.Equal("Bob", GameConstants.Settings.Name);
             Assert.DoesNotContain("NickName", Open());
 
-            Driver.Boot();
+            Boot();
             Assert.Equal("Bob", GameConstants.Settings.Name);
         }
 
@@ -80,7 +80,7 @@ namespace Game.Tests
             Assert.Contains("PopupOk", Open());
             Assert.Equal(LocalizationManager.GetLocalizedValue("Shop_NotEnoughMoney"), PopupOkWindow.Instance.itsText.text);
 
-            Driver.Boot();
+            Boot();
             Assert.Equal("Ninja", GameConstants.Player.ID);
             Assert.Equal("Prefabs/Players/Ninja", GameConstants.Player.Prefab);
             Driver.Run("press HeroHands.Choose Climber");
@@ -95,7 +95,7 @@ namespace Game.Tests
         {
             SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
             SPlayerPrefs.Save();
-            Driver.Boot();
+            Boot();
             Driver.Run("key Escape");
             Driver.Frames(30);
             Assert.DoesNotContain("NickName", Open());

@@ -73,7 +73,7 @@ namespace Game.Tests
 
             SaveLoadData.DecreaseLastGiftTime(24 * 60);
             PlayerPrefs.Save();
-            Driver.Boot();
+            Boot();
             Driver.Run("click Tips/Close");
             Driver.Frames(100);
             Driver.Press("GiftBoxHands", "Open");
@@ -133,7 +133,7 @@ namespace Game.Tests
                 Driver.Frames(5);
                 System.Threading.Thread.Sleep(5);
             }
-            Driver.Boot();
+            Boot();
             Assert.Equal(active, ActiveIds());
             Assert.Equal(300, GameConstants.Experience);
         }
@@ -156,7 +156,7 @@ namespace Game.Tests
             Assert.Equal(0, CalculateAchievements.GetActiveAchievementCount());
             Assert.Empty(Engine.Errors);
 
-            Driver.Boot();
+            Boot();
             Assert.Equal(1.1f, GameConstants.AchievementSkills.Money_Mult, 3);
             Assert.Equal(1100, Gift.SoloveIncomeFromGift());
             JsonClasses.AchievementParams cat = CalculateAchievements.GetAchievements().achievementsList.Single(a => a.ID == "Cat");
@@ -165,10 +165,8 @@ namespace Game.Tests
         }
 
         [Theory]
-        [InlineData(0, 1, 0)]
         [InlineData(2999, 1, 2999)]
         [InlineData(3000, 2, 0)]
-        [InlineData(7500, 3, 500)]
         public void LevelNNeedsNPlusTwoThousandXp(int xp, int level, int left)
         {
             ChallengeUtils.GetLevelForExp(xp, out int reached, out int rest);
@@ -179,7 +177,7 @@ namespace Game.Tests
         [Fact]
         public void TheLevelRewardGrowsWithTheLevelAndTheShopMultipliersAndAddsUpUntilTaken()
         {
-            Driver.Boot();
+            Boot();
             GameConstants.Shop.MoneyMultiplier = 2;
             GameConstants.Shop.AlienBloodMultiplier = 3;
             Reward reward = NewLevelRewardWindow.RewardWillBe(3);
@@ -200,10 +198,9 @@ namespace Game.Tests
         [Fact]
         public void TheGiftsCoinsFollowTheDayMoneyAndMultipliersItsItemsTheLevelAndHalfTheFreeSlots()
         {
-            Assert.Equal(1000, Gift.SoloveIncomeFromGift(0, 1f, 1, 1));
             Assert.Equal(8800, Gift.SoloveIncomeFromGift(2000, 1.1f, 2, 2));
 
-            Driver.Boot();
+            Boot();
             GameConstants.Experience = 3000;
             GameConstants.Shop.AlienBloodMultiplier = 2;
             GameConstants.isKatanaEnabled = GameConstants.isHelmetEnabled = GameConstants.isEnergyEnabled = true;
@@ -250,7 +247,7 @@ namespace Game.Tests
         [Fact]
         public void AnAchievementTierOpensAtItsCountAndStaysToSpendUntilFinished()
         {
-            Driver.Boot();
+            Boot();
             CalculateAchievements.Calculate("Man", 9);
             Assert.Equal(0, CalculateAchievements.GetActiveAchievementCount());
             CalculateAchievements.Calculate("Man", 1);

@@ -10,7 +10,7 @@ namespace Game.Tests
         [Fact]
         public void J19_WhatARunLeftIsSavedEncryptedAndComesBackFromTheFile()
         {
-            Driver.Boot();
+            Boot();
             GameConstants.Money = 4321;
             GameConstants.AlienBlood = 12;
             GameConstants.Katana = 3;
@@ -51,7 +51,7 @@ namespace Game.Tests
         [Fact]
         public void TheScoreCountsWithTheAchievementScoreMultiplier()
         {
-            Driver.Boot();
+            Boot();
             GameConstants.AchievementSkills.Score_Mult = 1.5f;
             Utils.AddScore(3);
             Utils.AddScore(3);

@@ -63,7 +63,7 @@ namespace Game.Tests
         {
             SPlayerPrefs.SetInt("GameConstants.experiment2ID", (int)GameConstants.Experiment2.none);
             SPlayerPrefs.Save();
-            Driver.Boot();
+            Boot();
             Driver.Run("press GameRules.AcceptRules");
             Driver.Run("type Ann");
             Driver.Run("press NickName.OnOkClick");

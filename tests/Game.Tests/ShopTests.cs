@@ -16,7 +16,7 @@ namespace Game.Tests
 
         static void OpenShop(int tab, int money = 0, int blood = 0)
         {
-            Driver.Boot();
+            Boot();
             GameConstants.Money = money;
             GameConstants.AlienBlood = blood;
             Driver.Press("MainMenu", "ShowShop");

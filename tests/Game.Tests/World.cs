@@ -2,6 +2,9 @@
 // the start's own Driver; the game's state is static, so tests run one at a time.
 using System;
 using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using Example;
 using UnityEngine;
 using Xunit;
@@ -32,7 +35,35 @@ namespace Game.Tests
             foreach (var (key, value) in values)
                 SPlayerPrefs.SetInt(key, value);
             SPlayerPrefs.Save();
+            Boot();
+        }
+
+        /// <summary>A start of the game, as a new process would make it: the last one's objects gone (saving as they go),
+        /// the game's static state new.</summary>
+        protected static void Boot()
+        {
+            Engine.Reset();
+            ResetGameStatics();
             Driver.Boot();
+        }
+
+        /// <summary>A new start is a new process: every static field of the game's own classes gets its first value again.</summary>
+        static void ResetGameStatics()
+        {
+            foreach (Type type in typeof(MainMenu).Assembly.GetTypes().Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains("<")))
+            {
+                foreach (FieldInfo f in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (!f.IsLiteral && !f.IsInitOnly)
+                        f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+                if (type.TypeInitializer == null)
+                    continue;
+                // ConstructorInfo.Invoke does not run a static constructor twice; a call from IL does
+                DynamicMethod rerun = new DynamicMethod("rerun", null, Type.EmptyTypes, type.Module, true);
+                ILGenerator il = rerun.GetILGenerator();
+                il.Emit(OpCodes.Call, type.TypeInitializer);
+                il.Emit(OpCodes.Ret);
+                ((Action)rerun.CreateDelegate(typeof(Action)))();
+            }
         }
 
         /// <summary>The windows open now.</summary>

@@ -42,11 +42,6 @@ public static class Tween
         {
             host = InitializeTTT.Instance;
         }
-        if (host == null)
-        {
-            apply(1f);
-            return;
-        }
         host.StartCoroutine(Animate(target, time, easeType, apply));
     }
 

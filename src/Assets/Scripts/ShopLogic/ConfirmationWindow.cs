@@ -17,10 +17,7 @@ public class ConfirmationWindow : MonoBehaviour
 
     public static void ShowConfirmationWindow(JsonClasses.ShopItem item, Action onConfirm)
     {
-        if (Instance != null)
-        {
-            Instance.ShowNow(item, onConfirm);
-        }
+        Instance.ShowNow(item, onConfirm);
     }
 
     private void ShowNow(JsonClasses.ShopItem item, Action onConfirm)

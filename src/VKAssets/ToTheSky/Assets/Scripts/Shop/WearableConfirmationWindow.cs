@@ -20,10 +20,7 @@ public class WearableConfirmationWindow : MonoBehaviour
 
     public static void ShowConfirmationWindow(JsonClasses.ShopItem item, Action onConfirm, bool isBuyed, bool isWeared)
     {
-        if (Instance != null)
-        {
-            Instance.ShowNow(item, onConfirm, isBuyed, isWeared);
-        }
+        Instance.ShowNow(item, onConfirm, isBuyed, isWeared);
     }
 
     private void ShowNow(JsonClasses.ShopItem item, Action onConfirm, bool isBuyed, bool isWeared)
