@@ -44,10 +44,10 @@ namespace Example
             return go;
         }
 
-        /// <summary>The windows that are open now: active objects holding an enabled Canvas.</summary>
+        /// <summary>The windows that are open now: shown objects holding a Canvas.</summary>
         public static IEnumerable<string> OpenWindows()
         {
-            return Engine.LiveObjects().Where(g => g.activeInHierarchy && g.GetComponent<Canvas>() != null && g.GetComponent<Canvas>().enabled).Select(g => g.name);
+            return Engine.LiveObjects().Where(g => g.GetComponent<Canvas>() != null && ExtensionCloseable.IsShown(g)).Select(g => g.name);
         }
     }
 }

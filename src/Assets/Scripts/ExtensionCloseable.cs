@@ -5,9 +5,10 @@ public static class ExtensionCloseable
 {
     /// <summary>
     /// Asked after Escape: is this the window on top, the one this Escape is for? A window shows through a Canvas: its own,
-    /// its panel's (a child's) or, for a part of a window, the window's above it. It is on top while no canvas shows inside
-    /// its own one and none was shown after it, but a part's own tabs and lists. The answer reads the canvases as the last
-    /// frame left them (InitializeTTT.shownCanvases), so one Escape acts on one window even when that window closes at once.
+    /// its panel's (a child's) or, for an object that is a part of a window, the window's above it. A window with its own
+    /// Canvas lies under every canvas shown inside it, and any window lies under the canvases shown after it, but a part's
+    /// own tabs and lists. The answer reads the canvases as the last frame left them (InitializeTTT.shownCanvases), so one
+    /// Escape acts on one window even when that window closes at once.
     /// </summary>
     public static bool AmIActive(this GameObject window)
     {
