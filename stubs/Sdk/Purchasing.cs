@@ -31,7 +31,6 @@ namespace UnityEngine.Purchasing
     public class ProductDefinition
     {
         public string id;
-        public ProductType type;
     }
 
     public class ProductMetadata
@@ -106,7 +105,7 @@ namespace UnityEngine.Purchasing
 
         public ConfigurationBuilder AddProduct(string id, ProductType type)
         {
-            definitions.Add(new ProductDefinition { id = id, type = type });
+            definitions.Add(new ProductDefinition { id = id });
             return this;
         }
     }

@@ -385,7 +385,6 @@ namespace UnityEngine
             {
                 foreach (GameObject go in built)
                 {
-                    go.isAsset = true;
                     objects.Remove(go);
                 }
                 return built;

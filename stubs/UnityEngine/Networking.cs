@@ -26,7 +26,6 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        public UnityWebRequest webRequest;
     }
 
     public class UnityWebRequest : IDisposable
@@ -34,17 +33,15 @@ namespace UnityEngine.Networking
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         WWWForm form;
         public string url;
-        public string method;
         public string error;
         public long responseCode;
         public bool isNetworkError;
         public bool isHttpError;
-        public bool isDone;
         public DownloadHandler downloadHandler = new DownloadHandler();
 
         public static UnityWebRequest Post(string uri, WWWForm form)
         {
-            return new UnityWebRequest { url = uri, method = "POST", form = form };
+            return new UnityWebRequest { url = uri, form = form };
         }
 
         public UnityWebRequestAsyncOperation Send()
@@ -54,7 +51,7 @@ namespace UnityEngine.Networking
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
-            UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation { webRequest = this };
+            UnityWebRequestAsyncOperation op = new UnityWebRequestAsyncOperation();
             System.Threading.Tasks.Task.Run(async () =>
             {
                 try
@@ -71,7 +68,6 @@ namespace UnityEngine.Networking
                     isNetworkError = true;
                     error = e.InnerException?.Message ?? e.Message;
                 }
-                isDone = true;
                 op.Complete();
             });
             return op;

@@ -73,21 +73,6 @@ namespace UnityEngine
             return (T)Engine.Instantiate(original, parent, false, null, null);
         }
 
-        public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object
-        {
-            return (T)Engine.Instantiate(original, parent, worldPositionStays, null, null);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-        {
-            return (T)Engine.Instantiate(original, null, true, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Engine.Instantiate(original, parent, true, position, rotation);
-        }
-
         public static Object Instantiate(Object original)
         {
             return Engine.Instantiate(original, null, false, null, null);
@@ -98,24 +83,9 @@ namespace UnityEngine
             return Engine.Instantiate(original, parent, false, null, null);
         }
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Engine.Instantiate(original, null, true, position, rotation);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent)
-        {
-            return Engine.Instantiate(original, parent, true, position, rotation);
-        }
-
         public static void Destroy(Object obj)
         {
             Engine.Destroy(obj, 0f);
-        }
-
-        public static void Destroy(Object obj, float t)
-        {
-            Engine.Destroy(obj, t);
         }
 
         public static void DontDestroyOnLoad(Object target)
@@ -141,7 +111,6 @@ namespace UnityEngine
         internal readonly List<Component> components = new List<Component>();
         internal bool activeSelfValue = true;
         internal bool live;
-        internal bool isAsset;
         internal bool dontDestroyOnLoad;
         public string tag = "Untagged";
         public int layer;
@@ -185,11 +154,6 @@ namespace UnityEngine
             }
         }
 
-        public bool CompareTag(string t)
-        {
-            return tag == t;
-        }
-
         public void SetActive(bool value)
         {
             if (value == activeSelfValue)
@@ -222,11 +186,6 @@ namespace UnityEngine
                 if (c is T t)
                     return t;
             return default(T);
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return components.FirstOrDefault(type.IsInstanceOfType);
         }
 
         public T[] GetComponents<T>()
@@ -319,24 +278,9 @@ namespace UnityEngine
             set { owner.tag = value; }
         }
 
-        public bool CompareTag(string t)
-        {
-            return owner.tag == t;
-        }
-
         public T GetComponent<T>()
         {
             return owner.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return owner.GetComponent(type);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return owner.GetComponents<T>();
         }
 
         public T GetComponentInChildren<T>(bool includeInactive = false)
@@ -396,11 +340,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine)
         {
             Engine.StopCoroutine(this, routine);
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopAllCoroutines(this);
         }
     }
 }

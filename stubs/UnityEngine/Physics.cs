@@ -41,7 +41,6 @@ namespace UnityEngine
     public enum ForceMode
     {
         Force,
-        Acceleration,
         Impulse,
         VelocityChange
     }
@@ -72,13 +71,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Collider collider;
-        public Vector3 point;
-        public float distance;
-
-        public Transform transform
-        {
-            get { return collider?.transform; }
-        }
     }
 
     public static class Physics
@@ -152,7 +144,7 @@ namespace UnityEngine
                 if (!miss && tMin < best)
                 {
                     best = tMin;
-                    hit = new RaycastHit { collider = c, distance = tMin, point = ray.origin + ray.direction * tMin };
+                    hit = new RaycastHit { collider = c };
                 }
             }
             return hit.collider != null;

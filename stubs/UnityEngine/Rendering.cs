@@ -1,7 +1,5 @@
 // Stand-in for Unity's rendering, animation and audio: cameras, sprites, textures, materials,
 // particles, animators and audio sources hold their values and draw or play nothing.
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public class TextAsset : Object
@@ -27,8 +25,7 @@ namespace UnityEngine
     public enum TextureFormat
     {
         RGB24 = 3,
-        ARGB32 = 5,
-        RGBA32 = 4
+        ARGB32 = 5
     }
 
     public enum RenderTextureFormat
@@ -76,25 +73,15 @@ namespace UnityEngine
 
     public class Sprite : Object
     {
-        public Texture2D texture;
-        public Rect rect;
-        public float pixelsPerUnit = 100f;
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture?.name };
-        }
-
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit)
-        {
-            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, name = texture?.name };
+            return new Sprite { name = texture?.name };
         }
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
-        public int sortingOrder;
     }
 
     public class SpriteRenderer : Renderer
@@ -149,11 +136,6 @@ namespace UnityEngine
         {
             isPlaying = false;
         }
-
-        public void Pause()
-        {
-            isPlaying = false;
-        }
     }
 
     public class ParticleSystem : PlaybackBehaviour
@@ -173,10 +155,6 @@ namespace UnityEngine
             get { return emissionModule; }
         }
 
-        public void Clear()
-        {
-        }
-
         public void Emit(int count)
         {
             EmittedCount += count;
@@ -191,8 +169,6 @@ namespace UnityEngine
         {
             public MinMaxGradient startColor = new MinMaxGradient(Color.white);
             public MinMaxCurve startRotation = new MinMaxCurve(0f);
-            public MinMaxCurve startSize = new MinMaxCurve(1f);
-            public bool loop = true;
         }
 
         public class EmissionModule
@@ -202,35 +178,19 @@ namespace UnityEngine
 
         public struct MinMaxGradient
         {
-            public Color color;
             public Color colorMin;
             public Color colorMax;
 
             public MinMaxGradient(Color color)
             {
-                this.color = colorMin = colorMax = color;
-            }
-
-            public MinMaxGradient(Color min, Color max)
-            {
-                color = max;
-                colorMin = min;
-                colorMax = max;
-            }
-
-            public static implicit operator MinMaxGradient(Color color)
-            {
-                return new MinMaxGradient(color);
+                colorMin = colorMax = color;
             }
         }
 
         public struct MinMaxCurve
         {
-            public float constant;
-
             public MinMaxCurve(float constant)
             {
-                this.constant = constant;
             }
 
             public static implicit operator MinMaxCurve(float constant)
@@ -241,43 +201,20 @@ namespace UnityEngine
 
         public struct EmitParams
         {
-            public Vector3 position;
-            public Vector3 velocity;
-            public Color32 startColor;
-            public float startSize;
-            public float rotation;
         }
-    }
-
-    public class RuntimeAnimatorController : Object
-    {
     }
 
     public struct AnimatorStateInfo
     {
         public float length;
-        public float normalizedTime;
     }
 
     public class Animator : Behaviour
     {
         public float speed = 1f;
-        public string CurrentState;
-        readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
-
-        public void Play(string stateName)
-        {
-            CurrentState = stateName;
-        }
 
         public void Play(string stateName, int layer, float normalizedTime = 0f)
         {
-            CurrentState = stateName;
-        }
-
-        public void SetFloat(string name, float value)
-        {
-            parameters[name] = value;
         }
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layer)
@@ -288,7 +225,6 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length = 1f;
     }
 
     public class AudioSource : PlaybackBehaviour
@@ -298,6 +234,5 @@ namespace UnityEngine
         public float pitch = 1f;
         public bool loop;
         public bool playOnAwake = true;
-        public float time;
     }
 }

@@ -269,45 +269,13 @@ namespace UnityEngine
         }
     }
 
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitUntil(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return !predicate(); }
-        }
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        readonly Func<bool> predicate;
-
-        public WaitWhile(Func<bool> predicate)
-        {
-            this.predicate = predicate;
-        }
-
-        public override bool keepWaiting
-        {
-            get { return predicate(); }
-        }
-    }
-
     public class AsyncOperation : YieldInstruction
     {
         public bool isDone;
-        public float progress;
         public event Action<AsyncOperation> completed;
 
         internal void Complete()
         {
-            progress = 1f;
             isDone = true;
             completed?.Invoke(this);
         }
@@ -350,11 +318,6 @@ namespace UnityEngine
         public static void InitState(int seed)
         {
             rng = new System.Random(seed);
-        }
-
-        public static float value
-        {
-            get { return (float)rng.NextDouble(); }
         }
 
         public static float Range(float min, float max)

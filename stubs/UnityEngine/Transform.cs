@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     public enum Space
     {
-        World,
         Self
     }
 
@@ -38,11 +37,6 @@ namespace UnityEngine
         public Transform GetChild(int index)
         {
             return children[index];
-        }
-
-        public void SetParent(Transform p)
-        {
-            SetParent(p, true);
         }
 
         public void SetParent(Transform p, bool worldPositionStays)
@@ -164,11 +158,6 @@ namespace UnityEngine
                 localRotation = localRotation * q;
             else
                 rotation = q * rotation;
-        }
-
-        public void Rotate(float x, float y, float z)
-        {
-            Rotate(new Vector3(x, y, z));
         }
     }
 

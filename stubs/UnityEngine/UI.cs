@@ -42,22 +42,8 @@ namespace UnityEngine.Events
 
     public class UnityEvent<T0> : UnityEventBase
     {
-        readonly List<UnityAction<T0>> listeners = new List<UnityAction<T0>>();
-
-        public void AddListener(UnityAction<T0> call)
-        {
-            listeners.Add(call);
-        }
-
-        public void RemoveAllListeners()
-        {
-            listeners.Clear();
-        }
-
         public void Invoke(T0 arg)
         {
-            foreach (UnityAction<T0> a in listeners.ToArray())
-                a(arg);
         }
     }
 }
@@ -81,10 +67,6 @@ namespace UnityEditor.Events
 namespace UnityEngine.EventSystems
 {
     public class UIBehaviour : MonoBehaviour
-    {
-    }
-
-    public class EventSystem : UIBehaviour
     {
     }
 }
@@ -222,17 +204,11 @@ namespace UnityEngine.UI
 
     public class InputField : Selectable
     {
-        public class OnChangeEvent : UnityEvent<string>
-        {
-        }
-
         public string text = "";
-        public OnChangeEvent onValueChanged = new OnChangeEvent();
     }
 
     public class ScrollRect : EventSystems.UIBehaviour
     {
-        public RectTransform content;
         public Vector2 velocity;
     }
 
