@@ -1,5 +1,5 @@
 // Stand-ins for the analytics and social SDKs: Facebook (FB.LogAppEvent), Yandex AppMetrica
-// (ReportEvent) and VK (InitVkAndSendMes). They keep nothing of what they are asked; VK is never
+// (ReportEvent) and VK (InitVkAndSendMes). They log what they are asked (UnityEngine.Debug); VK is never
 // signed in here, so it never reports a repost by itself.
 using System;
 using System.Collections.Generic;
@@ -10,6 +10,7 @@ namespace Facebook.Unity
     {
         public static void LogAppEvent(string logEvent, float? valueToSum = null, Dictionary<string, object> parameters = null)
         {
+            UnityEngine.Debug.Log("FB event " + logEvent);
         }
     }
 }
@@ -20,10 +21,12 @@ public class AppMetrica
 
     public void ReportEvent(string message)
     {
+        UnityEngine.Debug.Log("AppMetrica event " + message);
     }
 
     public void ReportEvent(string message, Dictionary<string, object> parameters)
     {
+        ReportEvent(message);
     }
 }
 
@@ -33,5 +36,6 @@ public class VK
 
     public void InitVkAndSendMes(Action onSuccess)
     {
+        UnityEngine.Debug.Log("VK repost asked: not signed in");
     }
 }
