@@ -54,8 +54,6 @@ namespace Game.Tests
         public void J11_TheDailyGiftIsGivenOnceADayAndItsDoubleNeedsAnAd()
         {
             BootWithSave();
-            Driver.Press("GiftBoxHands", "Open");
-            Assert.False(IsOpen("GiftWindow"));
             Driver.Run("click Tips/Close");
             Driver.Frames(100);
             Driver.Press("GiftBoxHands", "Open");

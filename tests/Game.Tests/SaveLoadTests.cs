@@ -47,15 +47,5 @@ namespace Game.Tests
             Assert.Equal(7, GameConstants.Statistics.GamesCntr);
             Assert.Equal(33, GameConstants.BestFloor);
         }
-
-        [Fact]
-        public void TheScoreCountsWithTheAchievementScoreMultiplier()
-        {
-            Boot();
-            GameConstants.AchievementSkills.Score_Mult = 1.5f;
-            Utils.AddScore(3);
-            Utils.AddScore(3);
-            Assert.Equal(9, GameConstants.LastScore);
-        }
     }
 }

@@ -69,7 +69,7 @@ namespace Game.Tests
         /// <summary>The windows open now.</summary>
         protected static string[] Open()
         {
-            return System.Linq.Enumerable.ToArray(Scenes.OpenWindows());
+            return Scenes.OpenWindows().ToArray();
         }
 
         public virtual void Dispose()

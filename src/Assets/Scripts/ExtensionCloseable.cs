@@ -42,7 +42,7 @@ public static class ExtensionCloseable
     }
 
     /// <summary>
-    /// At the end of each frame: keeps the shown canvases with the frame each was shown in; the one shown last is on top.
+    /// At each frame's end: keeps the shown canvases with the frame each was shown in.
     /// </summary>
     public static void RememberShownWindows()
     {

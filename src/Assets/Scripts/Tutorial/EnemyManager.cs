@@ -26,7 +26,7 @@ public class EnemyManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Drops the whale that a surprise box brought (BuildingController leaves it in GameConstants.Whale_petun_Param).
+    /// Drops the whale that a surprise box brought (BuildingController set GameConstants.Whale_petun_Param).
     /// </summary>
     void Update()
     {
