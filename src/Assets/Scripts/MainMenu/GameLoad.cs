@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Loads the game once, at the start, before the menu wakes (InitializeTTT runs it): the saved game (with the
-/// device's language when it holds none), the localization and the active hero, then sends the app-start telemetry. The main menu waits for LoadCompleted.
+/// device's language when it holds none), the localization and the active hero, then sends the app-start
+/// telemetry. The main menu waits for LoadCompleted.
 /// </summary>
 public static class GameLoad
 {
