@@ -99,12 +99,12 @@ namespace Example
             return "pressed " + component + "." + method;
         }
 
-        /// <summary>Clicks the shown, interactable button whose object path ends with <paramref name="path"/>
+        /// <summary>Clicks the shown, enabled, interactable button whose object path ends with <paramref name="path"/>
         /// (e.g. "Sword/BuyButton", "ConfirmationWindow/Yes", "PopupOk/Ok"): what a tap on it does.</summary>
         public static string Click(string path)
         {
             UnityEngine.UI.Button button = Engine.LiveObjects().Where(g => ExtensionCloseable.IsShown(g) && PathOf(g.transform).EndsWith("/" + path))
-                .Select(g => g.GetComponent<UnityEngine.UI.Button>()).FirstOrDefault(b => b != null && b.interactable);
+                .Select(g => g.GetComponent<UnityEngine.UI.Button>()).FirstOrDefault(b => b != null && b.enabled && b.interactable);
             if (button == null)
                 return "no shown button " + path;
             button.onClick.Invoke();

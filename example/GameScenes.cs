@@ -7,6 +7,7 @@
 // x = -/+ X_Indent (0.75), where the windows are.
 using System.Collections.Generic;
 using System.Linq;
+using UnityEditor.Events;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
@@ -53,6 +54,7 @@ namespace Example
                 deadUI.canvas = deadUI.GetComponent<Canvas>();
                 deadUI.canvas.enabled = false;
                 deadUI.reviveButton = Make("Revive", deadUI.transform, typeof(Button));
+                UnityEventTools.AddPersistentListener(deadUI.reviveButton.GetComponent<Button>().onClick, deadUI.Revive);
                 deadUI.reviveButton.SetActive(false);
                 deadUI.resultPanel = gameOver;
 
@@ -167,7 +169,7 @@ namespace Example
         {
             GameUI gameUI = Window("GameUI", null, true, typeof(GameUI)).GetComponent<GameUI>();
             gameUI.tag = "GameUI";
-            Make("Pause", gameUI.transform, typeof(Button));
+            UnityEventTools.AddPersistentListener(Make("Pause", gameUI.transform, typeof(Button)).GetComponent<Button>().onClick, gameUI.OnPause);
             // the stars and the blood fly to it (Thrower), the coins to the MoneyFinishEffect
             Make("Image", gameUI.transform, typeof(Image));
             Make("MoneyFinishEffect", gameUI.transform, typeof(Image)).tag = "MoneyFinishEffect";

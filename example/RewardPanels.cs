@@ -2,7 +2,9 @@
 // (three task panels, the level bar) and achievements panel (list, spending popup, the prefabs
 // "Prefabs/UI/Achievement1" and "Prefabs/UI/Achievement3"), the daily gift window's content and its gift
 // box, and the level reward popup.
+using UnityEditor.Events;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Example
@@ -20,11 +22,13 @@ namespace Example
             BuildLevelReward(menu);
         }
 
-        /// <summary>A button's label under its button under its row: the scripts switch buttons by label.parent.parent.</summary>
-        static Text ButtonLabel(Transform parent, string name)
+        /// <summary>A button's label under its button under its row: the scripts switch buttons by label.parent.parent.
+        /// A tap on the button runs <paramref name="call"/>.</summary>
+        static Text ButtonLabel(Transform parent, string name, UnityAction call)
         {
             GameObject row = Make(name + "Row", parent);
             GameObject button = Make(name, row.transform, typeof(Image), typeof(Button));
+            UnityEventTools.AddPersistentListener(button.GetComponent<Button>().onClick, call);
             return Make(name + "Text", button.transform, typeof(Text)).GetComponent<Text>();
         }
 
@@ -129,11 +133,12 @@ namespace Example
             gift.katana = Child<GiftContaintsElement>(panel, "Katana");
             gift.energy = Child<GiftContaintsElement>(panel, "Energy");
             gift.hemlet = Child<GiftContaintsElement>(panel, "Helmet");
-            gift.buttonGetText = ButtonLabel(panel, "Get");
-            gift.buttonGet2Text = ButtonLabel(panel, "GetDouble");
+            gift.buttonGetText = ButtonLabel(panel, "Get", gift.GetGift);
+            gift.buttonGet2Text = ButtonLabel(panel, "GetDouble", gift.GetDoubleGift);
             gift.buttonGet2 = gift.buttonGet2Text.transform.parent.GetComponent<Button>();
-            gift.buttonOkText = ButtonLabel(panel, "Ok");
+            gift.buttonOkText = ButtonLabel(panel, "Ok", gift.GetDoubleOk);
             gift.giftBox = Make("GiftBox", menu.transform, typeof(Image), typeof(Button), typeof(GiftBoxPulsation), typeof(GiftBoxHands));
+            UnityEventTools.AddPersistentListener(gift.giftBox.GetComponent<Button>().onClick, gift.giftBox.GetComponent<GiftBoxHands>().Open);
         }
 
         static void BuildLevelReward(GameObject menu)
@@ -147,9 +152,10 @@ namespace Example
             Transform popup = reward.popupWindow.transform;
             reward.popupMoney = Child<Text>(Make("MoneyIcon", popup).transform, "Money");
             reward.popupAlienBlood = Child<Text>(Make("BloodIcon", popup).transform, "Blood");
-            reward.buttonGetText = ButtonLabel(popup, "Get");
-            reward.buttonGet2Text = ButtonLabel(popup, "GetDouble");
-            reward.buttonOkText = ButtonLabel(popup, "Ok");
+            reward.buttonGetText = ButtonLabel(popup, "Get", reward.GetReward);
+            reward.buttonGet2Text = ButtonLabel(popup, "GetDouble", reward.GetDoubleReward);
+            // shown after a doubled reward: it takes the doubled reward
+            reward.buttonOkText = ButtonLabel(popup, "Ok", reward.GetReward);
         }
     }
 

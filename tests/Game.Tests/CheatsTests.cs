@@ -64,7 +64,7 @@ namespace Game.Tests
             Assert.False(GameConstants.isGameOver);
 
             // the typed values applied once: a hero bought after that run stays paid for
-            Driver.Run("press GameUI.OnPause");
+            Driver.Run("click Pause");
             Driver.Run("press GameUI.Dead");
             Driver.Frames(100);
             Driver.Run("press GameOver.ShowMainMenu");

@@ -293,9 +293,9 @@ namespace Game.Tests
             BootWithSave(false);
             Driver.Run("click Tips/Close");
             Driver.Frames(100);
-            Driver.Run("press GiftBoxHands.Open");
+            Driver.Run("click GiftBox");
             Driver.Frames(200);
-            Driver.Run("press GiftContaintsWindow.GetGift");
+            Driver.Run("click GetRow/Get");
             Assert.Equal(1000, GameConstants.OneGameStatistics.Money);
             Driver.Run("press MainMenu.StartGame");
             Driver.Run("press SkipTutorial.SkipTutorialNow");
@@ -468,7 +468,7 @@ namespace Game.Tests
             Driver.Frames(100);
             Assert.Contains("DeadUI", Open());
 
-            Driver.Run("press DeadUI.Revive");
+            Driver.Run("click Revive");
             Assert.False(GameConstants.isGameOver);
             Assert.DoesNotContain("DeadUI", Open());
             Assert.True(Utils.IsGodMode());

@@ -56,16 +56,16 @@ namespace Game.Tests
             BootWithSave();
             Driver.Run("click Tips/Close");
             Driver.Frames(100);
-            Driver.Press("GiftBoxHands", "Open");
+            Driver.Click("GiftBox");
             Driver.Frames(200);
             Assert.Equal("1 000", MainMenu.Instance.giftWindow.GetComponent<GiftContaintsWindow>().text.text);
-            Driver.Press("GiftContaintsWindow", "GetGift");
+            Driver.Click("GetRow/Get");
             Assert.Equal(1000, GameConstants.Money);
             Assert.InRange(SaveLoadData.GetDayGift(), 1439, 1440);
             Driver.Frames(200);
             Assert.False(IsOpen("GiftWindow"));
 
-            Driver.Press("GiftBoxHands", "Open");
+            Assert.Equal("no shown button GiftBox", Driver.Click("GiftBox"));
             Assert.Equal("no active GiftContaintsWindow", Driver.Press("GiftContaintsWindow", "GetGift"));
             Assert.Equal(1000, GameConstants.Money);
 
@@ -74,14 +74,14 @@ namespace Game.Tests
             Boot();
             Driver.Run("click Tips/Close");
             Driver.Frames(100);
-            Driver.Press("GiftBoxHands", "Open");
+            Driver.Click("GiftBox");
             Driver.Frames(200);
-            Driver.Press("GiftContaintsWindow", "GetDoubleGift");
+            Driver.Click("GetDoubleRow/GetDouble");
             Driver.Frames(100);
             Assert.Equal(1000, GameConstants.Money);
             Appodeal.SetLoaded(Appodeal.REWARDED_VIDEO, true);
             Driver.Frames(100);
-            Driver.Press("GiftContaintsWindow", "GetDoubleOk");
+            Driver.Click("OkRow/Ok");
             Assert.Equal(1000 + 2 * 2000, GameConstants.Money);
         }
 
@@ -97,7 +97,7 @@ namespace Game.Tests
             Assert.Equal("1 000", NewLevelRewardWindow.Instance.popupMoney.text);
             Assert.Equal("1", NewLevelRewardWindow.Instance.popupAlienBlood.text);
 
-            Driver.Press("NewLevelRewardWindow", "GetReward");
+            Driver.Click("LevelRewardPopup/GetRow/Get");
             Assert.Equal(1000, GameConstants.Money);
             Assert.Equal(1, GameConstants.AlienBlood);
             Driver.Frames(100);
