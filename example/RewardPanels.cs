@@ -159,9 +159,9 @@ namespace Example
         }
     }
 
-    /// <summary>The player's finger on the menu's gift box: its button opens the gift window. The box is in reach
-    /// while the gift panel is out where MainMenu puts it while a gift waits, and its button is on (GiftContaintsWindow
-    /// switches it off once the gift is taken).</summary>
+    /// <summary>The call of the menu's gift box button: it opens the gift window. The box is in reach while the gift
+    /// panel is out where MainMenu puts it while a gift waits, and its button is on (GiftContaintsWindow switches it off
+    /// once the gift is taken; a tap then misses it, and so does a direct call).</summary>
     public class GiftBoxHands : MonoBehaviour
     {
         public void Open()
