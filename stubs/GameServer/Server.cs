@@ -131,7 +131,8 @@ namespace GameServer
             }
         }
 
-        /// <summary>The best run of each player for the hero, region and time asked, best floor first.</summary>
+        /// <summary>The best run of each player for the hero, region and time asked, best floor first; the player's own
+        /// records are PlayerRecCount of them, from the one above the player's run.</summary>
         string Top(JObject ask)
         {
             string uuid = (string)ask["UUID"];
@@ -152,8 +153,8 @@ namespace GameServer
             JArray player = new JArray();
             if (mine >= 0)
             {
-                int from = Math.Max(0, Math.Min(mine - 1, best.Count - around - 1));
-                player = new JArray(best.Skip(from).Take(around + 1).Select((r, i) => Record(r, from + i, uuid)));
+                int from = Math.Max(0, Math.Min(mine - 1, best.Count - around));
+                player = new JArray(best.Skip(from).Take(around).Select((r, i) => Record(r, from + i, uuid)));
             }
             return new JObject { ["TopRecords"] = top, ["PlayerRecords"] = player }.ToString(Newtonsoft.Json.Formatting.None);
         }

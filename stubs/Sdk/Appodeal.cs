@@ -1,6 +1,7 @@
 // Stand-in for the Appodeal ads SDK: no ad is loaded unless a test's own call loads one
 // (Appodeal.SetLoaded). show() of a loaded ad plays it at once: on the next frame the listener
-// hears it shown, finished (rewarded video) and closed. Every call is kept in Appodeal.Calls.
+// hears it shown, finished (rewarded video) and closed, or shown and closed before its end when a
+// test's own call says the player closes it (Appodeal.ClosedEarly). Every call is kept in Appodeal.Calls.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -40,6 +41,9 @@ namespace AppodealAds.Unity.Api
         static IInterstitialAdListener interstitialListener;
         static IRewardedVideoAdListener rewardedListener;
         public static readonly List<string> Calls = new List<string>();
+
+        /// <summary>Test hook: the player closes a rewarded video before its end.</summary>
+        public static bool ClosedEarly;
 
         /// <summary>Test hook: an ad of this type has (or has not) been loaded.</summary>
         public static void SetLoaded(int adType, bool isLoaded)
@@ -87,8 +91,9 @@ namespace AppodealAds.Unity.Api
                 else if (adType == REWARDED_VIDEO && rewardedListener != null)
                 {
                     rewardedListener.onRewardedVideoShown();
-                    rewardedListener.onRewardedVideoFinished(1, "reward");
-                    rewardedListener.onRewardedVideoClosed(true);
+                    if (!ClosedEarly)
+                        rewardedListener.onRewardedVideoFinished(1, "reward");
+                    rewardedListener.onRewardedVideoClosed(!ClosedEarly);
                 }
             });
             return true;

@@ -187,6 +187,7 @@ namespace UnityEngine
         {
             Time.frameCount++;
             Time.unscaledTime += FrameStep;
+            Time.unscaledDeltaTime = FrameStep;
             Time.realtimeSinceStartup += FrameStep;
             Time.deltaTime = FrameStep * Time.timeScale;
             Time.time += Time.deltaTime;

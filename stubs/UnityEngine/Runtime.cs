@@ -12,6 +12,7 @@ namespace UnityEngine
         public static float time;
         public static float deltaTime;
         public static float unscaledTime;
+        public static float unscaledDeltaTime;
         public static float fixedDeltaTime = 0.02f;
         public static float realtimeSinceStartup;
         public static float timeScale = 1f;
@@ -24,7 +25,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            time = deltaTime = unscaledTime = realtimeSinceStartup = 0f;
+            time = deltaTime = unscaledTime = unscaledDeltaTime = realtimeSinceStartup = 0f;
             timeScale = 1f;
             frameCount = 0;
         }

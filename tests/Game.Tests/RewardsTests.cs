@@ -79,6 +79,12 @@ namespace Game.Tests
             Driver.Click("GetDoubleRow/GetDouble");
             Driver.Frames(100);
             Assert.Equal(1000, GameConstants.Money);
+            // the player closes the video before its end: the double can be asked again
+            Appodeal.ClosedEarly = true;
+            Appodeal.SetLoaded(Appodeal.REWARDED_VIDEO, true);
+            Driver.Frames(100);
+            Appodeal.ClosedEarly = false;
+            Assert.Equal("clicked GetDoubleRow/GetDouble", Driver.Click("GetDoubleRow/GetDouble"));
             Appodeal.SetLoaded(Appodeal.REWARDED_VIDEO, true);
             Driver.Frames(100);
             Driver.Click("OkRow/Ok");

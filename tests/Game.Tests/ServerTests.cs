@@ -44,12 +44,12 @@ namespace Game.Tests
         }
 
         /// <summary>What another player's game sends: its nickname and a finished run.</summary>
-        void OtherPlayer(string uuid, string name, string hero, int floor)
+        void OtherPlayer(string uuid, string name, string hero, int floor, string sword = "Katana")
         {
             Post("setnickname", "{\"UUID\":\"" + uuid + "\",\"NickName\":\"" + name + "\"}");
             Post("game-over", "{\"UUID\":\"" + uuid + "\",\"DateTime\":\"" + GameStatistics.GetDateTime() + "\",\"TimeZone\":" + GameStatistics.GetTimeZone()
                 + ",\"PlayerID\":\"" + hero + "\",\"gameAchievements\":[{\"ID\":\"Floor\",\"Count\":\"" + floor + "\"},{\"ID\":\"Score\",\"Count\":\"" + floor * 10
-                + "\"},{\"ID\":\"Sword\",\"Count\":\"Katana\"},{\"ID\":\"Helmet\",\"Count\":\"\"}]}");
+                + "\"},{\"ID\":\"Sword\",\"Count\":\"" + sword + "\"},{\"ID\":\"Helmet\",\"Count\":\"\"}]}");
         }
 
         void Post(string command, string json)
@@ -110,23 +110,33 @@ namespace Game.Tests
             OtherPlayer("other-1", "Zed", "Climber", 50);
             OtherPlayer("other-2", "Ivy", "Climber", 8);
             OtherPlayer("other-3", "Nin", "Ninja", 30);
+            // a sword this game's shop does not have (a newer game's)
+            OtherPlayer("other-4", "Max", "Climber", 30, "Scythe");
             BootWithSave();
             GameConstants.MaxFloor = 21;
             Telemetry.SendGameStats(GameStatistics.GameStatsJson());
-            Until(() => Sent("game-over").Length == 4);
+            Until(() => Sent("game-over").Length == 5);
 
             Driver.Run("press MainMenu.ShowLeaderboard");
             Leaderboard board = UnityEngine.Object.FindObjectOfType<Leaderboard>();
             Func<LeaderBoardItem[]> rows = () => board.contentPanel.GetComponentsInChildren<LeaderBoardItem>();
-            Until(() => rows().Length == 3);
-            Assert.Equal(new[] { "Zed", "Bob", "Ivy" }, rows().Select(r => r.Name.text));
-            Assert.Equal(new[] { "50", "20", "8" }, rows().Select(r => r.Floor.text));
-            Assert.Equal(new[] { false, true, false }, rows().Select(r => r.Background.enabled));
+            Until(() => rows().Length == 4);
+            Assert.Equal(new[] { "Zed", "Max", "Bob", "Ivy" }, rows().Select(r => r.Name.text));
+            Assert.Equal(new[] { "50", "30", "20", "8" }, rows().Select(r => r.Floor.text));
+            Assert.Equal(new[] { false, false, true, false }, rows().Select(r => r.Background.enabled));
 
             Driver.Run("press Leaderboard.NinjaClick");
             Until(() => rows().Length == 1 && rows()[0].Name.text == "Nin");
             Assert.Equal(2, Sent("top").Length);
             Assert.Contains("\"PlayerID\":2", Sent("top")[1]);
+
+            // out of the top 50, the player's own rows show the run above it and its own
+            for (int i = 0; i < 50; i++)
+                OtherPlayer("more-" + i, "P" + i, "Climber", 22 + i);
+            Driver.Run("press Leaderboard.ClimberClick");
+            Until(() => rows().Length == 50);
+            Assert.Equal(new[] { "52. P0", "53. Bob" }, board.Top.Select(t => t.GetComponent<LeaderBoardItem>()).Select(r => r.Number.text + ". " + r.Name.text));
+            Assert.Empty(Engine.Errors);
         }
 
         [Fact]

@@ -310,7 +310,7 @@ public static class GameStatistics
 
 	public static string GetDateTime()
 	{
-		return (DateTime.UtcNow.ToString("yyyy-MM-dd h:mm tt"));
+		return (DateTime.UtcNow.ToString("yyyy-MM-dd h:mm tt", System.Globalization.CultureInfo.InvariantCulture));
 	}
 
 	public static int GetTimeZone()
@@ -322,9 +322,11 @@ public static class GameStatistics
     {
         try
         {
-            AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
-            AndroidJavaObject jo = (AndroidJavaObject)jc.GetStatic<AndroidJavaObject>("currentActivity");
-            GameConstants.InstallReferrer = jo.Call<string>("GetReffererId");
+            using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaObject jo = (AndroidJavaObject)jc.GetStatic<AndroidJavaObject>("currentActivity"))
+            {
+                GameConstants.InstallReferrer = jo.Call<string>("GetReffererId");
+            }
         }
         catch
         {

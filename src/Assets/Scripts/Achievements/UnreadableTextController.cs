@@ -95,9 +95,9 @@ public class UnreadableTextController : MonoBehaviour
 
                 List<int> indexesToChange = new List<int>();
 
-                for (int j = 0; j < countToChangeOnOneTime; j++)
+                for (int j = 0; j < countToChangeOnOneTime && currentText.Length > 0; j++)
                 {
-                    indexesToChange.Add(myRandom.Next(0, currentText.Length - 1));
+                    indexesToChange.Add(myRandom.Next(0, currentText.Length));
                 }
                 for (int j = 0; j < indexesToChange.Count; j++)
                 {

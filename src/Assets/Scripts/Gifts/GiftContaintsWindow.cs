@@ -718,6 +718,7 @@ public class GiftContaintsWindow : MonoBehaviour
 
     private void OnAdvBeenCanceled()
     {
+        _isAdvBegined = false;
     }
 
     private void OnBeginRewardedVideo()

@@ -60,6 +60,7 @@ public class LoadInterior : MonoBehaviour
             texture_full.ReadPixels(new Rect(0, 0, rt_full.width, rt_full.height), 0, 0);
             texture_full.Apply();
             RenderTexture.active = null;
+            RenderTexture.ReleaseTemporary(rt_full);
             GameConstants.Interior.interiorsOpen[i] = Sprite.Create(texture_full, new Rect(0, 0, texture_full.width, texture_full.height), new Vector2(0.5f, 0.5f));
 
             yield return null;
@@ -78,6 +79,7 @@ public class LoadInterior : MonoBehaviour
             texture_chunk.ReadPixels(new Rect(0, 0, rt_chunk.width, rt_chunk.height), 0, 0);
             texture_chunk.Apply();
             RenderTexture.active = null;
+            RenderTexture.ReleaseTemporary(rt_chunk);
             GameConstants.Interior.interiorsOpen_Chunk[i] = Sprite.Create(texture_chunk, new Rect(0, 0, texture_chunk.width, texture_chunk.height), new Vector2(0.5f, 0.5f));
 
             GameLoad.mainMenuLoadingProgress += 0.2f;
@@ -108,6 +110,7 @@ public class LoadInterior : MonoBehaviour
             texture_full.ReadPixels(new Rect(0, 0, rt_full.width, rt_full.height), 0, 0);
             texture_full.Apply();
             RenderTexture.active = null;
+            RenderTexture.ReleaseTemporary(rt_full);
             GameConstants.Interior.interiorsClosed[i] = Sprite.Create(texture_full, new Rect(0, 0, texture_full.width, texture_full.height), new Vector2(0.5f, 0.5f));
 
             GameLoad.mainMenuLoadingProgress += 0.2f;

@@ -414,8 +414,12 @@ public partial class MainMenu : MonoBehaviour
     {
         PopupText.gameObject.SetActive(true);
         PopupText.text = text;
-        StartCoroutine(TextAnimation());
+        if (_textAnimation != null) StopCoroutine(_textAnimation);
+        _textAnimation = StartCoroutine(TextAnimation());
     }
+
+    protected Coroutine _textAnimation;
+
     #region Coroutines
 
     System.Collections.IEnumerator TextAnimation()

@@ -25,6 +25,10 @@ public class LeaderBoardItem : MonoBehaviour
             SwordImage.SetNativeSize();
             SwordImage.rectTransform.sizeDelta /= 3;
         }
+        else if (SwordImage != null)
+        {
+            SwordImage.enabled = false;
+        }
 
         if (HelmetImage != null && helmetSprite)
         {
@@ -32,6 +36,10 @@ public class LeaderBoardItem : MonoBehaviour
             HelmetImage.enabled = true;
             HelmetImage.SetNativeSize();
             HelmetImage.rectTransform.sizeDelta /= 3;
+        }
+        else if (HelmetImage != null)
+        {
+            HelmetImage.enabled = false;
         }
     }
 }

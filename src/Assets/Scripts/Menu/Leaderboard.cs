@@ -121,7 +121,7 @@ public class Leaderboard : MonoBehaviour
 
         string data = string.Format("\"UUID\":\"{0}\", \"Name\":\"{1}\",\"PlayerID\":{2},\"Region\":{3},\"Time\":{4},\"TopRecCount\":{5},\"PlayerRecCount\":{6}, \"PlayerLevel\":\"{7}\"",
                                     GameStatistics.GetAppUIID(),
-                                    GameConstants.Settings.Name,
+                                    GameConstants.Settings.Name.Replace("\\", "\\\\").Replace("\"", "\\\""),
                                     (int)GameConstants.Leaderboard.ActivePlayer,
                                     (int)GameConstants.Leaderboard.Location,
                                     (int)GameConstants.Leaderboard.time,
@@ -134,7 +134,7 @@ public class Leaderboard : MonoBehaviour
         Utils.LOG_DEBUG(uri);
         UnityEngine.Networking.UnityWebRequest www = UnityEngine.Networking.UnityWebRequest.Post(GameConstants.SERVER_ADDR + "top", form);
         yield return www.Send();
-        if (www.isNetworkError)
+        if (www.isNetworkError || www.isHttpError)
         {
             Utils.LOG_DEBUG(www.error);   //ERROR
             Utils.ShowPopupOkWindow(www.error);
@@ -155,10 +155,13 @@ public class Leaderboard : MonoBehaviour
                     FillData();
                 }
             }
-            catch
+            catch (Exception e)
             {
+                Utils.LOG_ERROR(e.Message);
+                Utils.ShowPopupOkWindow(LocalizationManager.GetLocalizedValue("Leaderboard_NoData"));
             }
         }
+        www.Dispose();
         LoadingCircle.SetActive(false);
     }
 
@@ -197,7 +200,7 @@ public class Leaderboard : MonoBehaviour
 
     Sprite GetImageByWearableId(string id)
     {
-        if (!string.IsNullOrEmpty(id) && GameConstants.Leaderboard.ActivePlayer == GameConstants.Leaderboard.ACTIVE_PLAYER.Climber)
+        if (!string.IsNullOrEmpty(id) && GameConstants.Leaderboard.ActivePlayer == GameConstants.Leaderboard.ACTIVE_PLAYER.Climber && ShopController._shopItems.shopItemsList.Any(x => x.ID == id))
         {
             return ShopElement.GetImage(ShopController._shopItems.shopItemsList.ToList().Find(x => x.ID == id).Icon);
         }
@@ -249,7 +252,6 @@ public class Leaderboard : MonoBehaviour
                 {
                     LeaderBoardItem leaderBoardItem = Top[i].GetComponent<LeaderBoardItem>();
                     Top[i].SetActive(true);
-                    i++;
                     string nickname = leaderboardData.PlayerRecords[i].NickName;
                     if (NickName.IsEmptyOrWhiteSpace(nickname))
                         nickname = defaultPlayerName;
@@ -265,7 +267,6 @@ public class Leaderboard : MonoBehaviour
                     }
                     if (leaderboardData.PlayerRecords[i].Player == 1)
                         anyActive = true;
-                    i--;
                 }
                 else
                     Top[i].gameObject.SetActive(false);

@@ -43,6 +43,10 @@ public class LoadingWindow : MonoBehaviour
             }).AddTo(this);
             startTime = Time.time;
             myCanvas.enabled = true;
+            if (rollingAround != null)
+                StopCoroutine(rollingAround);
+            if (changeColorRoutine != null)
+                StopCoroutine(changeColorRoutine);
             rollingAround = StartCoroutine(Rolling(rollAround));
             changeColorRoutine = StartCoroutine(ChangeTransparency(backgroundImage));
             rollAround.transform.Pulsate(3f, 1.05f, 3f, 0f, 100, 1f);

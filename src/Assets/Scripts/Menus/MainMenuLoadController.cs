@@ -34,6 +34,7 @@ public class MainMenuLoadController : MonoBehaviour
         }
         else
         {
+            _spawnedMainMenu = MainMenu.Instance.gameObject;
             SetState(true);
         }
     }

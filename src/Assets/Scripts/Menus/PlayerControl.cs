@@ -139,7 +139,7 @@ public class MainMenuPlayerControl : MonoBehaviour
         else
         {
             climberBody.sprite = sprites.Find(x => x.name == climberBodyWithSwordName);
-            armImage.gameObject.SetActive(true);
+            armImage.gameObject.SetActive(!sawActive);
         }
     }
     Sprite GetCurrentSwordImage()

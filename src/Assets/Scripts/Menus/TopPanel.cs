@@ -151,7 +151,7 @@ public class TopPanelFillItself : MonoBehaviour
 			mergedString = lowest + minus + GetGamePerfomanceCoeffString();
 			return mergedString;
 		}
-		currentFps = (int)(1 / Time.deltaTime * Time.timeScale);
+		currentFps = (int)(1 / Time.unscaledDeltaTime);
 
 		fpses[carret] = currentFps;
 		lowest = fpses[carret];

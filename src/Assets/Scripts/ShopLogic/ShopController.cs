@@ -68,8 +68,14 @@ public class ShopController : MonoBehaviour, IStoreListener
     {
         PopupText.gameObject.SetActive(true);
         PopupText.text = text;
-        StartCoroutine(TextAnimation());
+        if (textAnimation != null)
+        {
+            StopCoroutine(textAnimation);
+        }
+        textAnimation = StartCoroutine(TextAnimation());
     }
+
+    private Coroutine textAnimation;
 
     private IEnumerator TextAnimation()
     {

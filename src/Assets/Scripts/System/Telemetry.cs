@@ -60,6 +60,7 @@ public class Telemetry : MonoBehaviour {
         {
             Utils.LOG_DEBUG(www.error);
         }
+        www.Dispose();
 
         if (!startBeenSent && command == App_Start)
         {
@@ -132,7 +133,7 @@ public class Telemetry : MonoBehaviour {
     public static void UploadPurchaseData(int type, decimal price, string Currency, string productName, int result, string productCategory, int productCount, List<int> productLevel, bool sendSeparately = false, List<int> prices = null)
     {
         string j = "{" + string.Format("\"PurchaseType\":{0}, \"PurchasePrice\":{1}, \"PurchaseCurrency\":\"{2}\", \"ProductName\":\"{3}\", \"PurchaseResult\":{4}, \"UUID\":\"{5}\",\"DateTime\":\"{6}\",\"TimeZone\":{7},\"PlayerLevel\":\"{8}\",\"ProductCategory\":\"{9}\",\"ProductCount\":\"{10}\",\"ProductLevel\":\"{11}\"",
-            type, price, Currency, productName, result, GameStatistics.GetAppUIID(), GameStatistics.GetDateTime(), GameStatistics.GetTimeZone(), GameConstants.lastLevel, productCategory, productCount, productLevel[0]) + "}";
+            type, price.ToString(System.Globalization.CultureInfo.InvariantCulture), Currency, productName, result, GameStatistics.GetAppUIID(), GameStatistics.GetDateTime(), GameStatistics.GetTimeZone(), GameConstants.lastLevel, productCategory, productCount, productLevel[0]) + "}";
         if (sendSeparately)
         {
             for(int i = 0; i < productCount; i++)
@@ -151,7 +152,7 @@ public class Telemetry : MonoBehaviour {
 
     public static void UpdateNickName()
     {
-        string j = "{" + string.Format("\"UUID\":\"{0}\", \"NickName\":\"{1}\"", GameStatistics.GetAppUIID(), GameConstants.Settings.Name) + "}";
+        string j = "{" + string.Format("\"UUID\":\"{0}\", \"NickName\":\"{1}\"", GameStatistics.GetAppUIID(), GameConstants.Settings.Name.Replace("\\", "\\\\").Replace("\"", "\\\"")) + "}";
         SendCommand(NickName, j);
     }
 
