@@ -380,10 +380,11 @@ public class Thrower : MonoBehaviour
         {
             if (GameUI.Instance != null)
             {
-                if (_takeCoins == null)
+                try
                 {
                     _targetCoin = GameObject.FindGameObjectsWithTag("MoneyFinishEffect")[0].transform;
                 }
+                catch { }
             }
             else
             {

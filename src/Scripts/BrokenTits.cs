@@ -98,7 +98,7 @@ public class BrokenTits : MonoBehaviour
             lastTime = Time.time;
             for (int i = 0; i <= 10; i+=3)
             {
-                if (i == 5)
+                if (i == 6)
                 {
                     yield return null;
                 }

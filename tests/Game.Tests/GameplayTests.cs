@@ -114,6 +114,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void AfterASunnySpellTheWindOrRainIsHeardAgain()
+        {
+            StartRun();
+            AudioSource sound = WheaherManager.Instance.audioSource;
+            // the weather's timer, sooner: a new weather every 2.4 s until wind or rain follows a sun that stopped their sound
+            bool sunAfterSound = false;
+            for (int i = 0; i < 30 && !(sunAfterSound && !GameConstants.Weather.isShadowEnabled); i++)
+            {
+                sunAfterSound |= sound.clip != null && !sound.isPlaying && GameConstants.Weather.isShadowEnabled;
+                WheaherManager.Instance.SetNewWeather();
+                Driver.Frames(120);
+            }
+            Assert.True(sunAfterSound);
+            Assert.True(sound.isPlaying);
+            Assert.Equal(1f, sound.volume, 2);
+        }
+
+        [Fact]
         public void J3_EscapePausesTheRunAndContinueResumesIt()
         {
             StartRun();
@@ -326,6 +344,36 @@ namespace Game.Tests
             {
                 Assert.Equal(katana + helmet, GameConstants.Katana + GameConstants.Helmet);
             }
+        }
+
+        [Fact]
+        public void InGodModeAnEnemyThatACutAndABreakBothStopIsRewardedOnce()
+        {
+            StartRun();
+            GameConstants.isGodModeRevive = true;
+            GameConstants.GodModeReviveTime = 100f;
+            JsonClasses.EnemyParam cat = ToTheTop.BuildingController.Instance.windowedEnemys.enemysList.First(e => e.ID == "Cat");
+            cat.Damage = cat.Damage.Append(new JsonClasses.Damage { ID = "Helmet_" }).ToArray();
+            int cats = GameConstants.OneGameStatistics.CatCntr;
+            ThrowAtHero("Cat");
+            Driver.Frames(20);
+            Assert.Equal(cats + 1, GameConstants.OneGameStatistics.CatCntr);
+        }
+
+        [Fact]
+        public void TwoEnemiesCutTogetherPlayTheCutTwice()
+        {
+            StartRun();
+            GameConstants.Katana = 2;
+            ThrowAtHero("Cat");
+            ThrowAtHero("Cat");
+            int frames = 0;
+            while (GameConstants.Katana > 0 && frames++ < 20)
+                Driver.Frames(1);
+            Assert.Equal(0, GameConstants.Katana);
+            // a cut shows its frames for 0.24 s (6 frames of 0.04 s): the second one follows the first
+            Driver.Frames(18);
+            Assert.Contains("arm_attack", ClimberAnimationControl.Instance.armRenderer.sprite.name);
         }
 
         [Fact]

@@ -230,6 +230,7 @@ public class Enemy : MonoBehaviour {
 								GameConstants.Achievements.FirstBlood = true;
 								CalculateAchievements.Calculate ("Blood", 1);
 							}
+							break;
 
 						} else if (GameConstants.Player.PlayerType == PlayerParams.PLAYER_TYPE.UnlimitedKatana) {
 
@@ -243,6 +244,7 @@ public class Enemy : MonoBehaviour {
 								CalculateAchievements.Calculate ("Blood", 1);
 							}
                             Player.Instance.StartCut();
+                            break;
                         } else if (GameConstants.Katana > 0 && GameConstants.Player.IsKatanaEnabled) {
 
 							CheckOnCutSkills ();
@@ -277,6 +279,7 @@ public class Enemy : MonoBehaviour {
 								GameConstants.Achievements.FirstDestroy = true;
 								CalculateAchievements.Calculate ("Destroy", 1);
 							}
+							break;
 
 						} else {
 
@@ -957,11 +960,13 @@ public class Enemy : MonoBehaviour {
 			if (enemyParam.ID == "Rocket") {
 				if (firstRocketShoot) {
 					Destroy (gameObject);
+					Destroy (go);
 				} else {
 					go.transform.position = transform.position + Vector3.forward * 10;
 				}
 			} else {
 				Destroy (gameObject);
+				Destroy (go);
 			}
 			enemy = go;
 			return;

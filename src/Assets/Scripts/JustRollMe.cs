@@ -15,6 +15,6 @@ public class JustRollMe : MonoBehaviour {
 	void Update () 
 	{
 
-		transform.localEulerAngles = transform.localEulerAngles + (new Vector3(xSpeed, ySpeed, zSpeed));
+		transform.localEulerAngles = transform.localEulerAngles + (new Vector3(xSpeed, ySpeed, zSpeed)) * (Time.deltaTime / 0.0333f);
 	}
 }

@@ -22,6 +22,12 @@ public class UrbanKendoEffect : MonoBehaviour
        
     }
 
+    private void OnDisable()
+    {
+        helmetEnd = true;
+        helmetSprite.enabled = false;
+    }
+
     // Update is called once per frame
     void Update()
     {

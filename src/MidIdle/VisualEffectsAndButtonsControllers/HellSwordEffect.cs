@@ -29,7 +29,7 @@ public class HellSwordEffect : MonoBehaviour
         dragonSpriteRenderer.enabled = true;
 
         dragonHead.transform.localPosition = new Vector3();
-        Vector3 targetPosition = dragonHead.position + directionForward * distanceF;
+        Vector3 targetPosition = dragonHead.localPosition + directionForward * distanceF;
 
         StartCoroutine(MoveToTargetCorLinear(dragonHead, targetPosition, moveTimeF, 0));
         dragonHead.Pulsate(moveTimeF, 2, 0, 0, 1, 2);
@@ -37,7 +37,7 @@ public class HellSwordEffect : MonoBehaviour
         yield return new WaitForSeconds(moveTimeF);
 
         dragonSpriteRenderer.sprite = dragonOpenedMounth;
-        targetPosition = dragonHead.position + directionForward * distanceS;
+        targetPosition = dragonHead.localPosition + directionForward * distanceS;
         StartCoroutine(MoveToTargetCorLinear(dragonHead, targetPosition, moveTimeS, 0));
         dragonHead.Pulsate(moveTimeS, 4, 0, 0, 1, 4);
         yield return new WaitForSeconds(moveTimeS);

@@ -127,6 +127,9 @@ public class WheaherManager : MonoBehaviour {
 			source.volume = Mathf.Lerp (startVolume, 0.0f, fractJourney);
 			yield return new WaitForSeconds(GameConstants.SlowUpdateTime);
 		}		
+		source.Stop ();
+		source.volume = startVolume;
+		_changeAudio = null;
 	}
 
 	IEnumerator ChangeTheSound(AudioSource source, float timeDown, float timeUp, AudioClip newSound)

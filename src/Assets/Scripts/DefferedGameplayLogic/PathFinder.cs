@@ -166,7 +166,7 @@ public class PathFinder : MonoBehaviour
 				try
 				{
 					NavPos test = allMarked.ElementAtOrDefault(
-					   new System.Random().Next(0, allMarked.Count - 1));
+					   new System.Random().Next(0, allMarked.Count));
 					if (test != null)
 					{
 						counter++;

@@ -280,6 +280,7 @@ public class Player : MonoBehaviour {
             }
 
             CutCount--;
+            index = GameConstants.Player.CutAnimatorMin;
         }
 
         CutAnimation = null;		
@@ -320,6 +321,7 @@ public class Player : MonoBehaviour {
 					StopCoroutine(CutAnimation);
 
 				CutAnimation = null;
+				CutCount = 0;
 				IsWalking = false;
 				
 				InitializeTTT.Instance.StopShieldSound();
@@ -329,7 +331,7 @@ public class Player : MonoBehaviour {
 			}
 		}
 		
-		if (!GameConstants.isGameOver && WalkAnimation == null && CutAnimation == null)
+		if (!GameConstants.isGameOver && !GameConstants.Tutorial.isPaused && WalkAnimation == null && CutAnimation == null)
         {
 			IsWalking = true;
 			WalkAnimation = StartCoroutine(StartWalkAnimation());

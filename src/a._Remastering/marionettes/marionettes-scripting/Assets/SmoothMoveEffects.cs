@@ -213,7 +213,7 @@ public class SmoothMoveEffects : MonoBehaviour {
 		Vector3 startPosition = moveMe.transform.position;
 		Vector3 velocity = Vector3.zero;
 
-		while(!forceExit && Vector3.Distance(moveMe.position, targetPosition.position) > 0.05f)
+		while(!forceExit && targetPosition != null && Vector3.Distance(moveMe.position, targetPosition.position) > 0.05f)
 		{
 			moveMe.transform.position = Vector3.SmoothDamp(moveMe.position, targetPosition.position, ref velocity, smoothTime);
 			
