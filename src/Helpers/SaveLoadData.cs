@@ -208,15 +208,17 @@ public static class SaveLoadData {
     }
 
     public static void SetNextDayShopGiftTime () {
-        DateTime nextGiftRun = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute,
-            DateTime.Now.Second);
+        DateTime now = DateTime.Now;
+        DateTime nextGiftRun = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute,
+            now.Second);
         SPlayerPrefs.SetString("GameConstants.LastShopGiftTime", nextGiftRun.ToBinary().ToString());
         SPlayerPrefs.Save();
     }
 
     public static void SetNextDayGiftTime () {
-        DateTime nextGiftRun = new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, DateTime.Now.Hour, DateTime.Now.Minute,
-            DateTime.Now.Second);
+        DateTime now = DateTime.Now;
+        DateTime nextGiftRun = new DateTime(now.Year, now.Month, now.Day, now.Hour, now.Minute,
+            now.Second);
         SPlayerPrefs.SetString("LastGiftTime", nextGiftRun.ToBinary().ToString());
         SPlayerPrefs.Save();
     }
@@ -278,7 +280,7 @@ public static class SaveLoadData {
         int moneyMultiplierWas = SPlayerPrefs.GetInt("ActualGift.moneyMultiplierWas", 0);
         int moneyMultiplier2Was = SPlayerPrefs.GetInt("ActualGift.moneyMultiplier2Was", 0);
 
-        if (coinsCount == 0 && bloodsCount == 0 && hemletsCount == 0 && katansCount == 0) {
+        if (coinsCount == 0 && bloodsCount == 0 && hemletsCount == 0 && katansCount == 0 && energyCount == 0) {
             return null;
         } else {
             Gift gift = new Gift(coinsCount, bloodsCount, hemletsCount, katansCount, energyCount, baseIncomeWas, money_MultWas, moneyMultiplierWas,
@@ -333,7 +335,7 @@ public static class SaveLoadData {
 
     public static void LoadAttractedUsers () {
         string attractedowner = SPlayerPrefs.GetString("GameConstants.getRewardForThisAttractedUsers", string.Empty);
-        GameConstants.getRewardForThisAttractedUsers = attractedowner.Split(';').ToList();
+        GameConstants.getRewardForThisAttractedUsers = attractedowner.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).ToList();
     }
 
     public static void SaveAttractedUsers () {

@@ -80,6 +80,24 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void ClearCheatsStaysClearedAndTheKillRowsAddOnlyWhatIsTyped()
+        {
+            BootWithSave(("DeadCntr", 3));
+            OpenCheatsAndType();
+            Driver.Run("field 13 50");
+            Driver.Run("press Cheats.ClearCheats");
+            Driver.Frames(2);
+            Assert.Equal(0, GameConstants.Cheats.EnergyPossibility);
+            JsonClasses.AchievementParams deads = CalculateAchievements.GetAchievements().achievementsList.Single(a => a.ID == "Deads");
+            Assert.Equal(3, deads.Quantity);
+
+            Driver.Run("field 6 5");
+            Driver.Run("press Cheats.MainMenu");
+            Driver.Frames(2);
+            Assert.Equal(5, deads.Quantity);
+        }
+
+        [Fact]
         public void AChallengesCheatButtonCompletesIt()
         {
             BootAfterTheTutorial();

@@ -78,7 +78,7 @@ public static class ChallengeUtils
             {
                 if (GameConstants.Challenges.ActiveChallenges[i].Time == JsonClasses.Challenge.TIME.Ingame && !isInGame)
                 {
-                    return;
+                    continue;
                 }
                 if (isIncrement)
                 {
@@ -150,6 +150,11 @@ public static class ChallengeUtils
                 }
             }
         }
+
+        if (saveNow)
+        {
+            SaveChallenges();
+        }
     }
 
     private static Dictionary<int, List<int>> showedPercentsDic = new Dictionary<int, List<int>>();
@@ -214,7 +219,7 @@ public static class ChallengeUtils
     static Coroutine routine = null;
     public static void SaveChallenges()
     {
-        if (routine != null)
+        if (routine != null && InitializeTTT.Instance != null)
             InitializeTTT.Instance.StopCoroutine(routine);
 
         if (InitializeTTT.Instance != null)
@@ -307,6 +312,7 @@ public static class ChallengeUtils
             if (decryptTest == null)
             {
                 myJson = File.ReadAllText(filePath);
+                decryptTest = JsonUtility.FromJson<JsonClasses.Challenges>(myJson);
             }
         }
         catch

@@ -61,10 +61,10 @@ public class Challenge : MonoBehaviour
     }
 
     private void OnEnable() {
-        Awake();
+        Init();
     }
 
-    void Awake() {
+    void Init() {
         Instance = this;
         GetCanvases();
         if (MainMenu.forceOpen == 0 || MainMenu.Instance.challengesAppearable.Opened)
@@ -251,6 +251,7 @@ public class Challenge : MonoBehaviour
         if (MainMenu.Instance == null && Input.GetKeyDown(KeyCode.Escape)) {
             Telemetry.OpenScene("MainMenu");
             SceneManager.LoadScene("MainMenu");
+            return;
         }
 
         if (Input.GetKeyDown(KeyCode.Escape)) {

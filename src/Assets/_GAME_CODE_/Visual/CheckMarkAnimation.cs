@@ -37,7 +37,7 @@ public class CheckMarkAnimation : MonoBehaviour
     {
         float startTime = Time.time;
         float deltaTime = Time.time - startTime;
-        float startSize = checkbox.transform.localScale.x;
+        float startSize = this.startSize;
         while (deltaTime < forTime)
         {
             deltaTime = Time.time - startTime;

@@ -7,12 +7,14 @@ public class CheatItem : MonoBehaviour
     public Text description;
     public InputField Count;
     private string ID;
+    private int shown;
 
     public void Initialize(int number, string text)
     {
         description.text = text;
         Count.text = number.ToString();
         ID = text;
+        shown = number;
     }
 
     private void SetInt(ref int i)
@@ -91,11 +93,12 @@ public class CheatItem : MonoBehaviour
 
     private void SetAchivement(string id)
     {
-        int i = 0;
+        int i = shown;
         SetInt(ref i);
-        for (int k = 0; k < i; k++)
+        for (int k = shown; k < i; k++)
         {
             CalculateAchievements.Calculate(id, 1);
         }
+        shown = i;
     }
 }

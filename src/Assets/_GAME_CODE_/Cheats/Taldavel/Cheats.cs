@@ -32,6 +32,7 @@ public class Cheats : MonoBehaviour
     {
         for (int i = content.childCount - 1; i >= 0; i--)
         {
+            content.GetChild(i).gameObject.SetActive(false);
             Destroy(content.GetChild(i).gameObject);
         }
     }
