@@ -37,7 +37,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J18_TenTapsOpenTheCheatsItsValuesAreInTheGameItStartsAndGodModeKeepsTheHeroAlive()
+        public void TenTapsOpenTheCheatsItsValuesAreInTheGameItStartsAndGodModeKeepsTheHeroAlive()
         {
             BootAfterTheTutorial();
             TapVersion(9);

@@ -82,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J2_PlayClimbsTheFloorsFillsTheWindowsFromTheDataAndItemsTouchedAddTheirValue()
+        public void PlayClimbsTheFloorsFillsTheWindowsFromTheDataAndItemsTouchedAddTheirValue()
         {
             StartRun();
             Assert.Equal("Game", Scene());
@@ -132,7 +132,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J3_EscapePausesTheRunAndContinueResumesIt()
+        public void EscapePausesTheRunAndContinueResumesIt()
         {
             StartRun();
             Driver.Run("key Escape");
@@ -151,7 +151,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J3_EscapePausesTheTutorialAndContinueResumesIt()
+        public void EscapePausesTheTutorialAndContinueResumesIt()
         {
             BootWithSave(false);
             Driver.Run("press MainMenu.StartGame");
@@ -219,7 +219,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J4_DeathShowsTheDeathScreenThenTheResultsSavesTheBestFloorAsksForTheAdAndRestartOrMenuFollow()
+        public void DeathShowsTheDeathScreenThenTheResultsSavesTheBestFloorAsksForTheAdAndRestartOrMenuFollow()
         {
             StartRun();
             Appodeal.SetLoaded(Appodeal.INTERSTITIAL, true);
@@ -258,7 +258,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J5_PlayOffersTheTutorialItsStepsWaitForTheTapsAndDyingThereLetsItContinue()
+        public void PlayOffersTheTutorialItsStepsWaitForTheTapsAndDyingThereLetsItContinue()
         {
             BootWithSave(false);
             Driver.Run("press MainMenu.StartGame");

@@ -8,7 +8,7 @@ namespace Game.Tests
     public class MenuTests : World
     {
         [Fact]
-        public void J1_FirstStartShowsTheRulesThenTheNicknameAndASecondStartGoesStraightToTheMenu()
+        public void FirstStartShowsTheRulesThenTheNicknameAndASecondStartGoesStraightToTheMenu()
         {
             Boot();
             Assert.Contains("GameRules(Clone)", Open());
@@ -29,7 +29,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J1_TheMenuShowsMoneyBloodItemsAndBestFloorFromTheSave()
+        public void TheMenuShowsMoneyBloodItemsAndBestFloorFromTheSave()
         {
             BootWithSave(("Money", 1234), ("AlienBlood", 7), ("Katana", 2), ("Helmet", 1), ("ClimberBestFloor", 42));
 
@@ -43,7 +43,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J16_AnEmptyNicknameIsRefusedATypedOneIsKept()
+        public void AnEmptyNicknameIsRefusedATypedOneIsKept()
         {
             SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
             SPlayerPrefs.Save();
@@ -63,7 +63,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J6_BuyingAndChoosingAHeroChangesTheActiveHeroAndItsRecords()
+        public void BuyingAndChoosingAHeroChangesTheActiveHeroAndItsRecords()
         {
             BootWithSave(("Money", 60000), ("ClimberBestFloor", 12), ("NinjaBestFloor", 30));
 
@@ -91,7 +91,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_EscapeActsOnTheWindowOnTopOnlyAndTheMenusWindowsOpenAndClose()
+        public void EscapeActsOnTheWindowOnTopOnlyAndTheMenusWindowsOpenAndClose()
         {
             SPlayerPrefs.SetInt("GameRules.gameRulesBeenAccepted", 1);
             SPlayerPrefs.Save();

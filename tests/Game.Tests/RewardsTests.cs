@@ -1,4 +1,4 @@
-// The daily gift, XP levels and the level reward, challenges and achievements (J11-J14), as the player
+// The daily gift, XP levels and the level reward, challenges and achievements, as the player
 // reaches them from the menu, then the rules they rest on.
 using System.IO;
 using System.Linq;
@@ -51,7 +51,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J11_TheDailyGiftIsGivenOnceADayAndItsDoubleNeedsAnAd()
+        public void TheDailyGiftIsGivenOnceADayAndItsDoubleNeedsAnAd()
         {
             BootWithSave();
             Driver.Run("click Tips/Close");
@@ -92,7 +92,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J12_ALevelUpOpensTheLevelRewardWhoseGetAddsItsAmounts()
+        public void ALevelUpOpensTheLevelRewardWhoseGetAddsItsAmounts()
         {
             SaveChallenges(1, 18, 1, 5);
             BootWithSave(("GameConstants.Experience", 2900));
@@ -112,7 +112,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J13_ABoughtSwordFinishesItsChallengeWhoseXpIsAddedAndWhichANewOneReplacesForGood()
+        public void ABoughtSwordFinishesItsChallengeWhoseXpIsAddedAndWhichANewOneReplacesForGood()
         {
             SaveChallenges(0, 18, 1, 5);
             BootWithSave(("Money", 300));
@@ -143,7 +143,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J14_CutsOpenAnAchievementTierWhosePointBuysAMoneyBonusKeptAcrossARestart()
+        public void CutsOpenAnAchievementTierWhosePointBuysAMoneyBonusKeptAcrossARestart()
         {
             BootWithSave(("Tutorial.isComplete", 1));
             CalculateAchievements.Calculate("Cat", 10);

@@ -8,7 +8,7 @@ namespace Game.Tests
     public class SaveLoadTests : World
     {
         [Fact]
-        public void J19_WhatARunLeftIsSavedEncryptedAndComesBackFromTheFile()
+        public void WhatARunLeftIsSavedEncryptedAndComesBackFromTheFile()
         {
             Boot();
             GameConstants.Money = 4321;

@@ -59,7 +59,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J20_TheAppStartComesFirstThenTheNicknameTheTutorialsStepAndEachGamesStatsReachTheServer()
+        public void TheAppStartComesFirstThenTheNicknameTheTutorialsStepAndEachGamesStatsReachTheServer()
         {
             SPlayerPrefs.SetInt("GameConstants.experiment2ID", (int)GameConstants.Experiment2.none);
             SPlayerPrefs.Save();
@@ -105,7 +105,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J15_TheLeaderboardShowsTheRunsSentWithThePlayersOwnPlaceAndAsksAgainForAnotherHero()
+        public void TheLeaderboardShowsTheRunsSentWithThePlayersOwnPlaceAndAsksAgainForAnotherHero()
         {
             OtherPlayer("other-1", "Zed", "Climber", 50);
             OtherPlayer("other-2", "Ivy", "Climber", 8);

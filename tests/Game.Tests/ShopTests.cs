@@ -1,4 +1,4 @@
-// The shop (J7-J10), as the player reaches it from the menu: buying items, slots and upgrades,
+// The shop, as the player reaches it from the menu: buying items, slots and upgrades,
 // buying and wearing swords, real-money products through the billing stand-in, and the free gifts.
 using System.Linq;
 using AppodealAds.Unity.Api;
@@ -40,7 +40,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J7_ASwordBoughtWithEnoughCoinsCostsItsPrice()
+        public void ASwordBoughtWithEnoughCoinsCostsItsPrice()
         {
             OpenShop(0, money: 1000);
             Assert.Contains("Items", Scenes.OpenWindows());
@@ -52,7 +52,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J7_TooFewCoinsShowThePopupThatOffersTheInAppTab()
+        public void TooFewCoinsShowThePopupThatOffersTheInAppTab()
         {
             OpenShop(0, money: 299);
             int helmet = GameConstants.Helmet;
@@ -67,7 +67,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J7_SlotsBoughtInTheSliderPopupCostBloodAndStopAtTheLevelsLimit()
+        public void SlotsBoughtInTheSliderPopupCostBloodAndStopAtTheLevelsLimit()
         {
             OpenShop(0, blood: 100);
             int slots = GameConstants.KatanaSlot;
@@ -82,7 +82,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J7_AnUpgradeBuysTheChosenLevelsOnlyWhenThePlayersLevelOpensThem()
+        public void AnUpgradeBuysTheChosenLevelsOnlyWhenThePlayersLevelOpensThem()
         {
             OpenShop(1, blood: 100);
             Click("IncreaseShieldTime/BuyButton");
@@ -102,7 +102,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J7_AConfirmedItemIsBoughtOnlyOnYes()
+        public void AConfirmedItemIsBoughtOnlyOnYes()
         {
             OpenShop(0, money: 3000);
             Click("LearnEnergySkill/BuyButton");
@@ -113,7 +113,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J8_ABoughtSwordIsWornAndOnlyTheWornSwordsSkillsCount()
+        public void ABoughtSwordIsWornAndOnlyTheWornSwordsSkillsCount()
         {
             OpenShop(2, money: 2500);
             GameConstants.Katana = 1;
@@ -130,7 +130,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J8_ABloodPricedHelmetNeedsBloodNotCoins()
+        public void ABloodPricedHelmetNeedsBloodNotCoins()
         {
             OpenShop(3, money: 100000, blood: 59);
             Click("RedBaron/BuyButton");
@@ -147,7 +147,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J9_ARealMoneyProductStaysUnboughtUntilTheStoreReportsThePayment()
+        public void ARealMoneyProductStaysUnboughtUntilTheStoreReportsThePayment()
         {
             OpenShop(4);
             int asked = UnityPurchasing.Calls.Count(c => c == "InitiatePurchase " + CoinX2);
@@ -166,7 +166,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J9_OwnedProductsAreNotOfferedAgainButCoinPacksAre()
+        public void OwnedProductsAreNotOfferedAgainButCoinPacksAre()
         {
             OpenShop(4);
             UnityPurchasing.CompletePurchase("com.belvatra.climbordie.alienbloodx2");
@@ -182,7 +182,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J10_TheAdGiftNeedsAnAdAndTheReviewGiftIsGivenOnce()
+        public void TheAdGiftNeedsAnAdAndTheReviewGiftIsGivenOnce()
         {
             OpenShop(5);
             Assert.False(Exists("GiftForAds"));
