@@ -148,17 +148,16 @@ public static class GameConstants
     public static int ResurrectedAdBeenNedeedCount = 0;
     public static int ResurrectedAdBeenAvailableCount = 0;
     private static void CheckLevelTelemetry() {
-        bool rc = true;
         if (twoLevelBeenSent == null)
         {
             twoLevelBeenSent = SPlayerPrefs.GetInt("twoLevelBeenSent", 0) == 0 ? false : true;
         }
         if (twoLevelBeenSent == false && twoLevelBeenSent != null && Level >= 2)
         {
-            twoLevelBeenSent = rc;
+            twoLevelBeenSent = true;
             AppMetrica.Instance.ReportEvent("Get level 2");
             Facebook.Unity.FB.LogAppEvent("Get level 2");
-            SPlayerPrefs.SetInt("twoLevelBeenSent", twoLevelBeenSent == rc ? 1 : 0);
+            SPlayerPrefs.SetInt("twoLevelBeenSent", twoLevelBeenSent == true ? 1 : 0);
         }
 
         if (thirdLevelBeenSent == null)
@@ -167,10 +166,10 @@ public static class GameConstants
         }
         if (thirdLevelBeenSent == false && thirdLevelBeenSent != null && Level >= 3)
         {
-            thirdLevelBeenSent = rc;
+            thirdLevelBeenSent = true;
             AppMetrica.Instance.ReportEvent("Get level 3");
             Facebook.Unity.FB.LogAppEvent("Get level 3");
-            SPlayerPrefs.SetInt("thirdLevelBeenSent", thirdLevelBeenSent == rc ? 1 : 0);
+            SPlayerPrefs.SetInt("thirdLevelBeenSent", thirdLevelBeenSent == true ? 1 : 0);
         }
 
         if (tenthLevelBeenSent == null)
@@ -179,10 +178,10 @@ public static class GameConstants
         }
         if (tenthLevelBeenSent == false && tenthLevelBeenSent != null && Level >= 10)
         {
-            tenthLevelBeenSent = rc;
+            tenthLevelBeenSent = true;
             AppMetrica.Instance.ReportEvent("Get level 10");
             Facebook.Unity.FB.LogAppEvent("Get level 10");
-            SPlayerPrefs.SetInt("tenthLevelBeenSent", tenthLevelBeenSent == rc ? 1 : 0);
+            SPlayerPrefs.SetInt("tenthLevelBeenSent", tenthLevelBeenSent == true ? 1 : 0);
         }
 
         if (fifteenthLevelBeenSent == null)
