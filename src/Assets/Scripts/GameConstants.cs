@@ -949,7 +949,7 @@ public static class GameConstants
         GameStatistics.ClearGameUIID();
         Utils.BeenVibratedOnItSoon.Clear();
         EnemyRules.Clear();
-        MaxGeneratedFloor = 8;
+        MaxGeneratedFloor = DefaultFloor;
         MaxFloor = 1;
         FirstFloor = 5;
         TruckManFloor = 30;
