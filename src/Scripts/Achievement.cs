@@ -22,8 +22,8 @@ public class Achievement : MonoBehaviour {
 
 	JsonClasses.AchievementParams achievementParams;
 
-	public static bool publicFlag = true;
-	protected bool localFlag = true;
+	public static bool spentOnToggle = true;
+	protected bool shownSpentOnToggle = true;
 
 	public Sprite MoneyIcon(bool active)
 	{
@@ -59,8 +59,8 @@ public class Achievement : MonoBehaviour {
 		
 	void FixedUpdate()
 	{
-		if (localFlag != publicFlag) {
-			localFlag = publicFlag;
+		if (shownSpentOnToggle != spentOnToggle) {
+			shownSpentOnToggle = spentOnToggle;
 			HaveToUpdate ();
 		}
 	}

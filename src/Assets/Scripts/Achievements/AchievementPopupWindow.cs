@@ -415,7 +415,7 @@ public class AchievementPopupWindow : MonoBehaviour
         ToTheTop.SaveLoadData.SaveData();
         AwakeOnEnable();
         Start();
-        Achievement.publicFlag = !Achievement.publicFlag;
+        Achievement.spentOnToggle = !Achievement.spentOnToggle;
         if (CalculateAchievements.GetActiveAchievementCount() == 0)
         {
             if (CalculateAchievements.CheckManckin())
