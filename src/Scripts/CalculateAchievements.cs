@@ -21,9 +21,9 @@ public static class CalculateAchievements
         {
             return;
         }
-        string str = JsonUtility.ToJson(achievementsList);
+        string json = JsonUtility.ToJson(achievementsList);
         string path = GetAchievementsPath();
-        File.WriteAllText(path, SPlayerPrefs.encrypt(str));
+        File.WriteAllText(path, SPlayerPrefs.encrypt(json));
     }
 
     private static string GetAchievementsPath()

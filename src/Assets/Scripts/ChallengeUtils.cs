@@ -94,9 +94,9 @@ public static class ChallengeUtils
                     {
                         int current = GameConstants.Challenges.ActiveChallenges[i].Collected;
                         int max = GameConstants.Challenges.ActiveChallenges[i].Quantity;
-                        bool showEvery5 = HaveToShow(current, max, GameConstants.Challenges.ActiveChallenges[i].ID);
+                        bool showProgress = HaveToShow(current, max, GameConstants.Challenges.ActiveChallenges[i].ID);
 
-                        if (showEvery5)
+                        if (showProgress)
                             TextThrower.Instance.ThrowText(Utils.FromWorldToUI(Player.Instance.transform.position), current + "/" + max, flyTextColor, -1);
                     }
                 }
@@ -497,18 +497,18 @@ public static class ChallengeUtils
 
     public static bool IsNextAvailable(int index)
     {
-        List<int> ind = GetScoreArray();
+        List<int> scores = GetScoreArray();
         int i = 0;
-        List<JsonClasses.Challenge> temp = new List<JsonClasses.Challenge>();
-        while (i < ind.Count && ind[i] <= ind[ind.Count - 1])
+        List<JsonClasses.Challenge> candidates = new List<JsonClasses.Challenge>();
+        while (i < scores.Count && scores[i] <= scores[scores.Count - 1])
         {
             foreach (KeyValuePair<int, List<JsonClasses.Challenge>> challenge in GameConstants.Challenges.AllChallenges)
             {
                 for (int k = 0; k < challenge.Value.Count; k++)
                 {
-                    if (challenge.Value[k].Score == ind[i] && IsChallengeAllowed(challenge.Value[k]))
+                    if (challenge.Value[k].Score == scores[i] && IsChallengeAllowed(challenge.Value[k]))
                     {
-                        temp.Add(challenge.Value[k]);
+                        candidates.Add(challenge.Value[k]);
                     }
                 }
             }
@@ -516,7 +516,7 @@ public static class ChallengeUtils
             i++;
         }
 
-        return temp.Count > 0 ? true : false;
+        return candidates.Count > 0 ? true : false;
     }
 
     public static void GetActiveChallenges(int finishIndex = -1, bool isSoft = false)
@@ -532,7 +532,7 @@ public static class ChallengeUtils
 
             for (int i = 0; i < scoresArray.Count && scoresArray[i] <= scoresArray[scoresArray.Count - 1]; i++)
             {
-                List<JsonClasses.Challenge> temp = new List<JsonClasses.Challenge>();
+                List<JsonClasses.Challenge> candidates = new List<JsonClasses.Challenge>();
 
                 foreach (KeyValuePair<int, List<JsonClasses.Challenge>> challenge in GameConstants.Challenges.AllChallenges)
                 {
@@ -540,31 +540,31 @@ public static class ChallengeUtils
                     {
                         if (challenge.Value[k].Score == scoresArray[i] && IsChallengeAllowed(challenge.Value[k], isSoft))
                         {
-                            temp.Add(challenge.Value[k]);
+                            candidates.Add(challenge.Value[k]);
                         }
                     }
                 }
 
-                if (temp.Count == 0 && finishIndex != -1)
+                if (candidates.Count == 0 && finishIndex != -1)
                 {
                     GameConstants.Challenges.ActiveChallenges[finishIndex].Active = false;
                 }
-                while (temp.Count > 0 && (finishIndex != -1 || GameConstants.Challenges.ActiveChallenges.Count < 3))
+                while (candidates.Count > 0 && (finishIndex != -1 || GameConstants.Challenges.ActiveChallenges.Count < 3))
                 {
-                    int rand = Utils.RandomRange(0, temp.Count);
-                    temp[rand].Active = true;
+                    int rand = Utils.RandomRange(0, candidates.Count);
+                    candidates[rand].Active = true;
                     if (finishIndex != -1)
                     {
-                        GameConstants.Challenges.ActiveChallenges[finishIndex] = temp[rand];
+                        GameConstants.Challenges.ActiveChallenges[finishIndex] = candidates[rand];
                     }
                     else
                     {
-                        GameConstants.Challenges.ActiveChallenges.Add(temp[rand]);
+                        GameConstants.Challenges.ActiveChallenges.Add(candidates[rand]);
                     }
                     finishIndex = -1;
-                    temp.Remove(temp[rand]);
+                    candidates.Remove(candidates[rand]);
                 }
-                if (temp.Count > 0 && GameConstants.Challenges.ActiveChallenges.Count >= 3)
+                if (candidates.Count > 0 && GameConstants.Challenges.ActiveChallenges.Count >= 3)
                 {
                     SaveChallenges();
                     return;

@@ -306,8 +306,8 @@ public static class GameConstants
                         string SetName = item.SetName;
                         List<WearableItem> setItems = allExistingItems.FindAll(x => x.SetName == SetName);
                         bool isSetComplete = true;
-                        foreach (WearableItem item1 in setItems) {
-                            if (!_puttedOnItems.ContainsValue(item1))
+                        foreach (WearableItem setItem in setItems) {
+                            if (!_puttedOnItems.ContainsValue(setItem))
                                 isSetComplete = false;
                         }
                         if (isSetComplete) {

@@ -66,9 +66,9 @@ public class UnreadableTextController : MonoBehaviour
         allowedRus = "йцукенгшщзхъфывапролджэячсмитьбю".ToCharArray();
         allowedEn = "qwertyuiopasdfghjklzxcvbnm".ToCharArray();
     }
-    private char AllowedRandom(char[] array)
+    private char AllowedRandom(char[] allowed)
     {
-        if (index >= array.Length - 1)
+        if (index >= allowed.Length - 1)
         {
             index = 0;
         }
@@ -76,7 +76,7 @@ public class UnreadableTextController : MonoBehaviour
         {
             index++;
         }
-        return array[index];
+        return allowed[index];
     }
 
     /// <summary>

@@ -53,10 +53,10 @@ public class Reward{
     }
 
     public void Get() {
-        Vector3 relative1 = SoloveRelative(NewLevelRewardWindow.Instance.popupMoney.transform.position, Thrower.Instance.transform);
-        Vector3 relative2 = SoloveRelative(NewLevelRewardWindow.Instance.popupAlienBlood.transform.position, Thrower.Instance.transform);
-        Thrower.Instance.ThrowCoins(_moneyCount, relative1, false);
-        Thrower.Instance.ThrowBloods(_bloodCount, relative2,false);
+        Vector3 moneyFrom = SoloveRelative(NewLevelRewardWindow.Instance.popupMoney.transform.position, Thrower.Instance.transform);
+        Vector3 bloodFrom = SoloveRelative(NewLevelRewardWindow.Instance.popupAlienBlood.transform.position, Thrower.Instance.transform);
+        Thrower.Instance.ThrowCoins(_moneyCount, moneyFrom, false);
+        Thrower.Instance.ThrowBloods(_bloodCount, bloodFrom,false);
         SaveLoadData.ClearNewLevelReward();
         NewLevelRewardWindow.showDoubleIncome = false;
         SaveLoadData.SaveMoneyBloodAndExp();
