@@ -178,8 +178,8 @@ public class Gift
         int bloodChanceRandom = Utils.RandomRange(0, 100);
         bool generateBlood = bloodChanceRandom <= _bloodChance ? true : false;
 
-        int wait_5_min, minCnt;
-        ChallengeUtils.GetPlayerLevel(out wait_5_min, out minCnt);
+        int level, expLeft;
+        ChallengeUtils.GetPlayerLevel(out level, out expLeft);
 
         int katanaChanceRandom = Utils.RandomRange(0, 100);
         bool generateKatana = katanaChanceRandom <= _otherChance ? true : false;
@@ -192,7 +192,7 @@ public class Gift
 
         if (generateBlood)
         {
-            _bloodCount = wait_5_min * GameConstants.Shop.AlienBloodMultiplier;
+            _bloodCount = level * GameConstants.Shop.AlienBloodMultiplier;
         }
 
         if (generateKatana && GameConstants.isKatanaEnabled)
@@ -703,7 +703,7 @@ public class GiftContaintsWindow : MonoBehaviour
             SendLoadedTelemetry();
             _isAdvBegined = true;
             ControlButtons();
-            RewardedVideoCallback rewCallback = new RewardedVideoCallback(OnFinishWatchRewardedVideo, OnAdvBeenCanceled, OnBeginRewardedVideo, OnLoadRewardedVideo);
+            RewardedVideoCallback rewCallback = new RewardedVideoCallback(OnFinishWatchRewardedVideo, OnAdvBeenCanceled, OnBeginRewardedVideo, OnRewardedVideoExpired);
             Appodeal.setRewardedVideoCallbacks(rewCallback);
             Appodeal.show(Appodeal.REWARDED_VIDEO);
         }
@@ -726,7 +726,7 @@ public class GiftContaintsWindow : MonoBehaviour
         Telemetry.UploadAdsDataStartedWatching(Telemetry._appodealName, "RewardedVideo", "GiftDoubling");
     }
 
-    private void OnLoadRewardedVideo()
+    private void OnRewardedVideoExpired()
     {
     }
     #endregion
