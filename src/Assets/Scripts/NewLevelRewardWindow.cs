@@ -138,15 +138,15 @@ public class NewLevelRewardWindow : MonoBehaviour {
 
     public Reward GenerateNextReward() {
         var baseReward = RewardWillBe(GameConstants.Level - 1);
-        int mon = baseReward.MoneyCount;
-        int bl = baseReward.BloodCount;
+        int money = baseReward.MoneyCount;
+        int blood = baseReward.BloodCount;
 
         if (GameConstants.haveToGive.MoneyCount != 0 ||
             GameConstants.haveToGive.BloodCount != 0) {
-            mon += GameConstants.haveToGive.MoneyCount;
-            bl += GameConstants.haveToGive.BloodCount;
+            money += GameConstants.haveToGive.MoneyCount;
+            blood += GameConstants.haveToGive.BloodCount;
         }
-        GameConstants.haveToGive = new Reward(bl, mon, false);
+        GameConstants.haveToGive = new Reward(blood, money, false);
         return GameConstants.haveToGive;
     }
 

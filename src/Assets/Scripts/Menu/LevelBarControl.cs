@@ -77,9 +77,9 @@ public class LevelBarControl : MonoBehaviour
         float deltaTime = Time.time - startTime;
 
         int newLevel;
-        int non;
+        int levelExp;
 
-        ChallengeUtils.GetLevelForExp(GameConstants.lastExpCount, out newLevel, out non);
+        ChallengeUtils.GetLevelForExp(GameConstants.lastExpCount, out newLevel, out levelExp);
         int completed = GameConstants.lastExpCount;
 
         Level.text = LocalizationManager.GetLocalizedValue("Challenge_Level") + newLevel.ToString();
@@ -126,16 +126,16 @@ public class LevelBarControl : MonoBehaviour
 
     void FillLevelInfo(int exp)
     {
-        int prew;
-        int curr;
-        ChallengeUtils.GetLevelForExp(exp, out prew, out curr);
+        int level;
+        int levelExp;
+        ChallengeUtils.GetLevelForExp(exp, out level, out levelExp);
 
         int maxExp = ChallengeUtils.GetMaxExpToTheLevel();
 
-        Level.text = LocalizationManager.GetLocalizedValue("Challenge_Level") + prew.ToString();
+        Level.text = LocalizationManager.GetLocalizedValue("Challenge_Level") + level.ToString();
         ExpProgressBar.minValue = 0;
         ExpProgressBar.maxValue = maxExp;
-        ExpProgressBar.value = curr;
-        Exp.text = string.Format("{0}/{1}", curr, maxExp);
+        ExpProgressBar.value = levelExp;
+        Exp.text = string.Format("{0}/{1}", levelExp, maxExp);
     }
 }
