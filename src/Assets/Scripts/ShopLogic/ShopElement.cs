@@ -358,12 +358,12 @@ public class ShopElement : MonoBehaviour
 		}
 		else if (ItsHelmet)
 		{
-			for (int l = 0; l < HelmetSlots; l++)
+			for (int i = 0; i < HelmetSlots; i++)
 			{
-				if (l + 1 == GetCurrentMaxSlotCount() && 1 <= GetLockedSlotCount())
+				if (i + 1 == GetCurrentMaxSlotCount() && 1 <= GetLockedSlotCount())
 				{
-					int itemCount = ((l + 1 == GetCurrentMaxSlotCount()) ? GetCountPerLockedSlot(0) : 1);
-					int forLockedCount = ((l + 1 == GetCurrentMaxSlotCount()) ? GetCountPerLockedSlot(0) : (-1));
+					int itemCount = ((i + 1 == GetCurrentMaxSlotCount()) ? GetCountPerLockedSlot(0) : 1);
+					int forLockedCount = ((i + 1 == GetCurrentMaxSlotCount()) ? GetCountPerLockedSlot(0) : (-1));
 					list.Add(new SliderItemDescription("Shop_Min_Level", isOpened: true, itemCount, (int)itsItem.EndPrice, GetLevelPerCount(list.Count + 1), GetImage(justKnot), GetImage(justKnot), GetImage(justRedKnot), -1, -1, islocked: false, -1, 1, showTimerUpgrading: false, GetImage(bigLockPath), GetImage(smallLockPath), overrideIfLocked: true));
 				}
 				else
@@ -371,9 +371,9 @@ public class ShopElement : MonoBehaviour
 					list.Add(new SliderItemDescription("Shop_Min_Level", isOpened: true, 1, (int)itsItem.EndPrice, -1, null, null, null, -1, -1, islocked: true, -1, 1, showTimerUpgrading: false, null, null, overrideIfLocked: false));
 				}
 			}
-			for (int m = HelmetSlots + 1; m <= GetCurrentMaxSlotCount(); m++)
+			for (int j = HelmetSlots + 1; j <= GetCurrentMaxSlotCount(); j++)
 			{
-				if (m == GetCurrentMaxSlotCount() && 1 <= GetLockedSlotCount())
+				if (j == GetCurrentMaxSlotCount() && 1 <= GetLockedSlotCount())
 				{
 					list.Add(new SliderItemDescription("Shop_Min_Level", isOpened: true, GetCountPerLockedSlot(0), (int)itsItem.EndPrice, GetLevelPerCount(list.Count + 1), GetImage(justKnot), GetImage(justKnot), GetImage(justRedKnot), -1, -1, islocked: false, -1, 1, showTimerUpgrading: false, GetImage(bigLockPath), GetImage(smallLockPath), overrideIfLocked: false));
 				}
@@ -382,13 +382,13 @@ public class ShopElement : MonoBehaviour
 					list.Add(new SliderItemDescription("Shop_Min_Level", isOpened: true, 1, (int)itsItem.EndPrice, -1, null, null, null, -1, -1, islocked: false, -1, 1, showTimerUpgrading: false, null, null, overrideIfLocked: false));
 				}
 			}
-			for (int n = 0; n < GetLockedSlotCount(); n++)
+			for (int k = 0; k < GetLockedSlotCount(); k++)
 			{
-				list.Add(new SliderItemDescription("Shop_Min_Level", isOpened: false, GetCountPerLockedSlot(n), (int)itsItem.EndPrice, 0, GetImage(justKnot), GetImage(justGreyKnot), null, -1, -1, islocked: true, -1, 1, showTimerUpgrading: false, GetImage(bigLockPath), GetImage(smallLockPath), overrideIfLocked: false));
-				if (GetCountPerLockedSlot(n) != -1)
+				list.Add(new SliderItemDescription("Shop_Min_Level", isOpened: false, GetCountPerLockedSlot(k), (int)itsItem.EndPrice, 0, GetImage(justKnot), GetImage(justGreyKnot), null, -1, -1, islocked: true, -1, 1, showTimerUpgrading: false, GetImage(bigLockPath), GetImage(smallLockPath), overrideIfLocked: false));
+				if (GetCountPerLockedSlot(k) != -1)
 				{
-					int countPerLockedSlot2 = GetCountPerLockedSlot(n);
-					list[list.Count - 1].overrideIndex = countPerLockedSlot2;
+					int countPerLockedSlot = GetCountPerLockedSlot(k);
+					list[list.Count - 1].overrideIndex = countPerLockedSlot;
 					list[list.Count - 1].requiredCount = GetLevelPerCount(list[list.Count - 1].overrideIndex);
 				}
 			}
@@ -424,8 +424,8 @@ public class ShopElement : MonoBehaviour
 				list.Add(new SliderItemDescription("Shop_Min_Level", isOpened: false, GetCountPerLockedSlot(k), (int)itsItem.EndPrice, 0, GetImage(justKnot), GetImage(justGreyKnot), null, -1, -1, islocked: true, -1, 1, showTimerUpgrading: false, GetImage(bigLockPath), GetImage(smallLockPath), overrideIfLocked: false));
 				if (GetCountPerLockedSlot(k) != -1)
 				{
-					int countPerLockedSlot3 = GetCountPerLockedSlot(k);
-					list[list.Count - 1].overrideIndex = countPerLockedSlot3;
+					int countPerLockedSlot = GetCountPerLockedSlot(k);
+					list[list.Count - 1].overrideIndex = countPerLockedSlot;
 					list[list.Count - 1].requiredCount = GetLevelPerCount(list[list.Count - 1].overrideIndex);
 				}
 			}

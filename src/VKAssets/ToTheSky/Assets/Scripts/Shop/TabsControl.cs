@@ -27,7 +27,7 @@ public class TabsControl : MonoBehaviour
 
 	private List<JsonClasses.ShopItem> itemsList;
 
-	protected List<string> tabItems1 = new List<string>
+	protected List<string> itemsTabIds = new List<string>
 	{
 		"LearnEnergySkill",
 		"Sword",
@@ -35,7 +35,7 @@ public class TabsControl : MonoBehaviour
 		"Energy"
 	};
 
-	protected List<string> tabItems2 = new List<string>
+	protected List<string> skillsTabIds = new List<string>
 	{
 		"IncreaseShieldTime",
 		"IncreaseEnergydTime",
@@ -238,16 +238,16 @@ public class TabsControl : MonoBehaviour
 
 	private void ShowActualRedCircles()
 	{
-		var tmp = GameConstants.Challenges.ActiveChallenges.Select(chall => chall.ItemID);
+		var challengeItemIds = GameConstants.Challenges.ActiveChallenges.Select(chall => chall.ItemID);
 
-		var needRedCircle1 = tmp.Intersect(tabItems1).Any(x => GameConstants.Challenges.ActiveChallenges.Any(y => y.ItemID == x && !y.Completed && (y.Action == JsonClasses.Challenge.ACTION.Buy || y.Action == JsonClasses.Challenge.ACTION.Spend)));
+		var itemsTabNeedsRedCircle = challengeItemIds.Intersect(itemsTabIds).Any(x => GameConstants.Challenges.ActiveChallenges.Any(y => y.ItemID == x && !y.Completed && (y.Action == JsonClasses.Challenge.ACTION.Buy || y.Action == JsonClasses.Challenge.ACTION.Spend)));
 
-		var needRedCircle2 = tmp.Intersect(tabItems2).Any(x => GameConstants.Challenges.ActiveChallenges.Any(y => y.ItemID == x && !y.Completed && (y.Action == JsonClasses.Challenge.ACTION.Buy || y.Action == JsonClasses.Challenge.ACTION.Spend)));
+		var skillsTabNeedsRedCircle = challengeItemIds.Intersect(skillsTabIds).Any(x => GameConstants.Challenges.ActiveChallenges.Any(y => y.ItemID == x && !y.Completed && (y.Action == JsonClasses.Challenge.ACTION.Buy || y.Action == JsonClasses.Challenge.ACTION.Spend)));
 
 		try
 		{
-			redCircles[0].SetActive(needRedCircle1);
-			redCircles[1].SetActive(needRedCircle2);
+			redCircles[0].SetActive(itemsTabNeedsRedCircle);
+			redCircles[1].SetActive(skillsTabNeedsRedCircle);
 		}
 		catch{}
 	}
