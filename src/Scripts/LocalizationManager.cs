@@ -4,18 +4,18 @@ using UnityEngine;
  public static class LocalizationManager {
 	public static void LoadLocalizedText(string path){
 		localizedText = new Dictionary<string, string> ();
-		TextAsset _text = Resources.Load<TextAsset>(path);
-		JsonClasses.LocalizationData items = JsonUtility.FromJson<JsonClasses.LocalizationData>(_text.text);
-		if (items == null) {
+		TextAsset textAsset = Resources.Load<TextAsset>(path);
+		JsonClasses.LocalizationData data = JsonUtility.FromJson<JsonClasses.LocalizationData>(textAsset.text);
+		if (data == null) {
 			Utils.LOG_ERROR("LocalizationData data is empty");
 		}
 
-		for(int i = 0; i < items.items.Length; i++)
+		for(int i = 0; i < data.items.Length; i++)
 		{
-			if (localizedText.ContainsKey (items.items [i].key)) {
-				localizedText [items.items [i].key] = items.items [i].value;
+			if (localizedText.ContainsKey (data.items [i].key)) {
+				localizedText [data.items [i].key] = data.items [i].value;
 			} else {
-				localizedText.Add (items.items[i].key, items.items[i].value);
+				localizedText.Add (data.items[i].key, data.items[i].value);
 			}
 		}
 

@@ -42,8 +42,8 @@ public static class Log
 
         Utils.CreateFile(path);
 
-        string every = File.ReadAllText(path);
-        every += increment;
-        File.WriteAllText(path, every);
+        string logText = File.ReadAllText(path);
+        logText += increment;
+        File.WriteAllText(path, logText);
     }
 }

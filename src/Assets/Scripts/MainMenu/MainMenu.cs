@@ -322,8 +322,8 @@ public partial class MainMenu : MonoBehaviour
     public void ShowAchievementEffect(string imagePath)
     {
         GameObject AchievementObj = Instantiate(Resources.Load("Prefabs/Effects/AchievementsEffect"), transform) as GameObject;
-        AchievementEffect tmpA = AchievementObj.GetComponent<AchievementEffect>();
-        tmpA.SetImagePath(imagePath);
+        AchievementEffect achievementEffect = AchievementObj.GetComponent<AchievementEffect>();
+        achievementEffect.SetImagePath(imagePath);
         if (InitializeTTT.Instance != null)
             InitializeTTT.PlaySound("Sounds/medals_jingle");
     }

@@ -243,11 +243,11 @@ public struct RotationAndPosition
     public string name;
     public Vector3 armPosition;
     public Vector3 position, rotation;
-    public RotationAndPosition(string na, Vector3 positi, Vector3 armPos, Vector3 rot)
+    public RotationAndPosition(string spriteName, Vector3 pos, Vector3 armPos, Vector3 rot)
     {
         armPosition = armPos;
-        position = positi;
+        position = pos;
         rotation = rot;
-        name = na;
+        name = spriteName;
     }
 }

@@ -75,9 +75,9 @@ public class Telemetry : MonoBehaviour {
 
     public static void UploadTutorialData(int Complete, int BreakStep, int TotalTime, int DeadCntr)
     {
-        string j = "{" + string.Format("\"UUID\":\"{0}\",\"DateTime\":\"{1}\",\"TimeZone\":{2},\"Complete\":{3},\"BreakStep\":{4},\"TotalTime\":{5},\"DeadCntr\":{6},\"PlayerLevel\":\"{7}\"",
+        string json = "{" + string.Format("\"UUID\":\"{0}\",\"DateTime\":\"{1}\",\"TimeZone\":{2},\"Complete\":{3},\"BreakStep\":{4},\"TotalTime\":{5},\"DeadCntr\":{6},\"PlayerLevel\":\"{7}\"",
             GameStatistics.GetAppUIID(), GameStatistics.GetDateTime(), GameStatistics.GetTimeZone(), Complete, BreakStep, TotalTime, DeadCntr, GameConstants.lastLevel) + "}";
-        SendCommand(Tutorial, j);
+        SendCommand(Tutorial, json);
     }
 
     public static void UploadAdsDataRequested(string AdsSource, string AdsFormat, string AdsTrigger)
@@ -102,10 +102,10 @@ public class Telemetry : MonoBehaviour {
 
     static void UploadAdsData(string AdsSource, string AdsFormat, string AdsTrigger, string Action)
     {
-        string j = "{" + string.Format("\"AdsSource\":\"{0}\",\"AdsFormat\":\"{1}\",\"AdsTrigger\":\"{2}\", \"UUID\":\"{3}\", \"GameUUID\":\"{4}\" ,\"DateTime\":\"{5}\",\"TimeZone\":{6},\"PlayerID\":\"{7}\",\"PlayerLevel\":\"{8}\"",
+        string json = "{" + string.Format("\"AdsSource\":\"{0}\",\"AdsFormat\":\"{1}\",\"AdsTrigger\":\"{2}\", \"UUID\":\"{3}\", \"GameUUID\":\"{4}\" ,\"DateTime\":\"{5}\",\"TimeZone\":{6},\"PlayerID\":\"{7}\",\"PlayerLevel\":\"{8}\"",
             AdsSource, AdsFormat, AdsTrigger, GameStatistics.GetAppUIID(), GameStatistics.GetGameUIID(),
             GameStatistics.GetDateTime(), GameStatistics.GetTimeZone(), GameConstants.Player.ID, GameConstants.lastLevel) + "}";
-        SendCommand(Action, j);
+        SendCommand(Action, json);
     }
 
     // List<int> productLevel - массив из levelup'ов для каждого продукта, даже если они все одинаковы
@@ -132,28 +132,28 @@ public class Telemetry : MonoBehaviour {
 
     public static void UploadPurchaseData(int type, decimal price, string Currency, string productName, int result, string productCategory, int productCount, List<int> productLevel, bool sendSeparately = false, List<int> prices = null)
     {
-        string j = "{" + string.Format("\"PurchaseType\":{0}, \"PurchasePrice\":{1}, \"PurchaseCurrency\":\"{2}\", \"ProductName\":\"{3}\", \"PurchaseResult\":{4}, \"UUID\":\"{5}\",\"DateTime\":\"{6}\",\"TimeZone\":{7},\"PlayerLevel\":\"{8}\",\"ProductCategory\":\"{9}\",\"ProductCount\":\"{10}\",\"ProductLevel\":\"{11}\"",
+        string json = "{" + string.Format("\"PurchaseType\":{0}, \"PurchasePrice\":{1}, \"PurchaseCurrency\":\"{2}\", \"ProductName\":\"{3}\", \"PurchaseResult\":{4}, \"UUID\":\"{5}\",\"DateTime\":\"{6}\",\"TimeZone\":{7},\"PlayerLevel\":\"{8}\",\"ProductCategory\":\"{9}\",\"ProductCount\":\"{10}\",\"ProductLevel\":\"{11}\"",
             type, price.ToString(System.Globalization.CultureInfo.InvariantCulture), Currency, productName, result, GameStatistics.GetAppUIID(), GameStatistics.GetDateTime(), GameStatistics.GetTimeZone(), GameConstants.lastLevel, productCategory, productCount, productLevel[0]) + "}";
         if (sendSeparately)
         {
             for(int i = 0; i < productCount; i++)
             {
-                j = "{" + string.Format("\"PurchaseType\":{0}, \"PurchasePrice\":{1}, \"PurchaseCurrency\":\"{2}\", \"ProductName\":\"{3}\", \"PurchaseResult\":{4}, \"UUID\":\"{5}\",\"DateTime\":\"{6}\",\"TimeZone\":{7},\"PlayerLevel\":\"{8}\",\"ProductCategory\":\"{9}\",\"ProductCount\":\"{10}\",\"ProductLevel\":\"{11}\"",
+                json = "{" + string.Format("\"PurchaseType\":{0}, \"PurchasePrice\":{1}, \"PurchaseCurrency\":\"{2}\", \"ProductName\":\"{3}\", \"PurchaseResult\":{4}, \"UUID\":\"{5}\",\"DateTime\":\"{6}\",\"TimeZone\":{7},\"PlayerLevel\":\"{8}\",\"ProductCategory\":\"{9}\",\"ProductCount\":\"{10}\",\"ProductLevel\":\"{11}\"",
                     type, prices[i], Currency, productName, result, GameStatistics.GetAppUIID(), GameStatistics.GetDateTime(), GameStatistics.GetTimeZone(), GameConstants.lastLevel, productCategory, 1, productLevel[i]) + "}";
-                SendCommand(Purchase, j);
+                SendCommand(Purchase, json);
             }            
         }
         else
         {
-            SendCommand(Purchase, j);
+            SendCommand(Purchase, json);
         }
         
     }
 
     public static void UpdateNickName()
     {
-        string j = "{" + string.Format("\"UUID\":\"{0}\", \"NickName\":\"{1}\"", GameStatistics.GetAppUIID(), GameConstants.Settings.Name.Replace("\\", "\\\\").Replace("\"", "\\\"")) + "}";
-        SendCommand(NickName, j);
+        string json = "{" + string.Format("\"UUID\":\"{0}\", \"NickName\":\"{1}\"", GameStatistics.GetAppUIID(), GameConstants.Settings.Name.Replace("\\", "\\\\").Replace("\"", "\\\"")) + "}";
+        SendCommand(NickName, json);
     }
 
     public static void SendAppStartStats(string data)
@@ -168,30 +168,30 @@ public class Telemetry : MonoBehaviour {
 
     public static void BuyHero(string ID)
     {
-        string j = "{" + string.Format("\"UUID\":\"{0}\",\"DateTime\":\"{1}\",\"TimeZone\":{2},\"Hero\":\"{3}\", \"PlayerLevel\":\"{4}\"",
+        string json = "{" + string.Format("\"UUID\":\"{0}\",\"DateTime\":\"{1}\",\"TimeZone\":{2},\"Hero\":\"{3}\", \"PlayerLevel\":\"{4}\"",
             GameStatistics.GetAppUIID(), GameStatistics.GetDateTime(), GameStatistics.GetTimeZone(), ID, GameConstants.lastLevel) + "}";
-        SendCommand(Hero, j);
+        SendCommand(Hero, json);
     }
 
     public static void OpenScene(string SceneName)
     {
-        string j = "{" + string.Format("\"UUID\":\"{0}\",\"DateTime\":\"{1}\",\"TimeZone\":{2},\"Name\":\"{3}\",\"PlayerLevel\":\"{4}\"",
+        string json = "{" + string.Format("\"UUID\":\"{0}\",\"DateTime\":\"{1}\",\"TimeZone\":{2},\"Name\":\"{3}\",\"PlayerLevel\":\"{4}\"",
             GameStatistics.GetAppUIID(), GameStatistics.GetDateTime(), GameStatistics.GetTimeZone(), SceneName, GameConstants.lastLevel) + "}";
-        SendCommand(openscene, j);
+        SendCommand(openscene, json);
     }
 
     public static void ChallengeComplete(int ID, string Name, int Quantity)
     {
-        string j = "{" + string.Format("\"UUID\":\"{0}\",\"DateTime\":\"{1}\",\"TimeZone\":{2},\"ID\":{3},\"Name\":\"{4}\",\"Quantity\":{5}, \"PlayerLevel\":\"{6}\"",
+        string json = "{" + string.Format("\"UUID\":\"{0}\",\"DateTime\":\"{1}\",\"TimeZone\":{2},\"ID\":{3},\"Name\":\"{4}\",\"Quantity\":{5}, \"PlayerLevel\":\"{6}\"",
             GameStatistics.GetAppUIID(), GameStatistics.GetDateTime(), GameStatistics.GetTimeZone(), ID, Name, Quantity, GameConstants.lastLevel) + "}";
-        SendCommand(challenge, j);
+        SendCommand(challenge, json);
     }
 
     public static void AchievementSlots(string Name, int Money, int Score, int Helmet, int Katana)
     {
-        string j = "{" + string.Format("\"UUID\":\"{0}\",\"DateTime\":\"{1}\",\"TimeZone\":{2},\"Name\":\"{3}\",\"Money\":{4},\"Score\":{5},\"Helmet\":{6} ,\"Katana\":{7}, \"PlayerLevel\":\"{8}\"",
+        string json = "{" + string.Format("\"UUID\":\"{0}\",\"DateTime\":\"{1}\",\"TimeZone\":{2},\"Name\":\"{3}\",\"Money\":{4},\"Score\":{5},\"Helmet\":{6} ,\"Katana\":{7}, \"PlayerLevel\":\"{8}\"",
             GameStatistics.GetAppUIID(), GameStatistics.GetDateTime(), GameStatistics.GetTimeZone(), Name, Money, Score, Helmet, Katana, GameConstants.lastLevel) + "}";
-        SendCommand(achievementslot, j);
+        SendCommand(achievementslot, json);
     }
 
 }
