@@ -323,7 +323,7 @@ public static class GameStatistics
         try
         {
             using (AndroidJavaClass jc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
-            using (AndroidJavaObject jo = (AndroidJavaObject)jc.GetStatic<AndroidJavaObject>("currentActivity"))
+            using (AndroidJavaObject jo = jc.GetStatic<AndroidJavaObject>("currentActivity"))
             {
                 GameConstants.InstallReferrer = jo.Call<string>("GetReffererId");
             }

@@ -86,7 +86,7 @@ public class TopPanelFillItself : MonoBehaviour
 			}
 			if (canEstimateFps)
 				GameUI.Instance.bencharkTime.text = GetGamePerfomanceCoeffString();
-			else GameUI.Instance.bencharkTime.text = ((int)((float)lowestFpses.Count / (float)minCountToCalculate * 100f)).ToString() + "%";
+			else GameUI.Instance.bencharkTime.text = ((int)((float)lowestFpses.Count / minCountToCalculate * 100f)).ToString() + "%";
 		}
 	}
 

@@ -168,7 +168,7 @@ public class ShopElement : MonoBehaviour
 
 	protected virtual void SetElse()
 	{
-		if (!(redCircle == null))
+		if (redCircle != null)
 		{
 			redCircle.SetActive(GameConstants.Challenges.ActiveChallenges.Any((JsonClasses.Challenge x) => x.ItemID.Equals(itsItem.ID) && !x.Completed && x.Action == JsonClasses.Challenge.ACTION.Buy));
 		}
@@ -280,8 +280,7 @@ public class ShopElement : MonoBehaviour
 		List<SliderItemDescription> itemDescriptionList = GetItemDescriptionList();
 		string descr = DefineDescription();
 		GetValue getStartValue = GetChangedStartValue;
-		string itemIcon = string.Empty;
-		itemIcon = itsItem.Icon;
+		string itemIcon = itsItem.Icon;
 		ShopPopupUpgradeWindow.Instance.Init(itemDescriptionList, getStartValue, PopupUpgradeBuyRelease, itemIcon, descr, itsItem);
 	}
 
@@ -550,7 +549,7 @@ public class ShopElement : MonoBehaviour
 
 	private void SetLock()
 	{
-		if (!(lockImage == null))
+		if (lockImage != null)
 		{
 			lockImage.gameObject.SetActive(value: false);
 		}
@@ -614,7 +613,7 @@ public class ShopElement : MonoBehaviour
 
 	private void SetImage()
 	{
-		if (!(itemImage == null))
+		if (itemImage != null)
 		{
 			itemImage.sprite = GetImage(itsItem.Icon);
 			itemImage.SetNativeSize();
