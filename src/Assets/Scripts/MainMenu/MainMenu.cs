@@ -146,10 +146,10 @@ public partial class MainMenu : MonoBehaviour
         {
             switch (forceOpen)
             {
-                case 0: challengesAppearable.Open(); break;
-                case 1: achievementsAppearable.Open(); break;
+                case Window.Daily: challengesAppearable.Open(); break;
+                case Window.Achievements: achievementsAppearable.Open(); break;
                 case 2: leaderboardAppearable.Open(); break;
-                case 3: shopAppearable.Open(); break;
+                case Window.Shop: shopAppearable.Open(); break;
                 case 4: settingsAppearable.Open(); break;
                 case 5: infoWindow.TurnItOn(); break;
             }
