@@ -146,10 +146,10 @@ public partial class MainMenu : MonoBehaviour
         {
             switch (forceOpen)
             {
-                case 0: challengesAppearable.Open(); break;
-                case 1: achievementsAppearable.Open(); break;
+                case Window.Daily: challengesAppearable.Open(); break;
+                case Window.Achievements: achievementsAppearable.Open(); break;
                 case 2: leaderboardAppearable.Open(); break;
-                case 3: shopAppearable.Open(); break;
+                case Window.Shop: shopAppearable.Open(); break;
                 case 4: settingsAppearable.Open(); break;
                 case 5: infoWindow.TurnItOn(); break;
             }
@@ -322,8 +322,8 @@ public partial class MainMenu : MonoBehaviour
     public void ShowAchievementEffect(string imagePath)
     {
         GameObject AchievementObj = Instantiate(Resources.Load("Prefabs/Effects/AchievementsEffect"), transform) as GameObject;
-        AchievementEffect tmpA = AchievementObj.GetComponent<AchievementEffect>();
-        tmpA.SetImagePath(imagePath);
+        AchievementEffect achievementEffect = AchievementObj.GetComponent<AchievementEffect>();
+        achievementEffect.SetImagePath(imagePath);
         if (InitializeTTT.Instance != null)
             InitializeTTT.PlaySound("Sounds/medals_jingle");
     }
