@@ -194,31 +194,31 @@ namespace ToTheTop
             {
                 var r = Utils.RandomRange(0, GameConstants.Interior.interiorsOpen.Length);
 
-                var qwe = window.transform.Find("Interior");
-                qwe.localScale = new Vector3(scale, scale, scale);
-                qwe.gameObject.SetActive(true);
-                var renderer = qwe.GetComponent<SpriteRenderer>();
+                var interior = window.transform.Find("Interior");
+                interior.localScale = new Vector3(scale, scale, scale);
+                interior.gameObject.SetActive(true);
+                var renderer = interior.GetComponent<SpriteRenderer>();
                 if (renderer != null)
                     renderer.sprite = GameConstants.Interior.interiorsOpen[r];
 
-                qwe = window.transform.Find("InteriorChunk");
-                qwe.localScale = new Vector3(scale, scale, scale);
-                qwe.gameObject.SetActive(true);
-                var renderer1 = qwe.GetComponent<SpriteRenderer>();
-                if (renderer1 != null)
-                    renderer1.sprite = GameConstants.Interior.interiorsOpen_Chunk[r];
+                interior = window.transform.Find("InteriorChunk");
+                interior.localScale = new Vector3(scale, scale, scale);
+                interior.gameObject.SetActive(true);
+                var chunkRenderer = interior.GetComponent<SpriteRenderer>();
+                if (chunkRenderer != null)
+                    chunkRenderer.sprite = GameConstants.Interior.interiorsOpen_Chunk[r];
             }
             else
             {
-                var qwe = window.transform.Find("Interior");
-                qwe.localScale = new Vector3(scale, scale, scale);
-                qwe.gameObject.SetActive(true);
-                var renderer1 = qwe.GetComponent<SpriteRenderer>();
-                if (renderer1 != null)
-                    renderer1.sprite = GameConstants.Interior.interiorsClosed[Utils.RandomRange(0, GameConstants.Interior.interiorsClosed.Length)];
+                var interior = window.transform.Find("Interior");
+                interior.localScale = new Vector3(scale, scale, scale);
+                interior.gameObject.SetActive(true);
+                var renderer = interior.GetComponent<SpriteRenderer>();
+                if (renderer != null)
+                    renderer.sprite = GameConstants.Interior.interiorsClosed[Utils.RandomRange(0, GameConstants.Interior.interiorsClosed.Length)];
 
-                var qwe1 = window.transform.Find("InteriorChunk");
-                qwe1.gameObject.SetActive(false);
+                var interiorChunk = window.transform.Find("InteriorChunk");
+                interiorChunk.gameObject.SetActive(false);
             }
 
         }
@@ -246,13 +246,13 @@ namespace ToTheTop
                 RenderTexture.active = null;
                 GameConstants.Interior.interiorsOpen[i] = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0.5f, 0.5f));
 
-                Texture2D texture1 = new Texture2D(rt_chunk.width, rt_chunk.height, TextureFormat.ARGB32, false);
+                Texture2D chunkTexture = new Texture2D(rt_chunk.width, rt_chunk.height, TextureFormat.ARGB32, false);
                 ChunkCamera.Render();
                 RenderTexture.active = (rt_chunk);
-                texture1.ReadPixels(new Rect(0, 0, rt_chunk.width, rt_chunk.height), 0, 0);
-                texture1.Apply();
+                chunkTexture.ReadPixels(new Rect(0, 0, rt_chunk.width, rt_chunk.height), 0, 0);
+                chunkTexture.Apply();
                 RenderTexture.active = null;
-                GameConstants.Interior.interiorsOpen_Chunk[i] = Sprite.Create(texture1, new Rect(0f, 0f, texture1.width, texture1.height), new Vector2(0.5f, 0.5f));
+                GameConstants.Interior.interiorsOpen_Chunk[i] = Sprite.Create(chunkTexture, new Rect(0f, 0f, chunkTexture.width, chunkTexture.height), new Vector2(0.5f, 0.5f));
             }
 
             for (int i = 0; i < GameConstants.Interior.interiorsClosed.Length; i++)
@@ -626,10 +626,10 @@ namespace ToTheTop
         {
             if (activeFloor.name.Equals((GameConstants.ScosserFloor + GameConstants.DefaultFloor).ToString()))
             {
-                var trackMan = activeFloor.transform.Find("Scosser");
-                if (trackMan != null)
+                var scosser = activeFloor.transform.Find("Scosser");
+                if (scosser != null)
                 {
-                    Destroy(trackMan.gameObject);
+                    Destroy(scosser.gameObject);
                 }
             }
         }
@@ -869,8 +869,8 @@ namespace ToTheTop
                 var enemyPrefab = Instantiate(Resources.Load(lastEnemy.PrefabPath), parent.transform) as GameObject;
                 enemyPrefab.name = lastEnemy.ID;
                 
-                var b = enemyPrefab.GetComponent<Enemy>();
-                b.Initialize(lastEnemy);
+                var enemy = enemyPrefab.GetComponent<Enemy>();
+                enemy.Initialize(lastEnemy);
                 enemyPrefab.transform.localPosition = new Vector3(-i * 0.7f, i, 0);
             }
             nextEnemyFloor = 0;

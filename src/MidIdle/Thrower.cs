@@ -184,8 +184,8 @@ public class Thrower : MonoBehaviour
             }
             SetRandomPose(newBlood.transform, _maxDeltaX, _maxDeltaY);
             SetRandomSize(newBlood.transform, _bloodSizeFrom, _bloodSizeTo);
-            RollAround star = newBlood.GetComponent<RollAround>();
-            star.Init(_targetBlood, "blood", _bloodStartSpeed, 1, false);
+            RollAround blood = newBlood.GetComponent<RollAround>();
+            blood.Init(_targetBlood, "blood", _bloodStartSpeed, 1, false);
         }
     }
 
@@ -260,8 +260,8 @@ public class Thrower : MonoBehaviour
 
         SetRandomPose(newCoin.transform, _maxDeltaX, _maxDeltaY);
         SetRandomSize(newCoin.transform, _bloodSizeFrom, _bloodSizeTo);
-        RollAround star = newCoin.GetComponent<RollAround>();
-        star.Init(_targetCoin, "coin", _coinsStartSpeed, oneCoinCost, money: true);
+        RollAround coin = newCoin.GetComponent<RollAround>();
+        coin.Init(_targetCoin, "coin", _coinsStartSpeed, oneCoinCost, money: true);
     }
 
     private void OnEnable()

@@ -167,9 +167,9 @@ public class Enemy : MonoBehaviour {
 			int IncreaseDeadEnemy = 0;
 			if (!GameConstants.Tutorial.isComplete) {
 
-				bool go;
+				bool canPass;
 
-				go = true;
+				canPass = true;
 
 				foreach (Damage d in enemyParam.Damage) {
 
@@ -182,7 +182,7 @@ public class Enemy : MonoBehaviour {
 							InitializeTTT.PlaySound ("Sounds/SwordWhip01");
 
 						} else {
-							go = false;
+							canPass = false;
 						}
 					}
 					if (d.ID.Equals ("Helmet_")) {
@@ -192,12 +192,12 @@ public class Enemy : MonoBehaviour {
 							GameConstants.Tutorial.haveHelmet = false;
 
 						} else {
-							go = false;
+							canPass = false;
 						}
 					}
 				}
 
-				if (!go) {
+				if (!canPass) {
 
 					GameOver ();
 					return;
@@ -366,23 +366,23 @@ public class Enemy : MonoBehaviour {
 			ShowMoneyAnim(money);
 			Throw3D.ThrowCountMoney(money/2);
 		}
-		var skill2 = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.additionalblood");
-		if (skill2 != null) {
-			for (int i = 0; i < skill2.DegreeOfInfluence; i++)
+		var bloodSkill = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.additionalblood");
+		if (bloodSkill != null) {
+			for (int i = 0; i < bloodSkill.DegreeOfInfluence; i++)
 				ThrowBloodUpward();
 		}
-		var skill3 = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.expforeverycut");
-		if (skill3 != null) {
-			Thrower.Instance.ThrowStars(skill3.DegreeOfInfluence, Utils.FromWorldToUI(transform.position));
+		var expSkill = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.expforeverycut");
+		if (expSkill != null) {
+			Thrower.Instance.ThrowStars(expSkill.DegreeOfInfluence, Utils.FromWorldToUI(transform.position));
 			StarsFromSwordEffect.ShowEffect();
 		}
-		var skill4 = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.revenueforeverycutpxsword");
-		if (skill4 != null) {
-			var money2 = skill4.DegreeOfInfluence * GameConstants.Shop.MoneyMultiplier;
-			Thrower.Instance.ThrowStars(skill4.DegreeOfInfluence1, Utils.FromWorldToUI(transform.position));
-			TextThrower.Instance.ThrowText(Utils.FromWorldToUI(transform.position), "+ " + money2.ToString(), -1, false);
-			ShowMoneyAnim(money2);
-			Throw3D.ThrowCountMoney(money2/2);
+		var pxSwordSkill = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.revenueforeverycutpxsword");
+		if (pxSwordSkill != null) {
+			var pxSwordMoney = pxSwordSkill.DegreeOfInfluence * GameConstants.Shop.MoneyMultiplier;
+			Thrower.Instance.ThrowStars(pxSwordSkill.DegreeOfInfluence1, Utils.FromWorldToUI(transform.position));
+			TextThrower.Instance.ThrowText(Utils.FromWorldToUI(transform.position), "+ " + pxSwordMoney.ToString(), -1, false);
+			ShowMoneyAnim(pxSwordMoney);
+			Throw3D.ThrowCountMoney(pxSwordMoney/2);
 			StarsFromSwordEffect.ShowEffect();
 		}
 	}
@@ -942,16 +942,16 @@ public class Enemy : MonoBehaviour {
 
 	private void MoveToEnemy()
 	{
-		var name = string.Empty;
+		var targetName = string.Empty;
 
 		if (enemyParam.PrefabPath.Equals (gameObject.transform.parent.gameObject.name)) {
-			name = enemyParam.PrefabPath1;
+			targetName = enemyParam.PrefabPath1;
 		} else {
-			name = enemyParam.PrefabPath;
+			targetName = enemyParam.PrefabPath;
 		}
 
 		if (enemy == null) {
-			enemy = GameObject.Find (name);
+			enemy = GameObject.Find (targetName);
 		}
 		if (enemy == null) {
 			

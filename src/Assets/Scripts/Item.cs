@@ -249,13 +249,13 @@ public partial class Item : MonoBehaviour
 
 				if (itemParam.ID.Equals("Money"))
 				{
-					int res = (itemParam.Money * (int)(GameConstants.AchievementSkills.Money_Mult * 10)) * GameConstants.Shop.MoneyMultiplier / 10;
+					int money = (itemParam.Money * (int)(GameConstants.AchievementSkills.Money_Mult * 10)) * GameConstants.Shop.MoneyMultiplier / 10;
 					if (isCrazyMoney)
 					{
-						res *= GameConstants.Shop.MoneyMultiplier2;
+						money *= GameConstants.Shop.MoneyMultiplier2;
 					}
-					TextThrower.Instance.ThrowText(Utils.FromWorldToUI(transform.position), "+ " + res.ToString());
-					Enemy.ShowMoneyAnim(res, transform.position);
+					TextThrower.Instance.ThrowText(Utils.FromWorldToUI(transform.position), "+ " + money.ToString());
+					Enemy.ShowMoneyAnim(money, transform.position);
 					HideRendererAndCollider();
 				}
 				if (itemParam.ID.Equals("Energy"))
@@ -327,11 +327,11 @@ public partial class Item : MonoBehaviour
 				}
 				if (itemParam.ID.Equals("AlienBlood"))
 				{
-					int s = GameConstants.Shop.AlienBloodMultiplier;
+					int bloodCount = GameConstants.Shop.AlienBloodMultiplier;
 
 					if (Thrower.Instance != null)
 					{
-						Thrower.Instance.ThrowBloods(s, Utils.FromWorldToUI(transform.position));
+						Thrower.Instance.ThrowBloods(bloodCount, Utils.FromWorldToUI(transform.position));
 						blankItem = true;
 					}
 

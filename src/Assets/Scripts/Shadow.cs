@@ -25,16 +25,16 @@ public class Shadow : MonoBehaviour
             sr.color = new Color(0f, 0f, 0f, sr.color.a + deltaAlpha);
         }
 
-        var k = 1;
-        var k2 = 1;
+        var xSign = 1;
+        var ySign = 1;
         if (Mathf.Cos(transform.parent.transform.eulerAngles.y * Mathf.Deg2Rad) < 0)
         {
-            k = -1;
+            xSign = -1;
         }
         if (Mathf.Sin(transform.parent.transform.eulerAngles.y * Mathf.Deg2Rad) > 0)
         {
-            k2 = -1;
+            ySign = -1;
         }
-        transform.localPosition = new Vector3(x_Indent * k, isHorisontalShadow ? 0 : -x_Indent * k2, 0f);
+        transform.localPosition = new Vector3(x_Indent * xSign, isHorisontalShadow ? 0 : -x_Indent * ySign, 0f);
     }
 }

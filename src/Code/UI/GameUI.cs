@@ -279,8 +279,8 @@ public class GameUI : MonoBehaviour
         deltaTime += (Time.deltaTime - deltaTime) * 0.1f;
         D_FPS.text = "FPS: " + (1.0f / deltaTime).ToString("0.0");
 
-        float tempTime = GameConstants.GodModeShieldTime > GameConstants.GodModeReviveTime ? GameConstants.GodModeShieldTime : GameConstants.GodModeReviveTime;
-        D_Shield.text = "Shield: " + (tempTime > 0 ? tempTime.ToString("0.0") : "0.0");
+        float shieldTime = GameConstants.GodModeShieldTime > GameConstants.GodModeReviveTime ? GameConstants.GodModeShieldTime : GameConstants.GodModeReviveTime;
+        D_Shield.text = "Shield: " + (shieldTime > 0 ? shieldTime.ToString("0.0") : "0.0");
         D_Energy.text = "Energy: " + (GameConstants.EnergyTime > 0 ? GameConstants.EnergyTime.ToString("0.0") : "0.0");
         D_Fall.text = "Fall:" + GameConstants.GuardModeCount.ToString();
         D_Money.text = "Money:" + (GameConstants.CrazyMoneyTime > 0 ? GameConstants.CrazyMoneyTime.ToString("0.0") : "0.0");
@@ -421,9 +421,9 @@ public class GameUI : MonoBehaviour
         yield return null;
 
         GameObject go = Instantiate(loaded, this.transform) as GameObject;
-        EnergyEffect ae = go.GetComponent<EnergyEffect>();
+        EnergyEffect energyEffect = go.GetComponent<EnergyEffect>();
 
-        ae.SetImagePath();
+        energyEffect.SetImagePath();
 
         yield return null;
         if (InitializeTTT.Instance)

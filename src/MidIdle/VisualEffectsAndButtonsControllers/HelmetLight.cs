@@ -9,8 +9,8 @@ public class HelmetLight : MonoBehaviour
     protected float targetTransparentedHelmet = 0.9f;
     public static HelmetLight Instance;
 
-    Coroutine swordShowCor;
-    bool swordEnd = true;
+    Coroutine helmetShowCor;
+    bool helmetEnd = true;
 
     public static void HelmetLightShow()
     {
@@ -21,17 +21,17 @@ public class HelmetLight : MonoBehaviour
     }
     void HelmetShowDyn()
     {
-        if (!swordEnd)
+        if (!helmetEnd)
         {
             return;
         }
-        swordShowCor = StartCoroutine(HelmetCor());
+        helmetShowCor = StartCoroutine(HelmetCor());
     }
 
     IEnumerator HelmetCor()
     {
         lightToHelmet.enabled = true;
-        swordEnd = false;
+        helmetEnd = false;
         float startTime = Time.time;
         float deltaTime = (Time.time - startTime);
         float fractJourney = 0;
@@ -56,7 +56,7 @@ public class HelmetLight : MonoBehaviour
             yield return null;
         }
         lightToHelmet.enabled = false;
-        swordEnd = true;
+        helmetEnd = true;
     }
 
     private void Awake()

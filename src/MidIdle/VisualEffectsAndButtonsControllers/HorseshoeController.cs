@@ -46,8 +46,8 @@ public class HorseshoeController : MonoBehaviour
     }
     static bool CanShow()
     {
-        WearableItem rightArmWear = GameConstants.WearbaleItems.PuttedOnItems["leftarm"];
-        if(rightArmWear != null && rightArmWear.Id == "LuckySword" && 
+        WearableItem leftArmWear = GameConstants.WearbaleItems.PuttedOnItems["leftarm"];
+        if(leftArmWear != null && leftArmWear.Id == "LuckySword" && 
             GameConstants.Katana > 0)
         {
             return true;

@@ -66,10 +66,10 @@ public class CloudManager : MonoBehaviour {
 
 		}
 
-		GameObject obj = Instantiate(Resources.Load("Prefabs/Weather/Cloud"), transform) as GameObject;
-		Cloud Cloud = obj.GetComponent<Cloud>();
-						Cloud.Initialize((isLeftDirection ? 1 : -1) * Utils.RandomRange (cloudPeriodicity.MinSpeed, cloudPeriodicity.MaxSpeed));
-						obj.transform.localPosition = new Vector3 (0,
+		GameObject cloudObject = Instantiate(Resources.Load("Prefabs/Weather/Cloud"), transform) as GameObject;
+		Cloud cloud = cloudObject.GetComponent<Cloud>();
+						cloud.Initialize((isLeftDirection ? 1 : -1) * Utils.RandomRange (cloudPeriodicity.MinSpeed, cloudPeriodicity.MaxSpeed));
+						cloudObject.transform.localPosition = new Vector3 (0,
 		                                                          Utils.RandomRange(-2f, 2f),
 		                                                                            -0.01f*CloudsCntr);
 

@@ -76,20 +76,20 @@ public class PathFinder : MonoBehaviour
 		Debug.Log("_______________________");
 		for (int i = 0; i < points.Count; i++)
 		{
-			string fld = string.Empty;
+			string row = string.Empty;
 			for (int j = 0; j < points[i].Count; j++)
 			{
 				if (points[i][j].passibility == PassibilityPower.notWalkable)
-					fld += "(*)";
+					row += "(*)";
 				else
 				{
 					if (points[i][j].d == int.MaxValue)
-						fld += "*  ";
+						row += "*  ";
 					else
-						fld += points[i][j].d + "  ";
+						row += points[i][j].d + "  ";
 				}
 			}
-			Debug.Log("| " + fld + " |");
+			Debug.Log("| " + row + " |");
 		}
 		Debug.Log("_______________________");
 	}
@@ -165,12 +165,12 @@ public class PathFinder : MonoBehaviour
 				}
 				try
 				{
-					NavPos test = allMarked.ElementAtOrDefault(
+					NavPos nextPoint = allMarked.ElementAtOrDefault(
 					   new System.Random().Next(0, allMarked.Count));
-					if (test != null)
+					if (nextPoint != null)
 					{
 						counter++;
-						now_checking = test;
+						now_checking = nextPoint;
 						final.Add(now_checking);
 						minDIFF = points[final[final.Count - 1].iIndex][final[final.Count - 1].jIndex].d;
 					}

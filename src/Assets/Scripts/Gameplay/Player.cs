@@ -37,7 +37,7 @@ public class Player : MonoBehaviour {
 
 	private float waitingTime;
 
-	private int increment;
+	private int walkFrame;
 
 	private float delayBetweenFrames;
 
@@ -179,7 +179,7 @@ public class Player : MonoBehaviour {
 
 	IEnumerator StartWalkAnimation()
 	{
-		increment = 0;
+		walkFrame = 0;
 		while (IsWalking)
 		{
 			delayBetweenFrames = IsUpForward ? GameConstants.Player.AnimationTimeBetweenUp : GameConstants.Player.AnimationTimeBetweenDown;
@@ -202,17 +202,17 @@ public class Player : MonoBehaviour {
             {
                 if (ClimberAnimationControl.Instance != null)
                 {
-                    ClimberAnimationControl.Instance.SetParts(GameConstants.Player.WalkAnimatorMin + increment, false);
+                    ClimberAnimationControl.Instance.SetParts(GameConstants.Player.WalkAnimatorMin + walkFrame, false);
                 }
             }
             else
             {
-                spriteRenderer.sprite = InitializeTTT.Instance.GetGamePlayersSprite(string.Format(GetWalkSprite(), GameConstants.Player.WalkAnimatorMin + increment));
+                spriteRenderer.sprite = InitializeTTT.Instance.GetGamePlayersSprite(string.Format(GetWalkSprite(), GameConstants.Player.WalkAnimatorMin + walkFrame));
             }
 
-            if (boxCollider != null && GameConstants.Player.BoxCollider != null && GameConstants.Player.BoxCollider.Length > increment)
+            if (boxCollider != null && GameConstants.Player.BoxCollider != null && GameConstants.Player.BoxCollider.Length > walkFrame)
             {
-                boxCollider.center = new Vector3(boxCollider.center.x, GameConstants.Player.BoxCollider[increment], boxCollider.center.z);
+                boxCollider.center = new Vector3(boxCollider.center.x, GameConstants.Player.BoxCollider[walkFrame], boxCollider.center.z);
             }
 
 			if (delayBetweenFrames <= 0.0333f)
@@ -224,21 +224,21 @@ public class Player : MonoBehaviour {
 
 			if(IsUpForward || IsMinPos)
 			{
-				increment++;
+				walkFrame++;
 
-				if (increment > GameConstants.Player.WalkAnimatorMax)
+				if (walkFrame > GameConstants.Player.WalkAnimatorMax)
 				{
-					increment = GameConstants.Player.WalkAnimatorMin;
+					walkFrame = GameConstants.Player.WalkAnimatorMin;
 				}
 			}
 
 			else
 			{
-				increment--;
+				walkFrame--;
 
-				if (increment < GameConstants.Player.WalkAnimatorMin)
+				if (walkFrame < GameConstants.Player.WalkAnimatorMin)
 				{
-					increment = GameConstants.Player.WalkAnimatorMax;
+					walkFrame = GameConstants.Player.WalkAnimatorMax;
 				}
 			}
 		}
@@ -475,8 +475,8 @@ public class Player : MonoBehaviour {
 				justOnceK = true;
 				GameConstants.Tutorial.haveKatana = true;
 				
-				GameObject gameObject = Instantiate(Resources.Load("Prefabs/TruckMan/Truckman2"), collider.gameObject.transform.parent.gameObject.transform.parent) as GameObject;
-				gameObject.name = "TruckMan";
+				GameObject truckMan = Instantiate(Resources.Load("Prefabs/TruckMan/Truckman2"), collider.gameObject.transform.parent.gameObject.transform.parent) as GameObject;
+				truckMan.name = "TruckMan";
 
 				Destroy (collider.gameObject.transform.parent.gameObject);
 
@@ -509,8 +509,8 @@ public class Player : MonoBehaviour {
 				justOnceH = true;
 				GameConstants.Tutorial.haveHelmet = true;
 
-				GameObject gameObject = Instantiate(Resources.Load("Prefabs/Scosser/Scosser2"), collider.gameObject.transform.parent.transform) as GameObject;
-				gameObject.name = "Scosser";
+				GameObject scosser = Instantiate(Resources.Load("Prefabs/Scosser/Scosser2"), collider.gameObject.transform.parent.transform) as GameObject;
+				scosser.name = "Scosser";
 
 				Destroy (collider.gameObject);
 
@@ -540,8 +540,8 @@ public class Player : MonoBehaviour {
 
 		if (collider.gameObject.name.Equals("TruckMan") && !GameConstants.isTruckManShowed && GameConstants.Tutorial.isComplete)
 		{
-			GameObject gameObject = Instantiate(Resources.Load("Prefabs/TruckMan/Truckman2"), collider.gameObject.transform.parent.gameObject.transform.parent) as GameObject;
-			gameObject.name = "TruckMan";
+			GameObject truckMan = Instantiate(Resources.Load("Prefabs/TruckMan/Truckman2"), collider.gameObject.transform.parent.gameObject.transform.parent) as GameObject;
+			truckMan.name = "TruckMan";
 
 			Destroy(collider.gameObject.transform.parent.gameObject);
 
@@ -563,8 +563,8 @@ public class Player : MonoBehaviour {
 
 		if (collider.gameObject.name.Equals("Scosser") && !GameConstants.isScosserShowed && GameConstants.Tutorial.isComplete)
 		{
-			GameObject gameObject = Instantiate(Resources.Load("Prefabs/Scosser/Scosser2"), collider.gameObject.transform.parent.transform) as GameObject;
-			gameObject.name = "Scosser";
+			GameObject scosser = Instantiate(Resources.Load("Prefabs/Scosser/Scosser2"), collider.gameObject.transform.parent.transform) as GameObject;
+			scosser.name = "Scosser";
 
 			Destroy(collider.gameObject);
 

@@ -802,13 +802,13 @@ public class Tutorial : MonoBehaviour
         AppMetrica.Instance.ReportEvent("Tutorial finished");
         QuitTutorial();
     }
-    bool EnemyExist(string name)
+    bool EnemyExist(string enemyName)
     {
         GameObject[] allEnemies = GameObject.FindGameObjectsWithTag("Enemy");
         bool OurEnemyExist = false;
         foreach (GameObject item in allEnemies)
         {
-            if (item.name == name || item.name == name + "(Clone)")
+            if (item.name == enemyName || item.name == enemyName + "(Clone)")
             {
                 OurEnemyExist = true;
             }
