@@ -35,7 +35,7 @@ public class BloodFootprintManager : MonoBehaviour
         if (lastTime + TimeBetweenFootprint < Time.time)
         {
             lastTime = Time.time;
-            GameObject go = Instantiate(footPrintGo) as GameObject;
+            GameObject go = Instantiate(footPrintGo);
             go.name = "Footprint";
             go.transform.position = position.position;
             go.transform.eulerAngles = position.eulerAngles;

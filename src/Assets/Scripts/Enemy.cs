@@ -167,9 +167,7 @@ public class Enemy : MonoBehaviour {
 			int IncreaseDeadEnemy = 0;
 			if (!GameConstants.Tutorial.isComplete) {
 
-				bool canPass;
-
-				canPass = true;
+				bool canPass = true;
 
 				foreach (Damage d in enemyParam.Damage) {
 
@@ -287,7 +285,6 @@ public class Enemy : MonoBehaviour {
 								GameConstants.Katana > 0) {
 								GoldShineOnSword.ShowEffect();
 
-								ItemSkill s = GameConstants.WearbaleItems.activeSkills.Find (x => x.Id == "itemskill.demonsword");
 								IncreaseDeadEnemy += 3;
 								breaked = true;
 								GiveRewerds (IncreaseDeadEnemy);
@@ -393,8 +390,7 @@ public class Enemy : MonoBehaviour {
 			if (skill != null) {
 				int triggerValue = skill.DegreeOfInfluence;
 				int roll = Utils.RandomRange(0, 100);
-				bool trigger = (roll <= triggerValue);
-				if (trigger) {
+				if (roll <= triggerValue) {
 					GameConstants.isGodModeRevive = true;
 					GameConstants.GodModeReviveTime = GameConstants.GuardFinishTime;
 
@@ -884,11 +880,9 @@ public class Enemy : MonoBehaviour {
 
 	private void DefineOppositeDirrections(ref float first, ref float second, float from, float to) {
 
-		float firstAngle = Utils.RandomRange (from, 90.0f);
-		first = firstAngle;
+		first = Utils.RandomRange (from, 90.0f);
 
-		firstAngle = Utils.RandomRange (90.0f, to);
-		second = firstAngle;
+		second = Utils.RandomRange (90.0f, to);
 	}
 
 	public void HideShadow (bool hide) {

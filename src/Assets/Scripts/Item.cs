@@ -65,69 +65,57 @@ public partial class Item : MonoBehaviour
 	{
 		if (!GameConstants.Tutorial.isComplete)
 		{
-			Sprite TTTSword0 = Resources.Load<Sprite>("Textures/Items/Swords/0s");
-			return TTTSword0;
+			return Resources.Load<Sprite>("Textures/Items/Swords/0s");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "Katana")
 		{
-			Sprite Sword0 = Resources.Load<Sprite>("Textures/Items/Swords/0s");
-			return Sword0;
+			return Resources.Load<Sprite>("Textures/Items/Swords/0s");
 		}
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "Machete")
 		{
-			Sprite Sword1 = Resources.Load<Sprite>("Textures/Items/Swords/1s");
-			return Sword1;
+			return Resources.Load<Sprite>("Textures/Items/Swords/1s");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "Lawgiver")
 		{
-			Sprite Sword2 = Resources.Load<Sprite>("Textures/Items/Swords/2s");
-			return Sword2;
+			return Resources.Load<Sprite>("Textures/Items/Swords/2s");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "Chainsword")
 		{
-			Sprite Sword3 = Resources.Load<Sprite>("Textures/Items/Swords/3s");
-			return Sword3;
+			return Resources.Load<Sprite>("Textures/Items/Swords/3s");
 		}
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "LuckySword")
 		{
-			Sprite Sword4 = Resources.Load<Sprite>("Textures/Items/Swords/4s");
-			return Sword4;
+			return Resources.Load<Sprite>("Textures/Items/Swords/4s");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "Bloodletter")
 		{
-			Sprite Sword5 = Resources.Load<Sprite>("Textures/Items/Swords/5s");
-			return Sword5;
+			return Resources.Load<Sprite>("Textures/Items/Swords/5s");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "Plasmacutter")
 		{
-			Sprite Sword6 = Resources.Load<Sprite>("Textures/Items/Swords/6s");
-			return Sword6;
+			return Resources.Load<Sprite>("Textures/Items/Swords/6s");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "Kukri")
 		{
-			Sprite Sword7 = Resources.Load<Sprite>("Textures/Items/Swords/7s");
-			return Sword7;
+			return Resources.Load<Sprite>("Textures/Items/Swords/7s");
 		}
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "Yorick")
 		{
-			Sprite Sword8 = Resources.Load<Sprite>("Textures/Items/Swords/8s");
-			return Sword8;
+			return Resources.Load<Sprite>("Textures/Items/Swords/8s");
 		}
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "PXsword")
 		{
-			Sprite Sword9 = Resources.Load<Sprite>("Textures/Items/Swords/9s");
-			return Sword9;
+			return Resources.Load<Sprite>("Textures/Items/Swords/9s");
 		}
 		if (GameConstants.WearbaleItems.PuttedOnItems["leftarm"].Id == "DemonSword")
 		{
-			Sprite Sword10 = Resources.Load<Sprite>("Textures/Items/Swords/10s");
-			return Sword10;
+			return Resources.Load<Sprite>("Textures/Items/Swords/10s");
 		}
 
 		return null;
@@ -138,48 +126,40 @@ public partial class Item : MonoBehaviour
 	{
 		if (!GameConstants.Tutorial.isComplete)
 		{
-			Sprite TTTHelm0 = Resources.Load<Sprite>("Textures/Items/Helmets/0h");
-			return TTTHelm0;
+			return Resources.Load<Sprite>("Textures/Items/Helmets/0h");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["head"].Id == "HelmetAF")
 		{
-			Sprite Helm0 = Resources.Load<Sprite>("Textures/Items/Helmets/0h");
-			return Helm0;
+			return Resources.Load<Sprite>("Textures/Items/Helmets/0h");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["head"].Id == "DefenderWastelands")
 		{
-			Sprite Helm1 = Resources.Load<Sprite>("Textures/Items/Helmets/1h");
-			return Helm1;
+			return Resources.Load<Sprite>("Textures/Items/Helmets/1h");
 		}
 		if (GameConstants.WearbaleItems.PuttedOnItems["head"].Id == "Bucket")
 		{
-			Sprite Helm2 = Resources.Load<Sprite>("Textures/Items/Helmets/2h");
-			return Helm2;
+			return Resources.Load<Sprite>("Textures/Items/Helmets/2h");
 		}
 		if (GameConstants.WearbaleItems.PuttedOnItems["head"].Id == "Friday")
 		{
-			Sprite Helm3 = Resources.Load<Sprite>("Textures/Items/Helmets/3h");
-			return Helm3;
+			return Resources.Load<Sprite>("Textures/Items/Helmets/3h");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["head"].Id == "UrbanKendo")
 		{
-			Sprite Helm4 = Resources.Load<Sprite>("Textures/Items/Helmets/4h");
-			return Helm4;
+			return Resources.Load<Sprite>("Textures/Items/Helmets/4h");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["head"].Id == "RedBaron")
 		{
-			Sprite Helm5 = Resources.Load<Sprite>("Textures/Items/Helmets/5h");
-			return Helm5;
+			return Resources.Load<Sprite>("Textures/Items/Helmets/5h");
 		}
 
 		if (GameConstants.WearbaleItems.PuttedOnItems["head"].Id == "NorthernHelmet")
 		{
-			Sprite Helm6 = Resources.Load<Sprite>("Textures/Items/Helmets/6h");
-			return Helm6;
+			return Resources.Load<Sprite>("Textures/Items/Helmets/6h");
 		}
 
 		return null;

@@ -200,8 +200,7 @@ public class PathFinder : MonoBehaviour
 	static bool DotNetRandomBool()
 	{
 		System.Random rnd = new System.Random();
-		int cseed = rnd.Next(0, 2);
-		return (cseed == 1) ? true : false;
+		return rnd.Next(0, 2) == 1;
 	}
 
 	static List<NavPos> MarkNearest(List<List<PositionAndPassibility>> points, int i, int j)

@@ -101,9 +101,7 @@ public class SmoothMoveEffects : MonoBehaviour {
 
 	bool AmIExistInList(Transform me)
 	{
-		bool answ = _moveRoutines.ContainsKey(me.GetInstanceID());
-
-		return answ;
+		return _moveRoutines.ContainsKey(me.GetInstanceID());
 	}
 
 	IEnumerator MoveToTargetCorLinear(Transform moveMe, Vector3 targetPosition, float smoothTime, float startDelay)

@@ -251,9 +251,7 @@ public class Player : MonoBehaviour {
 
 	private string GetWalkSprite()
     {
-        string animator = GameConstants.Player.WalkAnimator;
-
-		return animator;
+        return GameConstants.Player.WalkAnimator;
     }
 	
 	IEnumerator StartCutAnimation()
@@ -420,8 +418,7 @@ public class Player : MonoBehaviour {
 				return;
 			}
 			
-			int floor = 0;
-			floor = System.Convert.ToInt32(collider.gameObject.transform.parent.gameObject.name);
+			int floor = System.Convert.ToInt32(collider.gameObject.transform.parent.gameObject.name);
 				
 			if (floor > GameConstants.MaxFloor){
 				ChallengeUtils.CheckChallenge(

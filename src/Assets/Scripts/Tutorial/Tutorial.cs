@@ -1139,8 +1139,7 @@ public class Tutorial : MonoBehaviour
 
     private bool IsPlankPossible()
     {
-        int result = UnityEngine.Random.Range(0, 100);
-        return result < 30;
+        return UnityEngine.Random.Range(0, 100) < 30;
     }
 
     private bool ActivateEnemy(GameObject Parent)
