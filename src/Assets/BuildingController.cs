@@ -564,9 +564,9 @@ namespace ToTheTop
                 vectorStep.z = Utils.RoundToNearestPixel(vectorStep.z);
                 activeFloor.transform.position = vectorStep;
 
-                if (activeFloor.transform.position.z < -4)
+                if (activeFloor.transform.position.z < GameConstants.Game.UnityScreenMin)
                 {
-                    activeFloor.transform.position = new Vector3(0,0,4 - (-4 - activeFloor.transform.position.z));
+                    activeFloor.transform.position = new Vector3(0,0,GameConstants.Game.UnityScreenMax - (GameConstants.Game.UnityScreenMin - activeFloor.transform.position.z));
                     activeFloor.name = GameConstants.MaxGeneratedFloor.ToString();
 
                     StartCoroutine(RegenerateFloor(activeFloor, Floors));

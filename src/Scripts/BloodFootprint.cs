@@ -22,7 +22,7 @@ public class BloodFootprint : MonoBehaviour
         myStep = transform.position + (nextStep) * myBack;
         myStep.z = Utils.RoundToNearestPixel(myStep.z);
         transform.position = myStep;
-        if (transform.position.z < -4)
+        if (transform.position.z < GameConstants.Game.UnityScreenMin)
         {
             Destroy(gameObject);
         }

@@ -13,7 +13,7 @@ public class BrokenScosser : MonoBehaviour
     
     void FixedUpdate()
     {
-        if (transform.position.z < -4)
+        if (transform.position.z < GameConstants.Game.UnityScreenMin)
         {
             Destroy(gameObject);
         }

@@ -51,7 +51,7 @@ public class BrokenTits : MonoBehaviour
     
     void FixedUpdate()
     {
-        if (transform.position.z < -4)
+        if (transform.position.z < GameConstants.Game.UnityScreenMin)
         {
             Destroy(gameObject);
         }

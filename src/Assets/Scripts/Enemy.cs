@@ -861,16 +861,16 @@ public class Enemy : MonoBehaviour {
 		angle = 0; oppositeAngle = 0;
 		DefineOppositeDirrections (ref angle, ref oppositeAngle, from, to);
 
-		float horisontalForce = Mathf.Cos(angle * 0.017453292f) * force;
-		float verticalForce = Mathf.Sin(angle * 0.017453292f) * force;
+		float horisontalForce = Mathf.Cos(angle * Mathf.Deg2Rad) * force;
+		float verticalForce = Mathf.Sin(angle * Mathf.Deg2Rad) * force;
 
 		firstObj.HorisontalForceMin = horisontalForce;
 		firstObj.HorisontalForceMax = horisontalForce;
 		firstObj.VerticalForceMin = verticalForce;
 		firstObj.VerticalForceMax = verticalForce;
 		
-		horisontalForce = Mathf.Cos(oppositeAngle * 0.017453292f) * force;
-		verticalForce = Mathf.Sin(oppositeAngle * 0.017453292f) * force;
+		horisontalForce = Mathf.Cos(oppositeAngle * Mathf.Deg2Rad) * force;
+		verticalForce = Mathf.Sin(oppositeAngle * Mathf.Deg2Rad) * force;
 
 		secondObj.HorisontalForceMin = horisontalForce;
 		secondObj.HorisontalForceMax = horisontalForce;
@@ -910,7 +910,7 @@ public class Enemy : MonoBehaviour {
 		myNewPos = transform.position + nextStep * enemyParam.Direction;
 		transform.position = myNewPos;
 
-		if(transform.position.z < -4.0f)
+		if(transform.position.z < GameConstants.Game.UnityScreenMin)
 		{
 			Destroy(gameObject);
 
@@ -922,7 +922,7 @@ public class Enemy : MonoBehaviour {
 	{
 		transform.position = new Vector3(transform.position.x + nextStep, transform.position.y, transform.position.z - verticalStep);
 		GameConstants.isHorisontalEnemyActive = true;
-		if(transform.position.z < -4.0f || transform.position.x > 1.6f)
+		if(transform.position.z < GameConstants.Game.UnityScreenMin || transform.position.x > 1.6f)
 		{
 			GameConstants.isHorisontalEnemyActive = false;
 			Destroy(gameObject);

@@ -30,7 +30,7 @@ public class Cloud : MonoBehaviour {
 						transform.position = new Vector3 (transform.position.x + x, 
 																	transform.position.y,
 				                                                         Utils.RoundToNearestPixel(transform.position.z - z));
-		if (transform.position.z < -4 ||
+		if (transform.position.z < GameConstants.Game.UnityScreenMin ||
 			transform.position.x > 2.1333334f ||
 			transform.position.x < -2.1333334f) {			
 			GameConstants.isCloudOnScreen = false;

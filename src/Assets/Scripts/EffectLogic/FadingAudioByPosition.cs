@@ -36,7 +36,7 @@ public class FadingAudioByPosition : MonoBehaviour {
 
 	bool HaveToFade()
 	{
-		if(transform.position.z - fadeLen <= -4f)
+		if(transform.position.z - fadeLen <= GameConstants.Game.UnityScreenMin)
 			return true;
 		return false;
 	}
@@ -45,7 +45,7 @@ public class FadingAudioByPosition : MonoBehaviour {
 	{
 		var startPos = transform.position.z;
 		var deltaPos = transform.position.z - startPos;
-		var distance = startPos - (-4f);
+		var distance = startPos - GameConstants.Game.UnityScreenMin;
 		var from = _audioSource.volume;
 		while(distance >= deltaPos)
 		{

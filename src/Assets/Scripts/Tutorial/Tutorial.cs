@@ -1103,9 +1103,9 @@ public class Tutorial : MonoBehaviour
             myNewPos = Floor.transform.position + nextStep * Vector3.back;
             myNewPos.z = Utils.RoundToNearestPixel(myNewPos.z);
             Floor.transform.position = Floor.transform.position + nextStep * Vector3.back;
-            if (Floor.transform.position.z < -4)
+            if (Floor.transform.position.z < GameConstants.Game.UnityScreenMin)
             {
-                Floor.transform.position = new Vector3(0, 0, 3 + (Floor.transform.position.z - (-4)));
+                Floor.transform.position = new Vector3(0, 0, 3 + (Floor.transform.position.z - GameConstants.Game.UnityScreenMin));
                 RegenerateFloor(Floors[i]);
             }
         }
