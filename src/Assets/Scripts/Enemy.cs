@@ -167,9 +167,7 @@ public class Enemy : MonoBehaviour {
 			int IncreaseDeadEnemy = 0;
 			if (!GameConstants.Tutorial.isComplete) {
 
-				bool go;
-
-				go = true;
+				bool canPass = true;
 
 				foreach (Damage d in enemyParam.Damage) {
 
@@ -182,7 +180,7 @@ public class Enemy : MonoBehaviour {
 							InitializeTTT.PlaySound ("Sounds/SwordWhip01");
 
 						} else {
-							go = false;
+							canPass = false;
 						}
 					}
 					if (d.ID.Equals ("Helmet_")) {
@@ -192,12 +190,12 @@ public class Enemy : MonoBehaviour {
 							GameConstants.Tutorial.haveHelmet = false;
 
 						} else {
-							go = false;
+							canPass = false;
 						}
 					}
 				}
 
-				if (!go) {
+				if (!canPass) {
 
 					GameOver ();
 					return;
@@ -287,7 +285,6 @@ public class Enemy : MonoBehaviour {
 								GameConstants.Katana > 0) {
 								GoldShineOnSword.ShowEffect();
 
-								ItemSkill s = GameConstants.WearbaleItems.activeSkills.Find (x => x.Id == "itemskill.demonsword");
 								IncreaseDeadEnemy += 3;
 								breaked = true;
 								GiveRewerds (IncreaseDeadEnemy);
@@ -366,23 +363,23 @@ public class Enemy : MonoBehaviour {
 			ShowMoneyAnim(money);
 			Throw3D.ThrowCountMoney(money/2);
 		}
-		var skill2 = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.additionalblood");
-		if (skill2 != null) {
-			for (int i = 0; i < skill2.DegreeOfInfluence; i++)
+		var bloodSkill = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.additionalblood");
+		if (bloodSkill != null) {
+			for (int i = 0; i < bloodSkill.DegreeOfInfluence; i++)
 				ThrowBloodUpward();
 		}
-		var skill3 = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.expforeverycut");
-		if (skill3 != null) {
-			Thrower.Instance.ThrowStars(skill3.DegreeOfInfluence, Utils.FromWorldToUI(transform.position));
+		var expSkill = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.expforeverycut");
+		if (expSkill != null) {
+			Thrower.Instance.ThrowStars(expSkill.DegreeOfInfluence, Utils.FromWorldToUI(transform.position));
 			StarsFromSwordEffect.ShowEffect();
 		}
-		var skill4 = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.revenueforeverycutpxsword");
-		if (skill4 != null) {
-			var money2 = skill4.DegreeOfInfluence * GameConstants.Shop.MoneyMultiplier;
-			Thrower.Instance.ThrowStars(skill4.DegreeOfInfluence1, Utils.FromWorldToUI(transform.position));
-			TextThrower.Instance.ThrowText(Utils.FromWorldToUI(transform.position), "+ " + money2.ToString(), -1, false);
-			ShowMoneyAnim(money2);
-			Throw3D.ThrowCountMoney(money2/2);
+		var pxSwordSkill = GameConstants.WearbaleItems.activeSkills.Find(x => x.Id == "itemskill.revenueforeverycutpxsword");
+		if (pxSwordSkill != null) {
+			var pxSwordMoney = pxSwordSkill.DegreeOfInfluence * GameConstants.Shop.MoneyMultiplier;
+			Thrower.Instance.ThrowStars(pxSwordSkill.DegreeOfInfluence1, Utils.FromWorldToUI(transform.position));
+			TextThrower.Instance.ThrowText(Utils.FromWorldToUI(transform.position), "+ " + pxSwordMoney.ToString(), -1, false);
+			ShowMoneyAnim(pxSwordMoney);
+			Throw3D.ThrowCountMoney(pxSwordMoney/2);
 			StarsFromSwordEffect.ShowEffect();
 		}
 	}
@@ -393,8 +390,7 @@ public class Enemy : MonoBehaviour {
 			if (skill != null) {
 				int triggerValue = skill.DegreeOfInfluence;
 				int roll = Utils.RandomRange(0, 100);
-				bool trigger = (roll <= triggerValue);
-				if (trigger) {
+				if (roll <= triggerValue) {
 					GameConstants.isGodModeRevive = true;
 					GameConstants.GodModeReviveTime = GameConstants.GuardFinishTime;
 
@@ -865,16 +861,16 @@ public class Enemy : MonoBehaviour {
 		angle = 0; oppositeAngle = 0;
 		DefineOppositeDirrections (ref angle, ref oppositeAngle, from, to);
 
-		float horisontalForce = Mathf.Cos(angle * 0.017453292f) * force;
-		float verticalForce = Mathf.Sin(angle * 0.017453292f) * force;
+		float horisontalForce = Mathf.Cos(angle * Mathf.Deg2Rad) * force;
+		float verticalForce = Mathf.Sin(angle * Mathf.Deg2Rad) * force;
 
 		firstObj.HorisontalForceMin = horisontalForce;
 		firstObj.HorisontalForceMax = horisontalForce;
 		firstObj.VerticalForceMin = verticalForce;
 		firstObj.VerticalForceMax = verticalForce;
 		
-		horisontalForce = Mathf.Cos(oppositeAngle * 0.017453292f) * force;
-		verticalForce = Mathf.Sin(oppositeAngle * 0.017453292f) * force;
+		horisontalForce = Mathf.Cos(oppositeAngle * Mathf.Deg2Rad) * force;
+		verticalForce = Mathf.Sin(oppositeAngle * Mathf.Deg2Rad) * force;
 
 		secondObj.HorisontalForceMin = horisontalForce;
 		secondObj.HorisontalForceMax = horisontalForce;
@@ -884,11 +880,9 @@ public class Enemy : MonoBehaviour {
 
 	private void DefineOppositeDirrections(ref float first, ref float second, float from, float to) {
 
-		float firstAngle = Utils.RandomRange (from, 90.0f);
-		first = firstAngle;
+		first = Utils.RandomRange (from, 90.0f);
 
-		firstAngle = Utils.RandomRange (90.0f, to);
-		second = firstAngle;
+		second = Utils.RandomRange (90.0f, to);
 	}
 
 	public void HideShadow (bool hide) {
@@ -916,7 +910,7 @@ public class Enemy : MonoBehaviour {
 		myNewPos = transform.position + nextStep * enemyParam.Direction;
 		transform.position = myNewPos;
 
-		if(transform.position.z < -4.0f)
+		if(transform.position.z < GameConstants.Game.UnityScreenMin)
 		{
 			Destroy(gameObject);
 
@@ -928,7 +922,7 @@ public class Enemy : MonoBehaviour {
 	{
 		transform.position = new Vector3(transform.position.x + nextStep, transform.position.y, transform.position.z - verticalStep);
 		GameConstants.isHorisontalEnemyActive = true;
-		if(transform.position.z < -4.0f || transform.position.x > 1.6f)
+		if(transform.position.z < GameConstants.Game.UnityScreenMin || transform.position.x > 1.6f)
 		{
 			GameConstants.isHorisontalEnemyActive = false;
 			Destroy(gameObject);
@@ -942,16 +936,16 @@ public class Enemy : MonoBehaviour {
 
 	private void MoveToEnemy()
 	{
-		var name = string.Empty;
+		var targetName = string.Empty;
 
 		if (enemyParam.PrefabPath.Equals (gameObject.transform.parent.gameObject.name)) {
-			name = enemyParam.PrefabPath1;
+			targetName = enemyParam.PrefabPath1;
 		} else {
-			name = enemyParam.PrefabPath;
+			targetName = enemyParam.PrefabPath;
 		}
 
 		if (enemy == null) {
-			enemy = GameObject.Find (name);
+			enemy = GameObject.Find (targetName);
 		}
 		if (enemy == null) {
 			

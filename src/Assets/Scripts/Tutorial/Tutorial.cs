@@ -802,13 +802,13 @@ public class Tutorial : MonoBehaviour
         AppMetrica.Instance.ReportEvent("Tutorial finished");
         QuitTutorial();
     }
-    bool EnemyExist(string name)
+    bool EnemyExist(string enemyName)
     {
         GameObject[] allEnemies = GameObject.FindGameObjectsWithTag("Enemy");
         bool OurEnemyExist = false;
         foreach (GameObject item in allEnemies)
         {
-            if (item.name == name || item.name == name + "(Clone)")
+            if (item.name == enemyName || item.name == enemyName + "(Clone)")
             {
                 OurEnemyExist = true;
             }
@@ -1103,9 +1103,9 @@ public class Tutorial : MonoBehaviour
             myNewPos = Floor.transform.position + nextStep * Vector3.back;
             myNewPos.z = Utils.RoundToNearestPixel(myNewPos.z);
             Floor.transform.position = Floor.transform.position + nextStep * Vector3.back;
-            if (Floor.transform.position.z < -4)
+            if (Floor.transform.position.z < GameConstants.Game.UnityScreenMin)
             {
-                Floor.transform.position = new Vector3(0, 0, 3 + (Floor.transform.position.z - (-4)));
+                Floor.transform.position = new Vector3(0, 0, 3 + (Floor.transform.position.z - GameConstants.Game.UnityScreenMin));
                 RegenerateFloor(Floors[i]);
             }
         }
@@ -1139,8 +1139,7 @@ public class Tutorial : MonoBehaviour
 
     private bool IsPlankPossible()
     {
-        int result = UnityEngine.Random.Range(0, 100);
-        return result < 30;
+        return UnityEngine.Random.Range(0, 100) < 30;
     }
 
     private bool ActivateEnemy(GameObject Parent)
