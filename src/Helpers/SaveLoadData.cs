@@ -493,7 +493,7 @@ public static class SaveLoadData {
         GameConstants.Shop.hasRepostVkGift = (SPlayerPrefs.GetInt("Shop.hasRepostVkGift", 1) == 0 ? false : true);
 
         GameConstants.Shop.MeatGrinderCount = SPlayerPrefs.GetInt("GameConstants.Shop.MeatGrinderCount", GameConstants.Shop._MeatGrinderDefaultCount);
-        GameConstants.Shop.TraderСoefficient = SPlayerPrefs.GetFloat("GameConstants.Shop.TraderСoefficient", 0.0f);
+        GameConstants.Shop.TraderCoefficient = SPlayerPrefs.GetFloat("GameConstants.Shop.TraderСoefficient", 0.0f);
 
         GameConstants.isNinjaOrdered = (SPlayerPrefs.GetInt("isNinjaOrdered", 0) == 0 ? false : true);
         GameConstants.isBuilderOrdered = (SPlayerPrefs.GetInt("isBuilderOrdered", 0) == 0 ? false : true);

@@ -607,12 +607,12 @@ public static class GameConstants
         }
         public static int _MeatGrinderDefaultCount = 20;
 
-        private static float _TraderСoefficient = 0;
-        public static float TraderСoefficient {
-            get { return ((100f - _TraderСoefficient) / 100f); }
+        private static float _TraderCoefficient = 0;
+        public static float TraderCoefficient {
+            get { return ((100f - _TraderCoefficient) / 100f); }
             set {
-                _TraderСoefficient = value;
-                SPlayerPrefs.SetFloat("GameConstants.Shop.TraderСoefficient", _TraderСoefficient);
+                _TraderCoefficient = value;
+                SPlayerPrefs.SetFloat("GameConstants.Shop.TraderСoefficient", _TraderCoefficient);
             }
         }
 

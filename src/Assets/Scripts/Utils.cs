@@ -315,7 +315,7 @@ public static class Utils
                 GameConstants.Shop.MeatGrinderCount = multiplier;
                 break;
             case "TraderCoefficient":
-                GameConstants.Shop.TraderСoefficient = multiplier;
+                GameConstants.Shop.TraderCoefficient = multiplier;
                 break;
             default:
                 GameConstants.WearbaleItems.Buy(item.ID);
